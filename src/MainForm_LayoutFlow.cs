@@ -1,0 +1,7 @@
+using System.Windows.Forms;
+
+namespace VisionPickPlace;
+
+partial class MainForm
+{
+}
