@@ -65,7 +65,9 @@ internal static class AppPaths
         // Write-then-move replaces the pointer in one step, so a reader never sees a partly
         // written path.
         File.WriteAllText(temporaryPointer, _appDirectory);
-        File.Move(temporaryPointer, RememberedApplicationPath, overwrite: true);
+        if (File.Exists(RememberedApplicationPath))
+            File.Delete(RememberedApplicationPath);
+        File.Move(temporaryPointer, RememberedApplicationPath);
     }
 
     private static void CleanupTransientUpdaterFiles()

@@ -1,4 +1,3 @@
-using MvCameraControl;
 
 using System;
 using System.Buffers.Binary;
@@ -20,7 +19,6 @@ using Microsoft.VisualBasic;
 
 using OpenCvSharp;
 using OpenCvSharp.Dnn;
-using OpenCvSharp.Extensions;
 
 using Timer = System.Windows.Forms.Timer;
 

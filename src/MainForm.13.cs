@@ -8,7 +8,6 @@ using System.IO.Ports;
 using System.Linq;
 using System.Text.Json;
 using System.Windows.Forms;
-using MvCameraControl;
 using OpenCvSharp;
 
 namespace VisionPickPlace

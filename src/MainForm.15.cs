@@ -10,7 +10,6 @@ using System.Net.NetworkInformation;
 using System.Security.Cryptography;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using MvCameraControl;
 using OpenCvSharp;
 using OpenCvSharp.Dnn;
 using System.Windows.Forms;

@@ -1,7 +1,5 @@
-using MvCameraControl;
 using OpenCvSharp;
 using System.IO.Ports;
-using VisionPickPlace.Properties;
 #pragma warning disable CA1416 // 此项目仅面向 Windows
 namespace VisionPickPlace
 {

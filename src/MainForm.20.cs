@@ -10,7 +10,6 @@ using System.Net.Http;
 using System.Runtime.InteropServices;
 using System.Text.Json;
 using System.Windows.Forms;
-using MvCameraControl;
 using OpenCvSharp;
 
 namespace VisionPickPlace

@@ -15,11 +15,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using System.Windows.Forms;
-using AutomaticDeburring;
-using global::VisionPickPlaceSTM32F103;
-using MvCamCtrl.NET;
 using OpenCvSharp;
-using VisionPickPlace.Properties;
 using Button = System.Windows.Forms.Button;
 using Control = System.Windows.Forms.Control;
 

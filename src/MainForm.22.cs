@@ -1,4 +1,3 @@
-using MvCamCtrl.NET;
 using System.Security.Cryptography;
 using static VisionPickPlace.MainForm;
 

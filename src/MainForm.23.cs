@@ -9,8 +9,6 @@ using System.Collections.Concurrent;
 using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using OpenCvSharp;
-using MvCameraControl;
-using OpenCvSharp.Extensions;
 namespace VisionPickPlace
 {
     public partial class MainForm : Form

@@ -10,7 +10,6 @@ using System.Security.Cryptography;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Windows.Forms;
-using MvCameraControl;
 using OpenCvSharp;
 
 namespace VisionPickPlace

@@ -1,11 +1,8 @@
-using MvCameraControl;
 using OpenCvSharp;
-using OpenCvSharp.Extensions;
 using System.Drawing.Imaging;
 using System.IO.Ports;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using VisionPickPlace.Vision;
 using static System.Collections.Specialized.BitVector32;
 using Timer = System.Windows.Forms.Timer;
 

@@ -5,11 +5,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using VisionPickPlace.Common;
-using VisionPickPlace.Hardware;
-using VisionPickPlace.Vision;
-using VisionPickPlace.Workflow;
-using SerialPortLib;
 
 namespace VisionPickPlace
 {

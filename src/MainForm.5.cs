@@ -13,7 +13,6 @@ using System.Windows.Forms;
 using TimerLib = System.Threading.Timer;
 using Timer = System.Windows.Forms.Timer;
 using OpenCvSharp;
-using static VisionPickPlace.clsSerialport;
 
 namespace VisionPickPlace
 {

@@ -6,7 +6,6 @@ using System.Net.Http;
 using System.Runtime.InteropServices;
 using System.Text.Json;
 using System.Threading.Channels;
-using MvCameraControl;
 using WinFormsFlowLayoutPanel = System.Windows.Forms.FlowLayoutPanel;
 
 namespace VisionPickPlace;

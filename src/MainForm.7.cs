@@ -7,11 +7,8 @@ using System.Text.Json;
 using System.Text.RegularExpressions;
 using System.IO.Ports;
 using System.Runtime.InteropServices;
-using MvCamCtrl.NET.CameraParams;
-using static MvCamCtrl.NET.MvCameraControl;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement.Window;
 using ComboBox = System.Windows.Forms.ComboBox;
-using PlcOperations = VisionPickPlace.BRIDEBEXPlcOperations;
 
 namespace VisionPickPlace
 {

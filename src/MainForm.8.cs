@@ -9,7 +9,6 @@ using System.Text;
 using System.Text.Json;
 using System.Windows.Forms;
 using OpenCvSharp;
-using MvCamCtrl.NET;
 
 namespace VisionPickPlace
 {

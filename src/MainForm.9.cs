@@ -7,9 +7,7 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text.Encodings.Web;
 using System.Text.Json;
-using MvCameraControl;
 using OpenCvSharp;
-using static VisionPickPlace.Protocol;
 
 namespace VisionPickPlace;
 

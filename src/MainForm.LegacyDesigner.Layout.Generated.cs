@@ -1,15 +1,8 @@
 using System.IO.Ports;
 
-using VisionPickPlace.Core;
-using VisionPickPlace.Services;
-using VisionPickPlace.Controls;
-using VisionPickPlace.Models;
-using VisionPickPlace.Localization;
 
-using MvCamCtrl.NET;
 
 using OpenCvSharp;
-using OpenCvSharp.Blob;
 using OpenCvSharp.Dnn;
 using OpenCvSharp.Flann;
 using OpenCvSharp.ML;

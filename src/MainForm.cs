@@ -2,17 +2,9 @@ using System.ComponentModel;
 using System.IO.Ports;
 using System.Windows.Forms;
 
-using VisionPickPlace.Core;
-using VisionPickPlace.Services;
-using VisionPickPlace.Controls;
-using VisionPickPlace.Models;
-using VisionPickPlace.Localization;
-using VisionPickPlace.Vision;
 
-using MvCamCtrl.NET;
 
 using OpenCvSharp;
-using OpenCvSharp.Blob;
 using OpenCvSharp.Dnn;
 using OpenCvSharp.Flann;
 using OpenCvSharp.ML;

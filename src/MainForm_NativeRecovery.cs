@@ -1,19 +1,12 @@
 using System.Buffers.Binary;
 using System.Drawing;
-using VisionPickPlace.Localization;
 using System.IO.Ports;
 using System.Text.Json;
 using System.Windows.Forms;
 
-using VisionPickPlace.Core;
-using VisionPickPlace.Services;
-using VisionPickPlace.Controls;
-using VisionPickPlace.Models;
 
-using MvCamCtrl.NET;
 
 using OpenCvSharp;
-using OpenCvSharp.Blob;
 using OpenCvSharp.Dnn;
 using OpenCvSharp.Flann;
 using OpenCvSharp.ML;

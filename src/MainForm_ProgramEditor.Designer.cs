@@ -1,6 +1,5 @@
 using System.IO.Ports;
 
-using OpenCvSharp.Blob;
 using OpenCvSharp;
 
 

@@ -691,3 +691,16 @@ namespace VisionPickPlace
         }
     }
 }
+
+namespace VisionPickPlace
+{
+    internal static class Program
+    {
+        [STAThread]
+        private static void Main()
+        {
+            AppPaths.EnsureRuntimeDirectories();
+            Application.Run(new MainForm());
+        }
+    }
+}
