@@ -321,7 +321,7 @@ namespace VisionPickPlace
             ResetAllProgramSlotUiStatesFromContent();
             if (model.SystemSettings.HasValue)
             {
-                UpdateMotionSystemUi(model.SystemSettings.Value, syncRuntime: false);
+                UpdateMotionSystemUi(model.SystemSettings.Value, updateSavedBaseline: false);
             }
             if (model.DisplayNames != null)
             {
@@ -655,7 +655,7 @@ namespace VisionPickPlace
                     return false;
                 }
                 SaveProgramPointsFromUi();
-                if (_programPoints.Count == 0 && !ConfirmDownloadWillClearMcuConfigs("点阵"))
+                if (_programPoints.Count == 0 && !ConfirmDownloadWillClearMcuConfigs(["点阵"]))
                 {
                     SetStatus("config_default 保存已取消: 点阵为空");
                     return false;
@@ -686,7 +686,7 @@ namespace VisionPickPlace
                     SetStatus("config_default 已保存，MCU 系统参数下发失败: " + systemWriteError);
                     return false;
                 }
-                UpdateMotionSystemUi(systemSettings, syncRuntime: true);
+                UpdateMotionSystemUi(systemSettings, updateSavedBaseline: true);
                 // Vision is enabled at runtime only when CNC interpolation is also enabled.
                 ApplyVisionEnabledRuntime(systemSettings.CncInterpolationEnabled && systemSettings.VisionEnabled);
                 if (!DownloadAllProgramSlotsToMcu(false))

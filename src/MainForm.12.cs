@@ -12,7 +12,6 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text.Json;
 using System.Threading;
-using System.Threading.Channels;
 using System.Windows.Forms;
 
 using Microsoft.VisualBasic;
@@ -818,7 +817,7 @@ namespace VisionPickPlace
                 15 => 8,
                 16 => 8,
                 17 => 28,
-                26 => 36,
+                26 => 32,
                 18 => recordSize >= 28 ? 28 : 8,
                 19 => recordSize >= 8 ? 8 : 4,
                 20 => 8,

@@ -875,8 +875,8 @@ namespace VisionPickPlace
             model.Parameters["major_radius"] = ParseUInt32Le(image, offset + 16).ToString(CultureInfo.InvariantCulture);
             model.Parameters["minor_radius"] = ParseUInt32Le(image, offset + 20).ToString(CultureInfo.InvariantCulture);
             model.Parameters["rotation_angle_x1000"] = ((int)ParseUInt32Le(image, offset + 24)).ToString(CultureInfo.InvariantCulture);
-            // The direction byte comes after seven uint32 fields, so a full record is at least 29
-            // bytes.
+            // The direction byte comes after seven uint32 fields (offset 28), so a full record is 32
+            // bytes, the size the encoder writes.
             model.Parameters["direction"] = DecodeArcDirection(image[offset + 28]);
             return model;
         }

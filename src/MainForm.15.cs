@@ -515,7 +515,7 @@ namespace VisionPickPlace
                 case "MOVE_POINT_ID":
                     return "point_index=" + GetParamText("point_index", "0");
                 case "PICK_PLACE":
-                    return $"pick={GetMappedPointIndexDisplayText(GetParamText("pick_point_index", "0"))}, place={GetMappedPointIndexDisplayText(GetParamText("place_point_index", "0"))}, safe_z={GetParamText("safe_z", ((uint)0).ToString(CultureInfo.InvariantCulture))}, io={GetProgramOutputIndexDisplayValue(GetParamText("io_index", DefaultPickIoIndex.ToString(CultureInfo.InvariantCulture)))}, open_delay={GetParamText("io_open_delay_ms", ((uint)100).ToString(CultureInfo.InvariantCulture))}ms, close_delay={GetParamText("io_close_delay_ms", ((uint)100).ToString(CultureInfo.InvariantCulture))}ms";
+                    return $"pick={GetProgramPointIndexDisplayValue(GetParamText("pick_point_index", "0"))}, place={GetProgramPointIndexDisplayValue(GetParamText("place_point_index", "0"))}, safe_z={GetParamText("safe_z", ((uint)0).ToString(CultureInfo.InvariantCulture))}, io={GetProgramOutputIndexDisplayValue(GetParamText("io_index", DefaultPickIoIndex.ToString(CultureInfo.InvariantCulture)))}, open_delay={GetParamText("io_open_delay_ms", ((uint)100).ToString(CultureInfo.InvariantCulture))}ms, close_delay={GetParamText("io_close_delay_ms", ((uint)100).ToString(CultureInfo.InvariantCulture))}ms";
                 case "MOVE_XYZ":
                 case "MOVE_XYZR":
                     return $"x={GetParamText("x", "0")}, y={GetParamText("y", "0")}, z={GetParamText("z", "0")}, r={GetParamText("r", "0")}";
@@ -534,7 +534,7 @@ namespace VisionPickPlace
                 case "SET_SPEED_HZ":
                     return $"line_speed={GetParamText("speed_hz", "0")}, line_accel={GetParamText("accel_steps_s2", "0")}, arc_speed={GetParamText("arc_speed_hz", "0")}, arc_accel={GetParamText("arc_accel_steps_s2", "0")}";
                 case "SET_VAR":
-                    return $"{LocalText("变量", "Variable")}={GetProgramSetVarVariableValueDisplayValue(GetParamText("variable_index", "0"))}, mode={GetParamText("assign_mode", "=")}, value={GetParamText("value", "0")}";
+                    return $"{LocalText("变量", "Variable")}={GetProgramVariableDisplayValue(GetParamText("variable_index", "0"))}, mode={GetParamText("assign_mode", "=")}, value={GetParamText("value", "0")}";
                 case "RUN_MOTOR":
                     // Any run_mode other than fixed-pulse is shown as continuous, and pulse_count
                     // is listed only in fixed-pulse mode.
@@ -556,9 +556,9 @@ namespace VisionPickPlace
                 case "OFFSET_COMPENSATION":
                     return $"roi_id={GetParamText("roi_id", "0")} ({DescribeRoiOffsetRequest(GetParamText("roi_id", "0"))}), axis={GetParamText("axis", "X")}";
                 case "PICK":
-                    return $"point={GetMappedPointIndexDisplayText(GetParamText("point_index", "0"))}, safe_z={GetParamText("safe_z", ((uint)0).ToString(CultureInfo.InvariantCulture))}, io={GetProgramOutputIndexDisplayValue(GetParamText("io_index", DefaultPickIoIndex.ToString(CultureInfo.InvariantCulture)))}, state={GetProgramIoValueDisplayValue(GetParamText("io_value", "0"))}, delay={GetParamText("io_delay_ms", ((uint)100).ToString(CultureInfo.InvariantCulture))}ms";
+                    return $"point={GetProgramPointIndexDisplayValue(GetParamText("point_index", "0"))}, safe_z={GetParamText("safe_z", ((uint)0).ToString(CultureInfo.InvariantCulture))}, io={GetProgramOutputIndexDisplayValue(GetParamText("io_index", DefaultPickIoIndex.ToString(CultureInfo.InvariantCulture)))}, state={GetProgramIoValueDisplayValue(GetParamText("io_value", "0"))}, delay={GetParamText("io_delay_ms", ((uint)100).ToString(CultureInfo.InvariantCulture))}ms";
                 case "PLACE":
-                    return $"point={GetMappedPointIndexDisplayText(GetParamText("point_index", "0"))}, safe_z={GetParamText("safe_z", ((uint)0).ToString(CultureInfo.InvariantCulture))}, io={GetProgramOutputIndexDisplayValue(GetParamText("io_index", DefaultPickIoIndex.ToString(CultureInfo.InvariantCulture)))}, state={GetProgramIoValueDisplayValue(GetParamText("io_value", "1"))}, delay={GetParamText("io_delay_ms", ((uint)100).ToString(CultureInfo.InvariantCulture))}ms";
+                    return $"point={GetProgramPointIndexDisplayValue(GetParamText("point_index", "0"))}, safe_z={GetParamText("safe_z", ((uint)0).ToString(CultureInfo.InvariantCulture))}, io={GetProgramOutputIndexDisplayValue(GetParamText("io_index", DefaultPickIoIndex.ToString(CultureInfo.InvariantCulture)))}, state={GetProgramIoValueDisplayValue(GetParamText("io_value", "1"))}, delay={GetParamText("io_delay_ms", ((uint)100).ToString(CultureInfo.InvariantCulture))}ms";
                 case "JUMP":
                     return "target_row=" + GetParamText("target_row", "0");
                 case "JUMP_IF_INPUT":

@@ -80,7 +80,7 @@ namespace VisionPickPlace
 
         private string GetProgramOperationDefaultSummary(string opType)
         {
-            ProgramOperationModel op = CreateDefaultProgramOperationModel(opType);
+            ProgramOperationRowModel op = CreateDefaultProgramOperationModel(opType);
             return BuildProgramOperationSummary(op);
         }
 
@@ -142,6 +142,7 @@ namespace VisionPickPlace
             // control created above receives translated text.
             LoadUiTextResources();
             ApplyUiLanguage();
+            AutoSelectSerialPort();
         }
 
         private string GetPixelPulseRatioFilePath()

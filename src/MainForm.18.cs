@@ -432,7 +432,7 @@ namespace VisionPickPlace
             var multiAxis = IsMultiAxisInterpolationMode();
             // The settings tabs are synced before the program tab is laid out; the mode value read
             // above is used for both steps.
-            SyncSystemModeSettingsTabs(force: false);
+            SyncSystemModeSettingsTabs(selectCommonTab: false);
             ApplyProgramTabModeLayout(multiAxis);
 
             if (_groupBoxMultiAxisHomingSettings is not null)
@@ -617,7 +617,7 @@ namespace VisionPickPlace
 
             // The UI and the vision runtime are only updated after the send succeeds, so a failed
             // send leaves the current state as it was.
-            UpdateMotionSystemUi(config, updateDefaultSpeed: true);
+            UpdateMotionSystemUi(config, updateSavedBaseline: true);
             // Vision runs only when CNC interpolation and vision are both enabled in the config
             // that was sent.
             ApplyVisionEnabledRuntime(config.CncInterpolationEnabled && config.VisionEnabled);

@@ -783,8 +783,8 @@ namespace VisionPickPlace
                 return false;
             }
 
-            // 先发带视觉配置的长帧；仅在 ACK 超时时，再用不含视觉配置的兼容帧重试一次。
-            byte[] longParam = BuildMotionSystemConfigParam(config, 6, includeVisionConfig: true);
+            // 先发带R轴脉冲角度当量的长帧；仅在 ACK 超时时，再用不含R轴脉冲角度当量的兼容帧重试一次。
+            byte[] longParam = BuildMotionSystemConfigParam(config, 6, includeRAnglePulseEquivalent: true);
             // A failed main frame stops the download before any of the following configuration
             // parts are sent.
             if (!serial.SendCommandSync(3, longParam, CMD_TIMEOUT_SET_CONFIG_MS))
@@ -798,7 +798,7 @@ namespace VisionPickPlace
                     return false;
                 }
 
-                byte[] compatParam = BuildMotionSystemConfigParam(config, 6, includeVisionConfig: false);
+                byte[] compatParam = BuildMotionSystemConfigParam(config, 6, includeRAnglePulseEquivalent: false);
                 if (!serial.SendCommandSync(3, compatParam, CMD_TIMEOUT_SET_CONFIG_MS))
                 {
                     // Both the first error and the retry error are kept so that the user sees why

@@ -32,7 +32,7 @@ public partial class MainForm : Form
 		}
 		if (base.InvokeRequired)
 		{
-			BeginInvoke(delegate
+			BeginInvoke((Action)delegate
 			{
 				OnSerialError(message);
 			});
@@ -585,7 +585,7 @@ public partial class MainForm : Form
 		}
 		if (base.InvokeRequired)
 		{
-			BeginInvoke(delegate
+			BeginInvoke((Action)delegate
 			{
 				UpdatePos(data);
 			});

@@ -428,7 +428,7 @@ namespace VisionPickPlace
         {
             UpdateIoStatusUI();
         }
-        private bool SendRoiConfigRecord(DATA_TYPE type, byte totalCount, byte index, int roiId, int x, int y)
+        private bool SendRoiConfigRecord(byte type, byte totalCount, byte index, int roiId, int x, int y)
         {
             // 15 bytes: type, total count, index, then ROI id, X and Y as big-endian 32-bit
             // values, unlike the little-endian heartbeat fields.

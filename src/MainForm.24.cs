@@ -87,7 +87,7 @@ namespace VisionPickPlace
             }
         }
 
-        private string[] BuildProgramJumpTargetOptions(ProgramOperationRowModel editingRow)
+        private string[] GetProgramJumpTargetOptions(ProgramOperationRowModel editingRow)
         {
             List<string> items = new List<string>();
             // The current-row entry comes first, followed by every sequence index from 0 to
@@ -104,7 +104,7 @@ namespace VisionPickPlace
         /// Returns the fallback, "0" by default, when the key is absent. A key that is present with
         /// an empty value is returned as the empty string.
         /// </summary>
-        private string GetEditingProgramParam(ProgramOperationRowModel model, string name, string fallback = "0")
+        private string GetProgramParamValue(ProgramOperationRowModel model, string name, string fallback = "0")
         {
             string value;
             return model.Parameters.TryGetValue(name, out value) ? value : fallback;

@@ -951,7 +951,7 @@ namespace VisionPickPlace
             // The requested id is passed as both the requested and the evaluated ROI, with no
             // fallback to another ROI. If no reply was sent, a zero offset is sent instead, so a
             // valid request is not left unanswered while the link is up.
-            bool replied = EvaluateRoiById(requestedRoiId, requestedRoiId, allowFallback: false, forceReplyCarrier: true);
+            bool replied = EvaluateRoiById(requestedRoiId, requestedRoiId, showUiMessage: false, sendToMcu: true);
             if (!replied)
             {
                 SendZeroRoiOffsetToMcu(requestedRoiId, "ROI offset fallback");

@@ -349,7 +349,7 @@ namespace VisionPickPlace
 
         private static string GetPackagedApplicationVersion()
         {
-            string rawVersion = Application.ProductVersion.Split('+', 2)[0].Trim();
+            string rawVersion = Application.ProductVersion.Split(new[] { '+' }, 2)[0].Trim();
             return string.IsNullOrWhiteSpace(rawVersion)
                 ? AppFallbackVersion
                 : rawVersion;
@@ -435,12 +435,9 @@ namespace VisionPickPlace
                     }
                 };
 
-                process.StartInfo.ArgumentList.Add("-c");
-                process.StartInfo.ArgumentList.Add($"safe.directory={repoRoot}");
-                foreach (string argument in arguments)
-                {
-                    process.StartInfo.ArgumentList.Add(argument);
-                }
+                // Each argument is quoted; backslashes before a quote or at the end are doubled.
+                process.StartInfo.Arguments = string.Join(" ", new[] { "-c", $"safe.directory={repoRoot}" }.Concat(arguments)
+                    .Select(a => "\"" + Regex.Replace(a, @"(\\*)(""|\z)", m => m.Groups[1].Value + m.Groups[1].Value + (m.Groups[2].Length > 0 ? "\\\"" : "")) + "\""));
 
                 if (!process.Start())
                 {

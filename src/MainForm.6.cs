@@ -5,7 +5,6 @@ using System.Drawing.Imaging;
 using System.Net.Http;
 using System.Runtime.InteropServices;
 using System.Text.Json;
-using System.Threading.Channels;
 using WinFormsFlowLayoutPanel = System.Windows.Forms.FlowLayoutPanel;
 
 namespace VisionPickPlace;

@@ -791,28 +791,28 @@ namespace VisionPickPlace
 
             for (int i = 0; i < DisplayXNameCount; i++)
             {
-                config.X.TryAdd($"X{i}", string.Empty);
+                if (!config.X.ContainsKey($"X{i}")) config.X.Add($"X{i}", string.Empty);
             }
 
             // Y and M use fixed counts of 24 and 8, unlike X, Programs and Variables.
             for (int i = 0; i < 24; i++)
             {
-                config.Y.TryAdd($"Y{i}", string.Empty);
+                if (!config.Y.ContainsKey($"Y{i}")) config.Y.Add($"Y{i}", string.Empty);
             }
 
             for (int i = 0; i < 8; i++)
             {
-                config.M.TryAdd($"M{i}", string.Empty);
+                if (!config.M.ContainsKey($"M{i}")) config.M.Add($"M{i}", string.Empty);
             }
 
             for (int i = 0; i < ProgramSlotCount; i++)
             {
-                config.Programs.TryAdd($"Program{i}", string.Empty);
+                if (!config.Programs.ContainsKey($"Program{i}")) config.Programs.Add($"Program{i}", string.Empty);
             }
 
             for (int i = 0; i < ProgramVariableCount; i++)
             {
-                config.Variables.TryAdd($"Variable{i}", string.Empty);
+                if (!config.Variables.ContainsKey($"Variable{i}")) config.Variables.Add($"Variable{i}", string.Empty);
             }
         }
 

@@ -593,7 +593,7 @@ public partial class MainForm
             return;
         }
 
-        SetProgramSlotUiState(slotIndex, IsProgramSlotEmpty(_programSlots[slotIndex]) ? ProgramSlotUiState.Empty : ProgramSlotUiState.Ready);
+        SetProgramSlotUiState(slotIndex, IsProgramSlotEmpty(_programSlots[slotIndex]) ? ProgramSlotUiState.Empty : ProgramSlotUiState.Stopped);
     }
 
     private void ResetAllProgramSlotUiStatesFromContent()
@@ -602,7 +602,7 @@ public partial class MainForm
         // states.
         for (var i = 0; i < 11; i++)
         {
-            _programSlotUiStates[i] = IsProgramSlotEmpty(_programSlots[i]) ? ProgramSlotUiState.Empty : ProgramSlotUiState.Ready;
+            _programSlotUiStates[i] = IsProgramSlotEmpty(_programSlots[i]) ? ProgramSlotUiState.Empty : ProgramSlotUiState.Stopped;
             ApplyProgramSlotUiState(i);
         }
     }

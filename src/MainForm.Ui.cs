@@ -321,11 +321,11 @@ public partial class MainForm
                     return false;
                 }
                 // TryEncodeProgramOutputIndexParam already parses Y indices. This second bound
-                // ties the value to PROGRAM_IO_OUTPUT_COUNT before it is widened to a uint32
+                // ties the value to Y_IO_STATUS_COUNT before it is widened to a uint32
                 // field.
-                if (pickPlaceIoIndex >= PROGRAM_IO_OUTPUT_COUNT)
+                if (pickPlaceIoIndex >= Y_IO_STATUS_COUNT)
                 {
-                    error = $"io_index must be 0-{PROGRAM_IO_OUTPUT_COUNT - 1}";
+                    error = $"io_index must be 0-{Y_IO_STATUS_COUNT - 1}";
                     return false;
                 }
                 AppendUInt32LE(buffer, pickIndex);
@@ -376,9 +376,9 @@ public partial class MainForm
                     error = "ELLIPSE_XY requires major_radius >= minor_radius > 0";
                     return false;
                 }
-                if (minorRadius < MinArcRadiusSteps)
+                if (minorRadius < MinEllipseMinorRadiusSteps)
                 {
-                    error = LocalText($"ELLIPSE_XY 短半轴不能小于 {MinArcRadiusSteps} pulse", $"ELLIPSE_XY minor_radius cannot be less than {MinArcRadiusSteps} pulses");
+                    error = LocalText($"ELLIPSE_XY 短半轴不能小于 {MinEllipseMinorRadiusSteps} pulse", $"ELLIPSE_XY minor_radius cannot be less than {MinEllipseMinorRadiusSteps} pulses");
                     return false;
                 }
                 if (majorRadius > MaxEllipseRadiusSteps)
@@ -386,9 +386,9 @@ public partial class MainForm
                     error = LocalText($"ELLIPSE_XY 长半轴不能超过 {MaxEllipseRadiusSteps} pulse", $"ELLIPSE_XY major_radius cannot exceed {MaxEllipseRadiusSteps} pulses");
                     return false;
                 }
-                if (majorRadius > (ulong)minorRadius * (ulong)MaxArcRadiusAspectRatio)
+                if (majorRadius > (ulong)minorRadius * (ulong)MaxEllipseAxisRatio)
                 {
-                    error = LocalText($"ELLIPSE_XY 长短半轴比例不能超过 {MaxArcRadiusAspectRatio}:1", $"ELLIPSE_XY major/minor radius ratio cannot exceed {MaxArcRadiusAspectRatio}:1");
+                    error = LocalText($"ELLIPSE_XY 长短半轴比例不能超过 {MaxEllipseAxisRatio}:1", $"ELLIPSE_XY major/minor radius ratio cannot exceed {MaxEllipseAxisRatio}:1");
                     return false;
                 }
                 // The angle is in thousandths of a degree, limited to one full turn either way.
@@ -508,9 +508,9 @@ public partial class MainForm
                 {
                     return false;
                 }
-                if (pickingIoIndex >= PROGRAM_IO_OUTPUT_COUNT)
+                if (pickingIoIndex >= Y_IO_STATUS_COUNT)
                 {
-                    error = $"io_index must be 0-{PROGRAM_IO_OUTPUT_COUNT - 1}";
+                    error = $"io_index must be 0-{Y_IO_STATUS_COUNT - 1}";
                     return false;
                 }
                 AppendUInt32LE(buffer, pickingPointIndex);
@@ -807,7 +807,7 @@ public partial class MainForm
             return true;
         }
         value = 0;
-        error = $"{model.Type}.{key} invalid: {text}, use Y0-Y{PROGRAM_IO_OUTPUT_COUNT - 1}";
+        error = $"{model.Type}.{key} invalid: {text}, use Y0-Y{Y_IO_STATUS_COUNT - 1}";
         return false;
     }
 
@@ -830,7 +830,7 @@ public partial class MainForm
         // maps to a fixed index.
         if (IsProgramSystemCountVariable(text))
         {
-            value = PROGRAM_VAR_SYSTEM_COUNT_RUN;
+            value = ProgramSystemCountVariableIndex;
             error = string.Empty;
             return true;
         }
