@@ -54,6 +54,9 @@ cable_pid=$!
 export VPP_MACHINE_CONSOLE="$work/console"
 export VPP_MACHINE_SOCAT_PID="$work/socat.pid"
 export VPP_CAMERA_IMAGE="$here/camera/parts.png"
+# OpenCvSharp's native library loads GTK 3; this keeps Mono's Windows Forms from loading GTK 2 for
+# the desktop colours, which would abort the process.
+export DESKTOP_SESSION=KDE
 python3 -u "$here/machine/machine.py" "$work/device" >>"${VPP_MACHINE_LOG:-/dev/stderr}" 2>&1 9>&- &
 machine_pid=$!
 
@@ -67,6 +70,7 @@ if [ ! -e "$link" ]; then
     exit 1
 fi
 
+echo "run.sh: machine on $link, its console: $work/console" >&2
 # The lock is not handed on: a server the command leaves behind must not hold up the next run.
 LD_PRELOAD="$work/libptyioctl.so${LD_PRELOAD:+:$LD_PRELOAD}" "$@" 9>&-
 rc=$?
