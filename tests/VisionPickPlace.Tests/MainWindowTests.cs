@@ -1,6 +1,7 @@
 using System.Reflection;
 using System.Threading;
 using VisionPickPlace;
+using static VisionPickPlace.Tests.TestSupport;
 
 namespace VisionPickPlace.Tests;
 
@@ -12,8 +13,6 @@ namespace VisionPickPlace.Tests;
 [Collection("Machine")]
 public class MainWindowTests
 {
-    private const BindingFlags AnyMember = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
-
     [Fact]
     public void MainWindowLoadsWithEveryTabAndConnectsToTheMachine()
     {
@@ -76,50 +75,5 @@ public class MainWindowTests
             Assert.True(handlers.ContainsKey("btnOperationRunResume"));
             Assert.True(handlers.ContainsKey("btnOperationMultiAxisReset"));
         });
-    }
-
-    private static bool IsConnected(object serial)
-    {
-        return serial != null && (bool)serial.GetType().GetProperty("IsConnected").GetValue(serial);
-    }
-
-    private static void RunOnStaThread(Action body)
-    {
-        Exception failure = null;
-        var thread = new Thread(() =>
-        {
-            try
-            {
-                body();
-            }
-            catch (Exception ex)
-            {
-                failure = ex;
-            }
-        });
-        thread.SetApartmentState(ApartmentState.STA);
-        thread.Start();
-        thread.Join();
-        if (failure != null)
-        {
-            throw new Exception("UI thread failed", failure);
-        }
-    }
-
-    private static void Pump(Func<bool> done, int timeoutMs)
-    {
-        DateTime until = DateTime.UtcNow.AddMilliseconds(timeoutMs);
-        while (!done())
-        {
-            Assert.True(DateTime.UtcNow < until, "timed out waiting for the machine");
-            Application.DoEvents();
-            Thread.Sleep(20);
-        }
-    }
-
-    private static object Field(object target, string name)
-    {
-        FieldInfo field = typeof(MainForm).GetField(name, AnyMember) ?? throw new MissingFieldException(nameof(MainForm), name);
-        return field.GetValue(target);
     }
 }

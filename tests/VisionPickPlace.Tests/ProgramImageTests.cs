@@ -2,6 +2,8 @@ using System.Collections;
 using System.Reflection;
 using System.Runtime.Serialization;
 
+using static VisionPickPlace.Tests.TestSupport;
+
 namespace VisionPickPlace.Tests;
 
 /// <summary>
@@ -11,7 +13,6 @@ namespace VisionPickPlace.Tests;
 /// </summary>
 public class ProgramImageTests
 {
-    private const BindingFlags AnyMember = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
     private const int SlotHeaderSize = 20;
 
     // Each row: op type, then key/value pairs in the form the decoder gives them back.

@@ -1,5 +1,6 @@
 using System.Text;
 using VisionPickPlace;
+using static VisionPickPlace.Tests.TestSupport;
 
 namespace VisionPickPlace.Tests
 {
@@ -27,14 +28,7 @@ namespace VisionPickPlace.Tests
 
         private static void MachineConsole(string line)
         {
-            string fifo = Environment.GetEnvironmentVariable("VPP_MACHINE_CONSOLE");
-            Assert.False(string.IsNullOrEmpty(fifo), "VPP_MACHINE_CONSOLE is not set (run under stubs/run.sh)");
-            using (var stream = new FileStream(fifo, FileMode.Open, FileAccess.Write))
-            {
-                byte[] bytes = Encoding.UTF8.GetBytes(line + "\n");
-                stream.Write(bytes, 0, bytes.Length);
-            }
-
+            TypeOnMachineConsole(line);
             Thread.Sleep(300);
         }
 

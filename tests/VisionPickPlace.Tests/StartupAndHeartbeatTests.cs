@@ -2,6 +2,7 @@ using System.Collections;
 using System.Reflection;
 using System.Threading;
 using VisionPickPlace;
+using static VisionPickPlace.Tests.TestSupport;
 
 namespace VisionPickPlace.Tests;
 
@@ -13,8 +14,6 @@ namespace VisionPickPlace.Tests;
 [Collection("Machine")]
 public class StartupAndHeartbeatTests
 {
-    private const BindingFlags AnyMember = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
-
     [Fact]
     public void HeartbeatUpdatesPositionsLampsAndSlotStates()
     {
@@ -198,59 +197,6 @@ public class StartupAndHeartbeatTests
         }
     }
 
-    private static MainForm ShowConnectedForm()
-    {
-        var form = new MainForm();
-        form.Show();
-        Application.DoEvents();
-        object serial = Field(form, "serial");
-        if (serial == null || !(bool)serial.GetType().GetProperty("IsConnected").GetValue(serial))
-        {
-            Call(form, "AutoSelectSerialPort");
-        }
-        Pump(() =>
-        {
-            object manager = Field(form, "serial");
-            return manager != null && (bool)manager.GetType().GetProperty("IsConnected").GetValue(manager);
-        }, 10000);
-        return form;
-    }
-
-    private static void TypeOnMachineConsole(string line)
-    {
-        // The console is a FIFO, which cannot be appended to (no seeking).
-        string path = Environment.GetEnvironmentVariable("VPP_MACHINE_CONSOLE");
-        Assert.False(string.IsNullOrEmpty(path), "VPP_MACHINE_CONSOLE is not set (run through stubs/run.sh)");
-        using var writer = new StreamWriter(new FileStream(path, FileMode.Open, FileAccess.Write));
-        writer.Write(line + "\n");
-    }
-
-    private static void CloseForm(MainForm form)
-    {
-        object serial = Field(form, "serial");
-        form.Close();
-        form.Dispose();
-        (serial as IDisposable)?.Dispose();
-    }
-
-    private static void Click(Control control)
-    {
-        // OnClick raises Click even when the button sits on a tab page that is not shown
-        // (PerformClick does nothing there).
-        typeof(Control).GetMethod("OnClick", AnyMember).Invoke(control, new object[] { EventArgs.Empty });
-    }
-
-    private static void Pump(Func<bool> done, int timeoutMs)
-    {
-        DateTime until = DateTime.UtcNow.AddMilliseconds(timeoutMs);
-        while (!done())
-        {
-            Assert.True(DateTime.UtcNow < until, "timed out waiting for the machine");
-            Application.DoEvents();
-            Thread.Sleep(20);
-        }
-    }
-
     private static object CreateSlot(string type, string key, string value)
     {
         Type opType = typeof(MainForm).GetNestedType("ProgramOperationRowModel", AnyMember);
@@ -266,17 +212,5 @@ public class StartupAndHeartbeatTests
     private static string OpType(object op)
     {
         return (string)op.GetType().GetProperty("Type").GetValue(op);
-    }
-
-    private static object Field(object target, string name)
-    {
-        FieldInfo field = typeof(MainForm).GetField(name, AnyMember) ?? throw new MissingFieldException(nameof(MainForm), name);
-        return field.GetValue(target);
-    }
-
-    private static object Call(object target, string name, params object[] args)
-    {
-        MethodInfo method = typeof(MainForm).GetMethod(name, AnyMember) ?? throw new MissingMethodException(nameof(MainForm), name);
-        return method.Invoke(target, args);
     }
 }

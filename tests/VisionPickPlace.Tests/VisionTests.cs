@@ -3,6 +3,7 @@ using System.Runtime.Serialization;
 using System.Threading;
 using OpenCvSharp;
 using VisionPickPlace;
+using static VisionPickPlace.Tests.TestSupport;
 
 namespace VisionPickPlace.Tests;
 
@@ -14,11 +15,6 @@ namespace VisionPickPlace.Tests;
 [Collection("Machine")]
 public class VisionTests
 {
-    private const BindingFlags AnyMember = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
-
-    private static object Call(object target, string name, params object[] args) =>
-        target.GetType().GetMethod(name, AnyMember).Invoke(target, args);
-
     private static Mat PartImage(int x, int y, int w, int h)
     {
         var img = new Mat(300, 400, MatType.CV_8UC1, new Scalar(200));
@@ -95,7 +91,7 @@ public class VisionTests
 
         using var form = new MainForm();
         Call(form, "InitAffineGrid");
-        var grid = (DataGridView)typeof(MainForm).GetField("dgvMatrixPoints", AnyMember).GetValue(form);
+        var grid = (DataGridView)Field(form, "dgvMatrixPoints");
         for (int i = 0; i < vision.Length; i++)
         {
             var (wx, wy) = map(vision[i].Item1, vision[i].Item2);
@@ -107,7 +103,7 @@ public class VisionTests
 
         Call(form, "CalMatrixV2W");
 
-        var affine = (AffineData)typeof(MainForm).GetField("affineData", AnyMember).GetValue(form);
+        var affine = (AffineData)Field(form, "affineData");
         Assert.NotNull(affine.affineMatrixVtoW);
         var p = (Point2f)Call(form, "AffineTransformV2W", 333.0, 111.0);
         var (ex, ey) = map(333.0, 111.0);

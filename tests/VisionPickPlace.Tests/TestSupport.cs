@@ -1,0 +1,100 @@
+using System.Reflection;
+using System.Threading;
+using VisionPickPlace;
+
+namespace VisionPickPlace.Tests;
+
+/// <summary>
+/// Reaches MainForm's private members and drives the window the way a user would. The tests that
+/// talk to the machine need the machine stand-in on /dev/ttyUSB0 (run them through stubs/run.sh).
+/// </summary>
+internal static class TestSupport
+{
+    internal const BindingFlags AnyMember = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
+
+    internal static object Field(object target, string name)
+    {
+        FieldInfo field = target.GetType().GetField(name, AnyMember) ?? throw new MissingFieldException(target.GetType().Name, name);
+        return field.GetValue(target);
+    }
+
+    internal static object Call(object target, string name, params object[] args)
+    {
+        MethodInfo method = target.GetType().GetMethod(name, AnyMember) ?? throw new MissingMethodException(target.GetType().Name, name);
+        return method.Invoke(target, args);
+    }
+
+    internal static bool IsConnected(object serial)
+    {
+        return serial != null && (bool)serial.GetType().GetProperty("IsConnected").GetValue(serial);
+    }
+
+    /// <summary>Shows the main window; its Load connects to the machine.</summary>
+    internal static MainForm ShowConnectedForm()
+    {
+        var form = new MainForm();
+        form.Show();
+        Pump(() => IsConnected(Field(form, "serial")), 10000);
+        return form;
+    }
+
+    internal static void CloseForm(MainForm form)
+    {
+        object serial = Field(form, "serial");
+        form.Close();
+        form.Dispose();
+        (serial as IDisposable)?.Dispose();
+    }
+
+    /// <summary>
+    /// OnClick raises Click even when the button sits on a tab page that is not shown
+    /// (PerformClick does nothing there).
+    /// </summary>
+    internal static void Click(Control control)
+    {
+        typeof(Control).GetMethod("OnClick", AnyMember).Invoke(control, new object[] { EventArgs.Empty });
+    }
+
+    internal static void Pump(Func<bool> done, int timeoutMs)
+    {
+        DateTime until = DateTime.UtcNow.AddMilliseconds(timeoutMs);
+        while (!done())
+        {
+            Assert.True(DateTime.UtcNow < until, "timed out waiting for the machine");
+            Application.DoEvents();
+            Thread.Sleep(20);
+        }
+    }
+
+    internal static void TypeOnMachineConsole(string line)
+    {
+        // The console is a FIFO, which cannot be appended to (no seeking).
+        string path = Environment.GetEnvironmentVariable("VPP_MACHINE_CONSOLE");
+        Assert.False(string.IsNullOrEmpty(path), "VPP_MACHINE_CONSOLE is not set (run through stubs/run.sh)");
+        using var writer = new StreamWriter(new FileStream(path, FileMode.Open, FileAccess.Write));
+        writer.Write(line + "\n");
+    }
+
+    internal static void RunOnStaThread(Action body)
+    {
+        Exception failure = null;
+        var thread = new Thread(() =>
+        {
+            try
+            {
+                body();
+            }
+            catch (Exception ex)
+            {
+                failure = ex;
+            }
+        });
+        thread.SetApartmentState(ApartmentState.STA);
+        thread.Start();
+        thread.Join();
+        if (failure != null)
+        {
+            throw new Exception("UI thread failed", failure);
+        }
+    }
+}
