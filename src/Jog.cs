@@ -87,10 +87,10 @@ public class Jog : UserControl
         byte[] payload = new byte[17];
         int offset = 0;
         payload[offset++] = JogMoveLeadByte;
-        WriteInt32BE(payload, ref offset, x);
-        WriteInt32BE(payload, ref offset, y);
-        WriteInt32BE(payload, ref offset, z);
-        WriteInt32BE(payload, ref offset, r);
+        MainForm.WriteInt32BE(payload, ref offset, x);
+        MainForm.WriteInt32BE(payload, ref offset, y);
+        MainForm.WriteInt32BE(payload, ref offset, z);
+        MainForm.WriteInt32BE(payload, ref offset, r);
 
         string move = string.Format(CultureInfo.InvariantCulture, "{0}{1}{2}", axis, direction > 0 ? "+" : "-", step);
         StatusChanged?.Invoke("点动 " + move + "...");
@@ -102,14 +102,6 @@ public class Jog : UserControl
         {
             StatusChanged?.Invoke("点动 " + move + " 失败: " + SerialManager.LastSyncError);
         }
-    }
-
-    private static void WriteInt32BE(byte[] buffer, ref int offset, int value)
-    {
-        buffer[offset++] = (byte)(value >> 24);
-        buffer[offset++] = (byte)(value >> 16);
-        buffer[offset++] = (byte)(value >> 8);
-        buffer[offset++] = (byte)value;
     }
 
     private void InitializeComponent()

@@ -117,7 +117,7 @@ public partial class MainForm
         buffer[offset++] = (byte)value;
     }
 
-    private static void WriteInt32BE(byte[] buffer, ref int offset, int value)
+    internal static void WriteInt32BE(byte[] buffer, ref int offset, int value)
     {
         WriteUInt32BE(buffer, ref offset, unchecked((uint)value));
     }
