@@ -334,6 +334,7 @@ namespace VisionPickPlace
             rbProgram0.Checked = true;
             _programSlotSwitching = false;
             LoadProgramSlotIntoUi(0);
+            LoadInstructionTestSlotIntoGrid();
         }
 
         private string GetProgramLocalDirectory()

@@ -693,6 +693,9 @@ public partial class MainForm : Form
             }
 
             LoadProgramSlotIntoUi(_activeProgramIndex);
+            // The monitor page's test grid is saved back over the test slot on every edit, so it
+            // must show what was just read.
+            LoadInstructionTestSlotIntoGrid();
             UpdateProgramGroupTitles();
             SetStatus(StartupText(
                 $"全部读取完成: 有内容 {successCount}/{11}，空任务 {emptyCount}",

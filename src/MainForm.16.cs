@@ -114,13 +114,14 @@ namespace VisionPickPlace
             }
 
             // Order matters here: display names must be loaded before the tree is built and the
-            // names are applied, and the ROI and affine JSON must be loaded before their grids are
-            // initialised.
+            // names are applied, the ROI JSON is loaded before its grid is initialised, and the
+            // affine JSON after its grid has its columns.
             LoadUiSettings();
             LoadDisplayNames();
             InitDisplayNameUi();
             ApplyDisplayNames();
             LoadPixelPulseRatio();
+            InitPixelPulseRatioUi();
             InitCommPortConfigUi();
             InitUiLanguageConfigUi();
             InitSystemButtonConfigUi();
@@ -130,10 +131,9 @@ namespace VisionPickPlace
             string defaultRoiPath = Path.Combine(dataDir, "default_roi.json");
             if (File.Exists(defaultRoiPath)) LoadRoisFromJson(defaultRoiPath);
 
+            InitAffineGrid();
             string defaultAffinePath = Path.Combine(dataDir, "default_affine.json");
             if (File.Exists(defaultAffinePath)) LoadAffineFromJson(defaultAffinePath);
-
-            InitAffineGrid();
             InitRoiGrid();
             InitPropertyGridRoiRule();
             InitRoiBinding();

@@ -532,15 +532,18 @@ namespace VisionPickPlace
             objPtsList.Clear();      // 容器（List）
             imgPtsList.Clear();      // 容器（List）
 
-            // 检查图片是否存在
+            // 逐张检测棋盘角点，任一张检测不到即中止
             for (int i = 0; i < calibIdx; i++)
             {
                 Mat rgb = calibImgs[i];
-                if (rgb != null && !rgb.Empty()) 
+                if (rgb == null || rgb.Empty() || !Cv2.FindChessboardCorners(rgb, patternSize, out Point2f[] corners))
                 {
                     MessageBox.Show("存在未标定通过的检测的图像，请检查后重试");
                     return;
                 }
+                imgPtsList.Add(Mat.FromArray(corners));
+                objPtsList.Add(Mat.FromArray(Enumerable.Range(0, boardRows * boardCols)
+                    .Select(k => new Point3f(k % boardCols * boardSize, k / boardCols * boardSize, 0)).ToArray()));
             }
 
             // 计算

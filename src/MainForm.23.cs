@@ -301,6 +301,7 @@ namespace VisionPickPlace
             ["Ui.Language"] = "界面语言",
             ["Ui.Language.Chinese"] = "中文",
             ["Ui.Language.English"] = "English",
+            ["Ui.Language.Portuguese"] = "Portugues",
             ["Control.dgvProgramSequence.Column.colProgramSeqType.HeaderText"] = "操作",
             ["Control.dgvProgramSequence.Column.colProgramSeqLabel.HeaderText"] = "标签",
             ["Control.dgvProgramPoints.Column.colProgramPointLabel.HeaderText"] = "标签",
@@ -488,6 +489,7 @@ namespace VisionPickPlace
             ["Ui.Language"] = "Language",
             ["Ui.Language.Chinese"] = "Chinese",
             ["Ui.Language.English"] = "English",
+            ["Ui.Language.Portuguese"] = "Portuguese",
             ["Control.dgvProgramSequence.Column.colProgramSeqType.HeaderText"] = "Operation",
             ["Control.dgvProgramSequence.Column.colProgramSeqLabel.HeaderText"] = "Label",
             ["Control.dgvProgramPoints.Column.colProgramPointLabel.HeaderText"] = "Label",
@@ -666,7 +668,7 @@ namespace VisionPickPlace
         };
         /// <summary>
         /// Portuguese UI text. Its key set is not the same as the Chinese and English tables. It
-        /// adds Ui.Language.Portuguese and does not contain MotorDefaults.DividerFormat or the
+        /// does not contain MotorDefaults.DividerFormat or the
         /// dgvProgramPoints index-column header. The values are written without diacritics.
         /// </summary>
         private static readonly Dictionary<string, string> UiTextPt = new(StringComparer.Ordinal)

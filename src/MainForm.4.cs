@@ -22,7 +22,7 @@ namespace VisionPickPlace
             errorMessage = string.Empty;
             if (baseRoi == null)
             {
-                errorMessage = $"鏈\uE045壘鍒癛OI Id={roiId}";
+                errorMessage = $"未找到ROI Id={roiId}";
                 // With showUiMessage false the failure only reaches the status bar, so automatic
                 // runs never block on a modal dialog.
                 if (showUiMessage)
@@ -95,7 +95,7 @@ namespace VisionPickPlace
             {
                 // A rule failure with no reason text falls back to a fixed message, so
                 // errorMessage is never empty on this path.
-                errorMessage = string.IsNullOrWhiteSpace(currentFeature.FailReason) ? "ROI瑙勫垯涓嶉€氳繃" : currentFeature.FailReason;
+                errorMessage = string.IsNullOrWhiteSpace(currentFeature.FailReason) ? "ROI规则不通过" : currentFeature.FailReason;
                 // In UI mode no dialog is raised here. The result text shown above is the only
                 // feedback for a failed rule.
                 if (!showUiMessage)
@@ -133,7 +133,7 @@ namespace VisionPickPlace
             VisionROIDefine baseRoi = dgvRoi.CurrentRow?.DataBoundItem as VisionROIDefine;
             if (baseRoi == null)
             {
-                MessageBox.Show("璇峰厛鍦≧OI鍒楄〃涓\uE162€変腑涓€涓猂OI");
+                MessageBox.Show("请先在ROI列表中选中一个ROI");
                 return;
             }
             EvaluateRoiById(baseRoi.Id, 0, true, false);
@@ -149,7 +149,7 @@ namespace VisionPickPlace
             VisionROIDefine baseRoi = dgvRoi.CurrentRow?.DataBoundItem as VisionROIDefine;
             if (baseRoi == null)
             {
-                MessageBox.Show("璇峰厛鍦≧OI鍒楄〃涓\uE162€変腑涓€涓猂OI");
+                MessageBox.Show("请先在ROI列表中选中一个ROI");
                 return;
             }
 
@@ -158,7 +158,7 @@ namespace VisionPickPlace
             string errorMessage;
             if (!UserVisionControl.TryGetCurrentRoiResult(out screenRect, out currentFeature, out errorMessage))
             {
-                MessageBox.Show(errorMessage, "璁剧疆涓哄綋鍓峈OI", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                MessageBox.Show(errorMessage, "设置为当前ROI", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
 
@@ -235,16 +235,15 @@ namespace VisionPickPlace
             dgvProgramPoints.ClearSelection();
             if (!allSelected)
             {
+                // The current cell is set before the rows are selected: moving the current cell
+                // selects only its own row and would drop the others.
+                dgvProgramPoints.CurrentCell = dgvProgramPoints.Rows[0].Cells[colProgramPointX.Name];
                 foreach (DataGridViewRow row in dgvProgramPoints.Rows)
                 {
                     if (!row.IsNewRow)
                     {
                         row.Selected = true;
                     }
-                }
-                if (dgvProgramPoints.Rows.Count > 0)
-                {
-                    dgvProgramPoints.CurrentCell = dgvProgramPoints.Rows[0].Cells[colProgramPointX.Name];
                 }
                 SetStatus("Task points selected");
             }
@@ -499,8 +498,9 @@ namespace VisionPickPlace
                 started = SendProgramControlCommand(CMD_ID_LONG.HOST_CMD_PROGRAM_RUN_SLOT, runData, CMD_TIMEOUT_MS);
             }
             // If the start still fails and the slot has content, the slot is downloaded and
-            // started once more. An empty slot is not downloaded.
-            if (!started && !IsProgramSlotEmpty(_programSlots[_activeProgramIndex]))
+            // started once more. An empty slot is not downloaded, and neither is one the MCU
+            // denied, because the download stops every task and would not change that refusal.
+            if (!started && !IsLastCommandDenied() && !IsProgramSlotEmpty(_programSlots[_activeProgramIndex]))
             {
                 SetStatus(GetProgramSlotStatusName(_activeProgramIndex) + "未在MCU中就绪，正在下载后重试");
                 started = DownloadActiveProgramSlotToMcu(true)
@@ -516,7 +516,7 @@ namespace VisionPickPlace
             }
             else
             {
-                SetStatus(GetProgramSlotStatusName(_activeProgramIndex) + "启动失败");
+                SetStatus(GetCommandFailureStatusText(GetProgramSlotStatusName(_activeProgramIndex) + "启动失败", GetProgramSlotStatusName(_activeProgramIndex) + " start failed"));
             }
         }
         private void btnSystemRunOrResumeClick()
@@ -685,6 +685,7 @@ namespace VisionPickPlace
         {
             if (SendSystemShortCommand(CMD_ID_SHORT.HOST_CMD_SYSTEM_HARD_STOP, "立刻停机"))
             {
+                MarkAllProgramSlotsStopped();
                 SetStatus("已执行立刻停机，全部任务和电机已停止");
             }
         }
@@ -693,6 +694,7 @@ namespace VisionPickPlace
         {
             if (SendSystemShortCommand(CMD_ID_SHORT.HOST_CMD_SYSTEM_SOFT_STOP, "缓冲停机"))
             {
+                MarkAllProgramSlotsStopped();
                 SetStatus("已请求缓冲停机，当前指令完成后停机并释放资源");
             }
         }

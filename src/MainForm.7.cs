@@ -412,7 +412,17 @@ namespace VisionPickPlace
             }
 
             SaveProgramPointsFromUi();
-            UpdateProgramUsageMonitor();
+            // The usage update commits the open cell, which raises CellValueChanged again; the
+            // flag keeps that nested event from re-entering here while the edit is being closed.
+            _programPointGridLoading = true;
+            try
+            {
+                UpdateProgramUsageMonitor();
+            }
+            finally
+            {
+                _programPointGridLoading = false;
+            }
         }
 
         private void CommitProgramEditorEdits()
@@ -930,7 +940,8 @@ namespace VisionPickPlace
                 Directory.CreateDirectory(directory);
             }
 
-            JsonSerializerOptions options = new JsonSerializerOptions { WriteIndented = true };
+            // IncludeFields keeps the other sections whose values are fields (SystemSettings).
+            JsonSerializerOptions options = new JsonSerializerOptions { WriteIndented = true, IncludeFields = true };
             // The whole existing file is read first so its program and point sections survive. If
             // reading fails, the method throws before anything is written.
             if (!TryLoadProjectDefaultModelForSectionUpdate(filePath, out ProgramFileModel model, out string errorMessage))

@@ -247,6 +247,13 @@ namespace VisionPickPlace
         /// </summary>
         private static bool ShouldLocalizeControlText(Control control)
         {
+            // Unnamed controls would all share the key "Control..Text", so they are skipped like
+            // unnamed columns and items.
+            if (string.IsNullOrWhiteSpace(control.Name))
+            {
+                return false;
+            }
+
             if (control is TextBoxBase ||
                 control is ComboBox ||
                 control is NumericUpDown ||
@@ -297,7 +304,8 @@ namespace VisionPickPlace
             // English falls back to the Chinese caption, and Portuguese to the English. For
             // example, "保存" with no English gives En = Pt = "保存".
             en = string.IsNullOrWhiteSpace(en) ? zh : en;
-            pt = string.IsNullOrWhiteSpace(pt) ? en : pt;
+            bool ptGiven = !string.IsNullOrWhiteSpace(pt);
+            pt = ptGiven ? pt : en;
             if (!uiTextResources.TryGetValue(key, out UiTextEntry entry))
             {
                 // Name is set only when the entry is created here.
@@ -317,7 +325,9 @@ namespace VisionPickPlace
 
             if (string.IsNullOrWhiteSpace(entry.Pt))
             {
-                entry.Pt = pt;
+                // A stored entry without Portuguese takes its own English, which may already differ
+                // from the default English given here.
+                entry.Pt = ptGiven ? pt : entry.En;
             }
         }
 

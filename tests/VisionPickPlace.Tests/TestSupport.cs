@@ -75,6 +75,50 @@ internal static class TestSupport
         writer.Write(line + "\n");
     }
 
+    /// <summary>
+    /// Runs body while a timer answers every modal dialog it opens (message boxes, input boxes)
+    /// with the given result, and returns the message of each dialog answered.
+    /// </summary>
+    internal static List<string> AnswerDialogs(Action body, DialogResult answer = DialogResult.OK)
+    {
+        var texts = new List<string>();
+        var answered = new HashSet<Form>();
+        using var timer = new System.Windows.Forms.Timer { Interval = 100 };
+        timer.Tick += (_, _) =>
+        {
+            foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && answered.Add(f)).ToList())
+            {
+                // Mono's message box keeps its message in this field; other dialogs give their caption.
+                FieldInfo message = dialog.GetType().GetField("msgbox_text", AnyMember);
+                texts.Add(message != null ? (string)message.GetValue(dialog) : dialog.Text);
+                dialog.DialogResult = answer;
+            }
+        };
+        timer.Start();
+        try
+        {
+            body();
+        }
+        finally
+        {
+            timer.Stop();
+        }
+        return texts;
+    }
+
+    /// <summary>A program slot model holding one operation with one parameter.</summary>
+    internal static object CreateProgramSlot(string type, string key, string value)
+    {
+        Type opType = typeof(MainForm).GetNestedType("ProgramOperationRowModel", AnyMember);
+        Type slotType = typeof(MainForm).GetNestedType("ProgramSlotModel", AnyMember);
+        object op = Activator.CreateInstance(opType, true);
+        opType.GetProperty("Type").SetValue(op, type);
+        ((IDictionary<string, string>)opType.GetProperty("Parameters").GetValue(op))[key] = value;
+        object slot = Activator.CreateInstance(slotType, true);
+        ((System.Collections.IList)slotType.GetProperty("Operations").GetValue(slot)).Add(op);
+        return slot;
+    }
+
     internal static void RunOnStaThread(Action body)
     {
         Exception failure = null;
