@@ -18,10 +18,15 @@ public class SettingsJobTests
     {
         MainForm form = ShowConnectedForm();
         object original = null;
+        string path = (string)Call(form, "GetProjectDefaultFilePath");
+        string saved = File.Exists(path) ? File.ReadAllText(path) : null;
         try
         {
             WaitForStartupLoad(form);
             original = ReadConfigInputs(form);
+            // The save updates config_default.json and refuses to create it.
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, "{\"Programs\":[],\"Points\":[]}");
             var multiAxis = (RadioButton)Field(form, "radioButtonMultiAxisInterpolationMode");
             var startRate = (TextBox)Field(form, "txtMotorStartRate");
             var hardStop = (ComboBox)Field(form, "comboPhysicalHardStopInput");
@@ -44,7 +49,11 @@ public class SettingsJobTests
 
             List<string> prompts = AnswerDialogs(() => Click((Button)Field(form, "btnSaveMotorSpeedConfig")), DialogResult.Yes);
             Assert.Single(prompts);
-            Assert.StartsWith("运动系统参数已保存", status.Text);
+            Assert.Equal("系统参数已保存到 config_default.json 并下载到 MCU", status.Text);
+            using (JsonDocument file = JsonDocument.Parse(File.ReadAllText(path)))
+            {
+                Assert.Equal(1500, file.RootElement.GetProperty("SystemSettings").GetProperty("StartRateHz").GetInt32());
+            }
 
             // Spoil the screen, then read the machine's copy back.
             Click(switchMode);
@@ -65,6 +74,7 @@ public class SettingsJobTests
                 SendConfig(form, original);
             }
             CloseForm(form);
+            RestoreFile(path, saved);
         }
     }
 
@@ -82,20 +92,20 @@ public class SettingsJobTests
 
             // Each mistake is reported alone: no overwrite question follows, so nothing is sent.
             startRate.Text = string.Empty;
-            Assert.Equal(new[] { "起步速度必须是大于 0 的整数" }, AnswerDialogs(() => Click(save)));
+            Assert.Equal(new[] { "系统参数保存失败: 起步速度必须是大于 0 的整数" }, AnswerDialogs(() => Click(save)));
             startRate.Text = rateBefore;
 
             Call(form, "SelectXInputCombo", (ComboBox)Field(form, "comboPhysicalRunInput"), 5u);
             Call(form, "SelectXInputCombo", (ComboBox)Field(form, "comboPhysicalHardStopInput"), 5u);
             List<string> duplicate = AnswerDialogs(() => Click(save));
             Assert.Single(duplicate);
-            Assert.StartsWith("X5", duplicate[0]);
+            Assert.StartsWith("系统参数保存失败: X5", duplicate[0]);
             Assert.Contains(" 已被 ", duplicate[0]);
             Call(form, "SelectXInputCombo", (ComboBox)Field(form, "comboPhysicalHardStopInput"), uint.MaxValue);
 
             object speedBefore = generalGrid.Rows[0].Cells[1].Value;
             generalGrid.Rows[0].Cells[1].Value = "0";
-            Assert.Equal(new[] { "M0 默认速度必须在 1-12000 Hz 之间" }, AnswerDialogs(() => Click(save)));
+            Assert.Equal(new[] { "系统参数保存失败: M0 默认速度必须在 1-12000 Hz 之间" }, AnswerDialogs(() => Click(save)));
             generalGrid.Rows[0].Cells[1].Value = speedBefore;
 
             // Replies with a button on a missing input or a zero motor speed change nothing.
@@ -298,17 +308,5 @@ public class SettingsJobTests
     private static byte[] BigEndian(uint value)
     {
         return new[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value };
-    }
-
-    private static void RestoreFile(string path, string content)
-    {
-        if (content != null)
-        {
-            File.WriteAllText(path, content);
-        }
-        else if (File.Exists(path))
-        {
-            File.Delete(path);
-        }
     }
 }

@@ -75,6 +75,19 @@ internal static class TestSupport
         writer.Write(line + "\n");
     }
 
+    /// <summary>Puts back a file read before a test, or deletes it if there was none.</summary>
+    internal static void RestoreFile(string path, string content)
+    {
+        if (content != null)
+        {
+            File.WriteAllText(path, content);
+        }
+        else if (File.Exists(path))
+        {
+            File.Delete(path);
+        }
+    }
+
     /// <summary>
     /// Runs body while a timer answers every modal dialog it opens (message boxes, input boxes)
     /// with the given result, and returns the message of each dialog answered.

@@ -21,10 +21,15 @@ public class VisionJobTests
         MainForm form = ShowConnectedForm();
         object savedConfig = null;
         string roiFile = Path.GetTempFileName();
+        string projectDefault = (string)Call(form, "GetProjectDefaultFilePath");
+        string savedProjectDefault = File.Exists(projectDefault) ? File.ReadAllText(projectDefault) : null;
         try
         {
             WaitForStartupLoad(form);
             savedConfig = ReadConfigInputs(form);
+            // The settings save updates config_default.json and refuses to create it.
+            Directory.CreateDirectory(Path.GetDirectoryName(projectDefault));
+            File.WriteAllText(projectDefault, "{\"Programs\":[],\"Points\":[]}");
 
             // Vision runs in interpolation mode with 启用视觉, once the settings are downloaded.
             SwitchMode(form, multiAxis: true);
@@ -106,6 +111,7 @@ public class VisionJobTests
                 SendConfig(form, savedConfig);
             }
             CloseForm(form);
+            RestoreFile(projectDefault, savedProjectDefault);
             File.Delete(roiFile);
         }
     }
