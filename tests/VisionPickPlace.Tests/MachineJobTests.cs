@@ -110,7 +110,7 @@ public class MachineJobTests
         {
             WaitForStartupLoad(form);
             // The machine counts while a slot runs, so slot 0 gets a program and is started.
-            var args = new object[] { CreateDelaySlot(), null, null };
+            var args = new object[] { CreateProgramSlot("DELAY_MS", "delay_ms", "500"), null, null };
             Assert.True((bool)Call(form, "TryBuildProgramSlotImage", args), (string)args[2]);
             Assert.True((bool)Call(form, "TrySendProgramSlotImage", 0, (byte[])args[1]));
             Assert.True((bool)Call(form, "SendProgramControlCommand", CMD_ID_LONG.HOST_CMD_PROGRAM_RUN_SLOT, new byte[] { 0 }, 2000));
@@ -269,29 +269,6 @@ public class MachineJobTests
         }
     }
 
-    private static void WaitForStartupLoad(MainForm form)
-    {
-        Pump(() => (bool)Field(form, "_startupMcuLoadStarted") && !(bool)Field(form, "_startupMcuLoadInProgress"), 30000);
-        // The config replies of the load are applied through queued calls (they set the mode).
-        PumpFor(500);
-    }
-
-    private static void PumpFor(int ms)
-    {
-        DateTime until = DateTime.UtcNow.AddMilliseconds(ms);
-        Pump(() => DateTime.UtcNow >= until, ms + 1000);
-    }
-
-    /// <summary>The mode switch button on the settings tab flips between the two modes.</summary>
-    private static void SwitchMode(MainForm form, bool multiAxis)
-    {
-        if ((bool)Call(form, "IsMultiAxisInterpolationMode") != multiAxis)
-        {
-            Click((Button)Field(form, "btnSwitchSystemMode"));
-        }
-        Assert.Equal(multiAxis, (bool)Call(form, "IsMultiAxisInterpolationMode"));
-    }
-
     private static void SetPoint(MainForm form, DataGridView grid, int row, string x, string y, string z, string r)
     {
         DataGridViewRow point = grid.Rows[row];
@@ -305,22 +282,5 @@ public class MachineJobTests
         grid.NotifyCurrentCellDirty(true);
         grid.EndEdit();
         Assert.Equal(x, grid.CurrentCell.Value);
-    }
-
-    private static int Axis(object pos, string axis)
-    {
-        return (int)pos.GetType().GetProperty(axis).GetValue(pos);
-    }
-
-    private static object CreateDelaySlot()
-    {
-        Type opType = typeof(MainForm).GetNestedType("ProgramOperationRowModel", AnyMember);
-        Type slotType = typeof(MainForm).GetNestedType("ProgramSlotModel", AnyMember);
-        object op = Activator.CreateInstance(opType, true);
-        opType.GetProperty("Type").SetValue(op, "DELAY_MS");
-        ((IDictionary<string, string>)opType.GetProperty("Parameters").GetValue(op))["delay_ms"] = "500";
-        object slot = Activator.CreateInstance(slotType, true);
-        ((IList)slotType.GetProperty("Operations").GetValue(slot)).Add(op);
-        return slot;
     }
 }

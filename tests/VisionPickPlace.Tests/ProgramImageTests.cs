@@ -177,11 +177,6 @@ public class ProgramImageTests
         return ((IList)slot.GetType().GetProperty("Operations").GetValue(slot)).Cast<object>().ToList();
     }
 
-    private static string OpType(object operation)
-    {
-        return (string)operation.GetType().GetProperty("Type").GetValue(operation);
-    }
-
     private static Dictionary<string, string> Parameters(object operation)
     {
         return (Dictionary<string, string>)operation.GetType().GetProperty("Parameters").GetValue(operation);

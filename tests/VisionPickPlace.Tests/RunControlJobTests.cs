@@ -286,11 +286,6 @@ public class RunControlJobTests
         Assert.True((bool)Call(form, "TryApplySystemMonitorStatsPayload", args), (string)args[1]);
     }
 
-    private static void WaitForStartupLoad(MainForm form)
-    {
-        Pump(() => (bool)Field(form, "_startupMcuLoadStarted") && !(bool)Field(form, "_startupMcuLoadInProgress"), 30000);
-    }
-
     /// <summary>Slot 0 holds a one-delay program both on the machine and in the editor.</summary>
     private static void PutSlotZeroOnMachineAndEditor(MainForm form)
     {

@@ -265,32 +265,11 @@ public class SettingsJobTests
         }
     }
 
-    private static void WaitForStartupLoad(MainForm form)
-    {
-        Pump(() => (bool)Field(form, "_startupMcuLoadStarted") && !(bool)Field(form, "_startupMcuLoadInProgress"), 30000);
-    }
-
     /// <summary>What the window's Load does with the text files.</summary>
     private static void ReloadUiTexts(MainForm form)
     {
         Call(form, "LoadUiTextResources");
         typeof(MainForm).GetMethod("ApplyUiLanguage", AnyMember, null, Type.EmptyTypes, null).Invoke(form, null);
-    }
-
-    private static object ReadConfigInputs(MainForm form)
-    {
-        var args = new object[] { null, null };
-        Assert.True((bool)Call(form, "TryReadMotionSystemConfigInputs", args), (string)args[1]);
-        return args[0];
-    }
-
-    /// <summary>Puts the machine's configuration back as the test found it.</summary>
-    private static void SendConfig(MainForm form, object config)
-    {
-        MethodInfo send = typeof(MainForm).GetMethod("SendMotionSystemConfig", AnyMember, null,
-            new[] { config.GetType(), typeof(string).MakeByRefType() }, null);
-        var args = new object[] { config, null };
-        Assert.True((bool)send.Invoke(form, args), (string)args[1]);
     }
 
     private static TreeNode Node(TreeView tree, string key)

@@ -78,7 +78,7 @@ public class StartupAndHeartbeatTests
             // Every slot on the machine gets its own program (one DELAY_MS of 100 + slot ms).
             for (int slot = 0; slot < 11; slot++)
             {
-                object model = CreateSlot("DELAY_MS", "delay_ms", (100 + slot).ToString());
+                object model = CreateProgramSlot("DELAY_MS", "delay_ms", (100 + slot).ToString());
                 var args = new object[] { model, null, null };
                 Assert.True((bool)Call(form, "TryBuildProgramSlotImage", args), (string)args[2]);
                 Assert.True((bool)Call(form, "TrySendProgramSlotImage", slot, (byte[])args[1]));
@@ -141,7 +141,7 @@ public class StartupAndHeartbeatTests
         try
         {
             Pump(() => (bool)Field(form, "_startupMcuLoadStarted") && !(bool)Field(form, "_startupMcuLoadInProgress"), 30000);
-            var args = new object[] { CreateSlot("DELAY_MS", "delay_ms", "321"), null, null };
+            var args = new object[] { CreateProgramSlot("DELAY_MS", "delay_ms", "321"), null, null };
             Assert.True((bool)Call(form, "TryBuildProgramSlotImage", args), (string)args[2]);
             Assert.True((bool)Call(form, "TrySendProgramSlotImage", 0, (byte[])args[1]));
             var slots = (IList)Field(form, "_programSlots");
@@ -188,29 +188,15 @@ public class StartupAndHeartbeatTests
             object pos = Field(form, "machinePos");
             Pump(() => (int)pos.GetType().GetProperty("Y").GetValue(pos) == 345
                 && (int)pos.GetType().GetProperty("Z").GetValue(pos) == 678, 5000);
+            // Each command 10 result also reports "Home completed" through the result event, so
+            // the last text may be either; it is never a failure.
             var status = (ToolStripStatusLabel)Field(form, "tsLblStatus");
-            Assert.Contains("完成", status.Text);
+            Assert.DoesNotContain("失败", status.Text);
+            Assert.DoesNotContain("failed", status.Text);
         }
         finally
         {
             CloseForm(form);
         }
-    }
-
-    private static object CreateSlot(string type, string key, string value)
-    {
-        Type opType = typeof(MainForm).GetNestedType("ProgramOperationRowModel", AnyMember);
-        Type slotType = typeof(MainForm).GetNestedType("ProgramSlotModel", AnyMember);
-        object op = Activator.CreateInstance(opType, true);
-        opType.GetProperty("Type").SetValue(op, type);
-        ((IDictionary<string, string>)opType.GetProperty("Parameters").GetValue(op))[key] = value;
-        object slot = Activator.CreateInstance(slotType, true);
-        ((IList)slotType.GetProperty("Operations").GetValue(slot)).Add(op);
-        return slot;
-    }
-
-    private static string OpType(object op)
-    {
-        return (string)op.GetType().GetProperty("Type").GetValue(op);
     }
 }

@@ -154,4 +154,53 @@ internal static class TestSupport
             throw new Exception("UI thread failed", failure);
         }
     }
+
+    internal static void WaitForStartupLoad(MainForm form)
+    {
+        Pump(() => (bool)Field(form, "_startupMcuLoadStarted") && !(bool)Field(form, "_startupMcuLoadInProgress"), 30000);
+        // The config replies of the load are applied through queued calls (they set the mode).
+        PumpFor(500);
+    }
+
+    internal static void PumpFor(int ms)
+    {
+        DateTime until = DateTime.UtcNow.AddMilliseconds(ms);
+        Pump(() => DateTime.UtcNow >= until, ms + 1000);
+    }
+
+    /// <summary>The mode switch button on the settings tab flips between the two modes.</summary>
+    internal static void SwitchMode(MainForm form, bool multiAxis)
+    {
+        if ((bool)Call(form, "IsMultiAxisInterpolationMode") != multiAxis)
+        {
+            Click((Button)Field(form, "btnSwitchSystemMode"));
+        }
+        Assert.Equal(multiAxis, (bool)Call(form, "IsMultiAxisInterpolationMode"));
+    }
+
+    internal static int Axis(object pos, string axis)
+    {
+        return (int)pos.GetType().GetProperty(axis).GetValue(pos);
+    }
+
+    internal static string OpType(object operation)
+    {
+        return (string)operation.GetType().GetProperty("Type").GetValue(operation);
+    }
+
+    internal static object ReadConfigInputs(MainForm form)
+    {
+        var args = new object[] { null, null };
+        Assert.True((bool)Call(form, "TryReadMotionSystemConfigInputs", args), (string)args[1]);
+        return args[0];
+    }
+
+    /// <summary>Puts the machine's configuration back as the test found it.</summary>
+    internal static void SendConfig(MainForm form, object config)
+    {
+        MethodInfo send = typeof(MainForm).GetMethod("SendMotionSystemConfig", AnyMember, null,
+            new[] { config.GetType(), typeof(string).MakeByRefType() }, null);
+        var args = new object[] { config, null };
+        Assert.True((bool)send.Invoke(form, args), (string)args[1]);
+    }
 }

@@ -338,39 +338,4 @@ public class VisionJobTests
         typeof(VisionControl).GetField("_selection", AnyMember).SetValue(vision, new Rectangle(x - 45, y - 45, 90, 90));
         Assert.True(vision.TryGetCurrentRoiResult(out _, out RoiFeature feature, out string message), message);
     }
-
-    private static void WaitForStartupLoad(MainForm form)
-    {
-        Pump(() => (bool)Field(form, "_startupMcuLoadStarted") && !(bool)Field(form, "_startupMcuLoadInProgress"), 30000);
-    }
-
-    private static void SwitchMode(MainForm form, bool multiAxis)
-    {
-        if ((bool)Call(form, "IsMultiAxisInterpolationMode") != multiAxis)
-        {
-            Click((Button)Field(form, "btnSwitchSystemMode"));
-        }
-        Assert.Equal(multiAxis, (bool)Call(form, "IsMultiAxisInterpolationMode"));
-    }
-
-    private static int Axis(object pos, string axis)
-    {
-        return (int)pos.GetType().GetProperty(axis).GetValue(pos);
-    }
-
-    private static object ReadConfigInputs(MainForm form)
-    {
-        var args = new object[] { null, null };
-        Assert.True((bool)Call(form, "TryReadMotionSystemConfigInputs", args), (string)args[1]);
-        return args[0];
-    }
-
-    /// <summary>Puts the machine's configuration back as the test found it.</summary>
-    private static void SendConfig(MainForm form, object config)
-    {
-        MethodInfo send = typeof(MainForm).GetMethod("SendMotionSystemConfig", AnyMember, null,
-            new[] { config.GetType(), typeof(string).MakeByRefType() }, null);
-        var args = new object[] { config, null };
-        Assert.True((bool)send.Invoke(form, args), (string)args[1]);
-    }
 }
