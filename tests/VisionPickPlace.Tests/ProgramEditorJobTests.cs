@@ -22,13 +22,8 @@ public class ProgramEditorJobTests
     private static MainForm ShowLoadedForm()
     {
         MainForm form = ShowConnectedForm();
-        Pump(() => (bool)Field(form, "_startupMcuLoadStarted") && !(bool)Field(form, "_startupMcuLoadInProgress"), 30000);
+        WaitForStartupLoad(form);
         // The load itself is queued behind the connect; let it run.
-        for (int i = 0; i < 10; i++)
-        {
-            Application.DoEvents();
-            Thread.Sleep(20);
-        }
         Pump(() => !(bool)Field(form, "_startupMcuLoadInProgress"), 30000);
 
         // The slot and point downloads update config_default.json and refuse to create it.

@@ -73,7 +73,7 @@ public class StartupAndHeartbeatTests
         try
         {
             // The connect starts the one-time startup load; wait until it has finished.
-            Pump(() => (bool)Field(form, "_startupMcuLoadStarted") && !(bool)Field(form, "_startupMcuLoadInProgress"), 30000);
+            WaitForStartupLoad(form);
 
             // Every slot on the machine gets its own program (one DELAY_MS of 100 + slot ms).
             for (int slot = 0; slot < 11; slot++)
@@ -116,7 +116,7 @@ public class StartupAndHeartbeatTests
         MainForm form = ShowConnectedForm();
         try
         {
-            Pump(() => (bool)Field(form, "_startupMcuLoadStarted") && !(bool)Field(form, "_startupMcuLoadInProgress"), 30000);
+            WaitForStartupLoad(form);
             var yActive = (bool[])Field(form, "yStateButtonActive");
             var yButtons = (Button[])Field(form, "yStateButtons");
             bool before = yActive[10];
@@ -140,7 +140,7 @@ public class StartupAndHeartbeatTests
         MainForm form = ShowConnectedForm();
         try
         {
-            Pump(() => (bool)Field(form, "_startupMcuLoadStarted") && !(bool)Field(form, "_startupMcuLoadInProgress"), 30000);
+            WaitForStartupLoad(form);
             var args = new object[] { CreateProgramSlot("DELAY_MS", "delay_ms", "321"), null, null };
             Assert.True((bool)Call(form, "TryBuildProgramSlotImage", args), (string)args[2]);
             Assert.True((bool)Call(form, "TrySendProgramSlotImage", 0, (byte[])args[1]));
@@ -169,7 +169,7 @@ public class StartupAndHeartbeatTests
         MainForm form = ShowConnectedForm();
         try
         {
-            Pump(() => (bool)Field(form, "_startupMcuLoadStarted") && !(bool)Field(form, "_startupMcuLoadInProgress"), 30000);
+            WaitForStartupLoad(form);
             object config = Call(form, "CreateDefaultMotionSystemConfig");
             Type configType = config.GetType();
             var homeEnabled = (bool[])configType.GetField("MotorHomeEnabled").GetValue(config);
