@@ -463,7 +463,11 @@ namespace VisionPickPlace
                         && string.Equals(nodeTag.Key, tag.Key, StringComparison.Ordinal))
                     {
                         groupNode.Expand();
+                        // The names were just loaded: leaving the old node must not commit the
+                        // editor's text into them (Mono keeps a cleared tree's SelectedNode).
+                        _displayNameSelectionLoading = true;
                         treeDisplayNames.SelectedNode = node;
+                        _displayNameSelectionLoading = false;
                         return true;
                     }
                 }

@@ -160,14 +160,18 @@ public class SettingsJobTests
                 Assert.Equal(1234, file.RootElement.GetProperty("SystemSettings").GetProperty("StartRateHz").GetInt32());
             }
 
-            // An unsaved edit is dropped by the reload.
+            // An unsaved edit is dropped by the reload, which fills the editor anew, and the next
+            // save keeps the loaded name.
             tree.SelectedNode = Node(tree, "X3");
-            name.Text = "Temp";
-            tree.SelectedNode = Node(tree, "X4");
-            Assert.Equal("Temp", XName(form, "X3"));
+            name.Text = "Temp edit";
             Click((Button)Field(form, "btnReloadDisplayNames"));
-            Assert.Equal("Gripper ready", XName(form, "X3"));
+            Assert.Equal("Gripper ready", name.Text);
             Assert.Contains("Gripper ready", Node(tree, "X3").Text);
+            Click((Button)Field(form, "btnSaveDisplayNames"));
+            using (JsonDocument file = JsonDocument.Parse(File.ReadAllText(path)))
+            {
+                Assert.Equal("Gripper ready", file.RootElement.GetProperty("DisplayNames").GetProperty("X").GetProperty("X3").GetString());
+            }
         }
         finally
         {
