@@ -37,6 +37,7 @@ T_HOST_CMD, T_RESULT, T_HEARTBEAT, T_MCU_CMD = 1, 2, 3, 4
 STATUS_OK, RES_DENY, RES_ERROR = 0, 1, 2
 DENY_SYSTEM_RESET_REQUIRED = 4
 SLOT_COUNT = 11
+TEST_SLOT = 10  # the instruction-test slot: run-all and run-or-resume leave it alone
 SCOPE_SLOT, SCOPE_POINT_TABLE = 8, 14
 
 # ids of src/SerialProtocol.cs
@@ -220,6 +221,9 @@ class Machine:
             return DENY_SYSTEM_RESET_REQUIRED
         return 0
 
+    def task_images(self):
+        return [slot for slot in self.images if slot != TEST_SLOT]
+
     def put_chunk(self, key, count, index, total, off, data):
         if index == 0 or key not in self.partial or self.partial[key][0] != total:
             self.partial[key] = [total, bytearray(total), set()]
@@ -379,16 +383,16 @@ class Machine:
                 self.slots[slot] = 0
             return STATUS_OK, b""
         if cmd == RUN_ALL:
-            if not self.images:
+            if not self.task_images():
                 return RES_ERROR, b""
-            for slot in self.images:
+            for slot in self.task_images():
                 self.slots[slot] = RUNNING
             return STATUS_OK, b""
         if cmd in (SYS_RUN_OR_RESUME, SYS_RESUME):
             if cmd == SYS_RUN_OR_RESUME and not any(s == PAUSED for s in self.slots):
-                if not self.images:
+                if not self.task_images():
                     return RES_ERROR, b""
-                for slot in self.images:
+                for slot in self.task_images():
                     self.slots[slot] = RUNNING
             self.slots = [RUNNING if s == PAUSED else s for s in self.slots]
             return STATUS_OK, b""

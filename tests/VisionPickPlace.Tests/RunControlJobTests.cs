@@ -105,6 +105,34 @@ public class RunControlJobTests
     }
 
     [Fact]
+    public void OperationPanelRunLeavesTheInstructionTestSlotAlone()
+    {
+        MainForm form = ShowConnectedForm();
+        try
+        {
+            PutSlotZeroOnMachineAndEditor(form);
+            var states = (Array)Field(form, "_programSlotUiStates");
+            // The test page's 下载 puts a program in the instruction-test slot.
+            Click(Btn(form, "btnInstructionTestInsert"));
+            Assert.Empty(AnswerDialogs(() => Click(Btn(form, "btnInstructionTestDownload"))));
+
+            Click(Btn(form, "btnOpenOperationPanel"));
+            Click(Btn(form, "btnOperationRun"));
+            Assert.StartsWith("已运行", StatusText(form));
+            PumpFor(600);
+            Assert.Equal("Running", State(states, 0));
+            Assert.NotEqual("Running", State(states, 10));
+            Click(Btn(form, "btnOperationRunResume"));
+            Assert.StartsWith("已连续运行/继续", StatusText(form));
+            Click(Btn(form, "btnOperationHardStop"));
+        }
+        finally
+        {
+            CloseForm(form);
+        }
+    }
+
+    [Fact]
     public void DeniedRunsShowTheMachinesReasonUntilTheSystemIsReset()
     {
         MainForm form = ShowConnectedForm();
