@@ -221,8 +221,12 @@ class Machine:
             return DENY_SYSTEM_RESET_REQUIRED
         return 0
 
-    def task_images(self):
-        return [slot for slot in self.images if slot != TEST_SLOT]
+    def run_task_slots(self):
+        """Run-all: sets every slot 0-9 that holds an image running; False when there is none."""
+        slots = [slot for slot in self.images if slot != TEST_SLOT]
+        for slot in slots:
+            self.slots[slot] = RUNNING
+        return bool(slots)
 
     def put_chunk(self, key, count, index, total, off, data):
         if index == 0 or key not in self.partial or self.partial[key][0] != total:
@@ -383,17 +387,11 @@ class Machine:
                 self.slots[slot] = 0
             return STATUS_OK, b""
         if cmd == RUN_ALL:
-            if not self.task_images():
-                return RES_ERROR, b""
-            for slot in self.task_images():
-                self.slots[slot] = RUNNING
-            return STATUS_OK, b""
+            return (STATUS_OK if self.run_task_slots() else RES_ERROR), b""
         if cmd in (SYS_RUN_OR_RESUME, SYS_RESUME):
             if cmd == SYS_RUN_OR_RESUME and not any(s == PAUSED for s in self.slots):
-                if not self.task_images():
+                if not self.run_task_slots():
                     return RES_ERROR, b""
-                for slot in self.task_images():
-                    self.slots[slot] = RUNNING
             self.slots = [RUNNING if s == PAUSED else s for s in self.slots]
             return STATUS_OK, b""
         if cmd in (HARD_PAUSE, SOFT_PAUSE):
