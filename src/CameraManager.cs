@@ -215,7 +215,7 @@ public sealed class CameraManager
                 int h = (int)frameOut.stFrameInfo.nHeight;
 
                 // Assume MONO8
-                Mat mat = Mat.FromPixelData(h, w,
+                using Mat mat = Mat.FromPixelData(h, w,
                     MatType.CV_8UC1,
                     frameOut.pBufAddr);
 
@@ -282,7 +282,7 @@ public sealed class CameraManager
 
                 // The SDK buffer is copied only inside the lock, so readers never see a partly
                 // replaced frame.
-                Mat mat = Mat.FromPixelData(h, w,
+                using Mat mat = Mat.FromPixelData(h, w,
                     MatType.CV_8UC1,
                     frameOut.pBufAddr);
 

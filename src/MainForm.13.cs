@@ -493,16 +493,16 @@ namespace VisionPickPlace
         private string GetProgramIndexerTargetDisplayValue(string value)
         {
             string trimmed = value.Trim();
-            // Y is tried before motor here, the reverse of the encode order. A bare "3" is
-            // therefore displayed as Y3 even though it encodes as motor 3.
-            if (TryParseProgramYOutputIndex(trimmed, out byte yIndex))
-            {
-                return GetProgramOutputIndexDisplayText(yIndex);
-            }
-
+            // Motor is tried before Y, in the encode order, so a bare "3" is displayed as the
+            // motor 3 that it encodes as.
             if (TryParseProgramIndexerMotorTarget(trimmed, out byte motorIndex))
             {
                 return GetMotorDisplayText(motorIndex);
+            }
+
+            if (TryParseProgramYOutputIndex(trimmed, out byte yIndex))
+            {
+                return GetProgramOutputIndexDisplayText(yIndex);
             }
 
             return trimmed;
@@ -572,9 +572,9 @@ namespace VisionPickPlace
         private string GetJumpIfInputValue2DisplayValue(ProgramOperationRowModel model)
         {
             string compareSource = GetProgramParam(model, "compare_source", ProgramXStateCloseText);
-            // Unlike TryEncodeProgramCompareSource, this accepts only the literal "MANUAL_VALUE"
-            // for the manual value, not its localised aliases.
-            if (string.Equals(compareSource, "MANUAL_VALUE", StringComparison.OrdinalIgnoreCase))
+            // Like TryEncodeProgramCompareSource, this accepts the manual value's localised
+            // aliases as well as "MANUAL_VALUE".
+            if (IsJumpIfInputManualValueText(compareSource))
             {
                 return GetProgramParam(model, "compare_value", "0");
             }
@@ -585,7 +585,7 @@ namespace VisionPickPlace
         private string GetJumpIfInputValue2EditorValue(ProgramOperationRowModel model)
         {
             string compareSource = GetProgramParam(model, "compare_source", ProgramXStateCloseText);
-            return string.Equals(compareSource, "MANUAL_VALUE", StringComparison.OrdinalIgnoreCase)
+            return IsJumpIfInputManualValueText(compareSource)
                 ? GetProgramParam(model, "compare_value", "0")
                 : GetProgramCompareSourceDisplayValue(compareSource);
         }

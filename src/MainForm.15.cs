@@ -547,7 +547,7 @@ namespace VisionPickPlace
                 case "MOTOR_STOP":
                     return "motor=" + GetParamText("motor_index", "4");
                 case "SET_MOTOR_DIRECTION":
-                    return "motor=" + GetParamText("motor_index", "4") + ", direction=" + GetParamText("direction", "0");
+                    return "motor=" + GetParamText("motor_index", "0") + ", direction=" + GetParamText("direction", "0");
                 case "RUN_INDEXER":
                 case "INDEXER_RUN":
                     return "target=" + GetProgramIndexerTargetDisplayValue(GetParamText("target", "M0")) + ", input=" + GetProgramInputIndexDisplayValue(GetParamText("input_index", "X0"));

@@ -183,7 +183,8 @@ namespace VisionPickPlace
                     if (_generalMotorSettingsGrid.Columns.Count >= 7)
                     {
                         // A null saved array means the motor is not on the home sequence. A
-                        // missing home value is compared as 0.
+                        // missing home rate is compared with the motor's default rate, as it is
+                        // shown; missing travel and position are compared as 0.
                         bool onHomeSequence = saved.MotorHomeEnabled?[row] ?? false;
                         SetGridCellDirty(gridRow.Cells[3], Convert.ToBoolean(gridRow.Cells[3].Value ?? false, CultureInfo.InvariantCulture) != onHomeSequence);
                         // Cells 4 to 6 are compared only when the saved row is on the home
@@ -191,7 +192,7 @@ namespace VisionPickPlace
                         // as a number and would always read as dirty.
                         if (onHomeSequence)
                         {
-                            SetGridCellDirty(gridRow.Cells[4], !GridCellUIntEquals(gridRow.Cells[4], saved.MotorHomeRateHz?[row] ?? 0));
+                            SetGridCellDirty(gridRow.Cells[4], !GridCellUIntEquals(gridRow.Cells[4], saved.MotorHomeRateHz?[row] ?? GetMotorDefaultRateHz(saved, row)));
                             SetGridCellDirty(gridRow.Cells[5], !GridCellUIntEquals(gridRow.Cells[5], saved.MotorHomeMaxTravel?[row] ?? 0));
                             SetGridCellDirty(gridRow.Cells[6], !GridCellUIntEquals(gridRow.Cells[6], saved.MotorPostResetPosition?[row] ?? 0));
                         }
@@ -216,7 +217,7 @@ namespace VisionPickPlace
                         SetGridCellDirty(gridRow.Cells[3], Convert.ToBoolean(gridRow.Cells[3].Value ?? false, CultureInfo.InvariantCulture) != onHomeSequence);
                         if (onHomeSequence)
                         {
-                            SetGridCellDirty(gridRow.Cells[4], !GridCellUIntEquals(gridRow.Cells[4], saved.MultiAxisAuxMotorHomeRateHz?[motorIndex] ?? 0));
+                            SetGridCellDirty(gridRow.Cells[4], !GridCellUIntEquals(gridRow.Cells[4], saved.MultiAxisAuxMotorHomeRateHz?[motorIndex] ?? GetMultiAxisAuxMotorDefaultRateHz(saved, motorIndex)));
                             SetGridCellDirty(gridRow.Cells[5], !GridCellUIntEquals(gridRow.Cells[5], saved.MultiAxisAuxMotorHomeMaxTravel?[motorIndex] ?? 0));
                             SetGridCellDirty(gridRow.Cells[6], !GridCellUIntEquals(gridRow.Cells[6], saved.MultiAxisAuxMotorPostResetPosition?[motorIndex] ?? 0));
                         }

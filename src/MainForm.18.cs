@@ -136,9 +136,9 @@ namespace VisionPickPlace
                     continue;
                 }
 
-                // Every layout pass replaces the font with a new 8-point one, so all run buttons
-                // keep the same compact size whatever font they had before.
-                button.Font = new Font(button.Font.FontFamily, 8.0F, button.Font.Style);
+                // A button not yet at 8 points gets a new 8-point font, so all run buttons keep the
+                // same compact size whatever font they had before; later passes create none.
+                if (button.Font.Size != 8.0F) button.Font = new Font(button.Font.FontFamily, 8.0F, button.Font.Style);
                 SetProgramTaskButtonBounds(button, true, 10 + (width + gap) * index, y, width, 28);
             }
 

@@ -570,9 +570,9 @@ namespace VisionPickPlace
                 reason = "XYZ轴最大脉冲必须是大于 0 的整数";
                 return false;
             }
-            // The R maximum is always written as 0. It is not bounded like X, Y and Z, even though
-            // txtAxisMaxR must exist.
-            config.AxisMaxR = 0u;
+            // The R maximum is not bounded like X, Y and Z: 0 is allowed, and text that is not a
+            // number gives 0.
+            uint.TryParse(txtAxisMaxR.Text.Trim(), out config.AxisMaxR);
 
             config.HomeInitEnabled = checkBoxHomeInitEnabled.Checked;
             config.RunEndEnabled = checkBoxRunEndEnabled.Checked;

@@ -445,14 +445,14 @@ namespace VisionPickPlace
 
                 systemConfigPayload = true;
                 // Payload 7 is versioned by length. 77 bytes is the oldest layout, 85 adds
-                // HomeInitR and RunEndR, 93 adds the R-angle slot, 97 adds reset rate and 101 adds
+                // HomeInitR and RunEndR, 93 adds the R-axis maximum at 77..80, 97 adds reset rate and 101 adds
                 // the trailing R-angle value.
                 bool hasRunEndConfig = payload.Length >= 85;
                 bool hasRAnglePulseEquivalent = payload.Length >= 93;
                 // With run-end config, AxisMax X/Y/Z starts at 65. Without it, there are 8 fewer
                 // bytes (no HomeInitR, no RunEndR), so it starts at 57.
                 int axisMaxOffsetLegacy = hasRunEndConfig ? 65 : 57;
-                // Worked offsets for a 101-byte payload: axis max at 65..76, arc at 81, pulse at
+                // Worked offsets for a 101-byte payload: axis max at 65..80, arc at 81, pulse at
                 // 85, R-angle at 89, reset at 93, trailing R-angle at 97. For a 77-byte payload
                 // the arc offset is 69 and the pulse offset is 73.
                 int arcOffsetLegacy = hasRunEndConfig
@@ -500,7 +500,7 @@ namespace VisionPickPlace
                     AxisMaxX = ParseUInt32Be(payload[axisMaxOffsetLegacy], payload[axisMaxOffsetLegacy + 1], payload[axisMaxOffsetLegacy + 2], payload[axisMaxOffsetLegacy + 3]),
                     AxisMaxY = ParseUInt32Be(payload[axisMaxOffsetLegacy + 4], payload[axisMaxOffsetLegacy + 5], payload[axisMaxOffsetLegacy + 6], payload[axisMaxOffsetLegacy + 7]),
                     AxisMaxZ = ParseUInt32Be(payload[axisMaxOffsetLegacy + 8], payload[axisMaxOffsetLegacy + 9], payload[axisMaxOffsetLegacy + 10], payload[axisMaxOffsetLegacy + 11]),
-                    AxisMaxR = 0,
+                    AxisMaxR = hasRAnglePulseEquivalent ? ParseUInt32Be(payload[77], payload[78], payload[79], payload[80]) : 0,
                     VisionEnabled = payload.Length > arcOffsetLegacy + 3 ? ParseUInt32Be(payload[arcOffsetLegacy], payload[arcOffsetLegacy + 1], payload[arcOffsetLegacy + 2], payload[arcOffsetLegacy + 3]) != 0 : false,
                     ArcAccelerationStepsPerS2 = payload.Length > pulseOffsetLegacy + 3 ? ParseUInt32Be(payload[pulseOffsetLegacy], payload[pulseOffsetLegacy + 1], payload[pulseOffsetLegacy + 2], payload[pulseOffsetLegacy + 3]) : 100000u,
                     PulseEquivalentNm = raPulseOffset >= 0 && payload.Length > raPulseOffset + 3 ? ParseUInt32Be(payload[raPulseOffset], payload[raPulseOffset + 1], payload[raPulseOffset + 2], payload[raPulseOffset + 3]) : 9375u,
@@ -708,9 +708,10 @@ namespace VisionPickPlace
                 PreserveIndependentMotorSettings(ref config);
             }
             UpdateMotionSystemUi(config, true);
-            // Vision is switched only by a full group-7 read and only if CNC interpolation is on.
-            // Because group 7 always sets CNC to false, it is turned off here.
-            if (systemConfigPayload)
+            // Vision is switched by a full group-7 read and by the mode group 10 that follows it,
+            // and only if CNC interpolation is on. Group 7 always sets CNC to false, so it turns
+            // vision off and group 10 turns it back on when CNC is enabled.
+            if (systemConfigPayload || payload[0] == 10)
             {
                 ApplyVisionEnabledRuntime(config.CncInterpolationEnabled && config.VisionEnabled);
             }

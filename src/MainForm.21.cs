@@ -328,8 +328,9 @@ public partial class MainForm : Form
 					Cv2.EqualizeHist((InputArray)mat, (OutputArray)mat);
 					Cv2.MedianBlur((InputArray)mat, (OutputArray)mat, 5);
 					flag = false;
-					OpenCvSharp.Size patternSize2 = new OpenCvSharp.Size(5, 4);
-					OpenCvSharp.Size patternSize3 = new OpenCvSharp.Size(4, 5);
+					// The configured grid is tried as given, then turned by 90 degrees.
+					OpenCvSharp.Size patternSize2 = patternSize;
+					OpenCvSharp.Size patternSize3 = new OpenCvSharp.Size(result, result2);
 					SimpleBlobDetector.Params @params = new SimpleBlobDetector.Params();
 					@params.FilterByArea = true;
 					@params.MinArea = 50f;
@@ -340,7 +341,10 @@ public partial class MainForm : Form
 					@params.FilterByInertia = false;
 					@params.FilterByColor = false;
 					Cv2.ImWrite("debug_gray.png", mat);
-					((Feature2D)SimpleBlobDetector.Create(@params)).Detect(mat, null);
+					using (SimpleBlobDetector detector = SimpleBlobDetector.Create(@params))
+					{
+						detector.Detect(mat, null);
+					}
 					flag = Cv2.FindCirclesGrid((InputArray)mat, patternSize2, out corners, FindCirclesGridFlags.SymmetricGrid, (Feature2D)null);
 					if (!flag)
 					{
@@ -597,18 +601,13 @@ public partial class MainForm : Form
 	}
 
 	/// <summary>
-	/// Reads four bytes little-endian. Readings above int.MaxValue are clamped rather than wrapped,
-	/// so a position never comes out negative. For example, bytes FF FF FF FF give int.MaxValue,
-	/// not -1.
+	/// Reads four bytes little-endian as a signed two's-complement position. For example, bytes
+	/// FF FF FF FF give -1.
 	/// </summary>
 	private static int ParseHeartbeatAxisPosition(byte b0, byte b1, byte b2, byte b3)
 	{
 		uint num = ((uint)b0 | ((uint)b1 << 8) | ((uint)b2 << 16) | ((uint)b3 << 24));
-		if (num <= 2147483647u)
-		{
-			return (int)num;
-		}
-		return int.MaxValue;
+		return unchecked((int)num);
 	}
 
 	private void UpdatePos(byte[] data)

@@ -168,13 +168,13 @@ namespace VisionPickPlace
         /// <summary>
         /// Any name the user may see or type, in any language, resolves to one internal operation
         /// type here. The keys cover legacy internal spellings (MOTOR_RUN, JUMP_IF, SET_TASK_FLAG),
-        /// simplified and traditional Chinese variants, English, and the Portuguese "Mover XYZ com
-        /// offset". Keys are matched case-insensitively, so two keys that differ only in case count
-        /// as the same key. The initializer uses indexer assignment, so such a duplicate silently
+        /// simplified and traditional Chinese variants, English, and Portuguese. Keys are matched
+        /// case-insensitively, so two keys that differ only in case count as the same key. The
+        /// initializer uses indexer assignment, so such a duplicate silently
         /// overwrites the earlier entry and throws nothing. "移动到XYZR" and "Move to XYZR" resolve to
         /// MOVE_XYZR. This means a MOVE_XYZ step, whose UI text is the same, comes back as
-        /// MOVE_XYZR when it is mapped by display name. RUN_INDEXER maps to itself, so the
-        /// canonical spelling is also accepted as input.
+        /// MOVE_XYZR when it is mapped by display name, and so does the Portuguese "Mover para XYZR".
+        /// RUN_INDEXER maps to itself, so the canonical spelling is also accepted as input.
         /// </summary>
         private static readonly Dictionary<string, string> ProgramOperationDisplayNameToType =
             new(StringComparer.OrdinalIgnoreCase)
@@ -248,12 +248,38 @@ namespace VisionPickPlace
                 ["设置电机方向"] = "SET_MOTOR_DIRECTION",
                 ["Set Motor Direction"] = "SET_MOTOR_DIRECTION",
                 ["转盘运行"] = "RUN_INDEXER",
+                ["运行转盘"] = "RUN_INDEXER",
                 ["Run Indexer"] = "RUN_INDEXER",
                 ["Indexer Run"] = "RUN_INDEXER",
                 ["设置变量标志"] = "SET_VAR",
                 ["Set Variable Flag"] = "SET_VAR",
                 ["回零重复定位测试"] = "TEST_PRECISION",
-                ["Homing Repeatability Test"] = "TEST_PRECISION"
+                ["Homing Repeatability Test"] = "TEST_PRECISION",
+                ["Fim"] = "END",
+                ["Saida IO"] = "IO_WRITE",
+                ["Atraso (ms)"] = "DELAY_MS",
+                ["Mover ao ponto"] = "MOVE_POINT_ID",
+                ["Mover para XYZR"] = "MOVE_XYZR",
+                ["Movimento relativo"] = "MOVE_RELATIVE",
+                ["Pegar/Colocar"] = "PICK_PLACE",
+                ["Arco XY"] = "ARC_XY",
+                ["Elipse XY"] = "ELLIPSE_XY",
+                ["Home em 3 etapas"] = "HOME",
+                ["Home em 1 etapa"] = "RESET_AXIS",
+                ["Definir veloc./acel."] = "SET_SPEED_HZ",
+                ["Definir variavel"] = "SET_VAR",
+                ["Pedir offset de visao"] = "REQUEST_ROI_OFFSET",
+                ["Compensacao offset"] = "OFFSET_COMPENSATION",
+                ["Pegar"] = "PICK",
+                ["Colocar"] = "PLACE",
+                ["Saltar"] = "JUMP",
+                ["Salto condicional"] = "JUMP_IF_INPUT",
+                ["Executar motor"] = "RUN_MOTOR",
+                ["Definir veloc. motor"] = "SET_MOTOR_SPEED",
+                ["Parar motor"] = "STOP_MOTOR",
+                ["Definir direcao motor"] = "SET_MOTOR_DIRECTION",
+                ["Executar indexador"] = "RUN_INDEXER",
+                ["Teste repetibilidade Home"] = "TEST_PRECISION"
             };
         /// <summary>
         /// Fuchsia stands out from every other slot colour, so an empty slot can be spotted at a

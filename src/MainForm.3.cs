@@ -128,6 +128,12 @@ namespace VisionPickPlace
             WriteInt32BE(moveData, ref idx, targetMxPulse);
             WriteInt32BE(moveData, ref idx, targetMyPulse);
 
+            if (serial == null || !serial.IsConnected)
+            {
+                SetStatus("Device not connected");
+                return;
+            }
+
             bool movePacketSent = serial.SendCommandSync(9, moveData, CMD_TIMEOUT_MS);
             if (movePacketSent)
             {
@@ -302,7 +308,7 @@ namespace VisionPickPlace
 
         private void btnLoadAffineFromFileClick()
         {
-            var openFileDialog = new OpenFileDialog
+            using var openFileDialog = new OpenFileDialog
             {
                 Filter = "JSON Files (*.json)|*.json",
                 InitialDirectory = dataDir
@@ -435,6 +441,11 @@ namespace VisionPickPlace
                 MessageBox.Show("No valid vision coordinate");
                 return;
             }
+            if (affineData?.affineMatrixVtoW == null)
+            {
+                MessageBox.Show("矩阵未初始化");
+                return;
+            }
             var matrixPoint = AffineTransformV2W(latestSelectedCvCenterX, latestSelectedCvCenterY);
             lblTestV2W.Text = $"W_X:{matrixPoint.X:F4}  W_Y:{matrixPoint.Y:F4}";
         }
@@ -446,12 +457,23 @@ namespace VisionPickPlace
                 MessageBox.Show("No valid vision coordinate");
                 return;
             }
+            if (affineData?.affineMatrixVtoM == null)
+            {
+                MessageBox.Show("矩阵未初始化");
+                return;
+            }
             var matrixPoint = AffineTransformV2M(latestSelectedCvCenterX, latestSelectedCvCenterY);
             lblTestV2M.Text = $"M_X:{matrixPoint.X:F4}  M_Y:{matrixPoint.Y:F4}";
         }
 
         private void TestMatrixW2M()
         {
+            if (affineData?.affineMatrixWtoM == null)
+            {
+                MessageBox.Show("矩阵未初始化");
+                return;
+            }
+
             string input = Microsoft.VisualBasic.Interaction.InputBox(
                 "请输World 坐标（格式：X,Y）\n例如：100.5,200.25",
                 "输入World坐标",
@@ -459,12 +481,12 @@ namespace VisionPickPlace
 
             if (string.IsNullOrWhiteSpace(input)) return;
 
-            // double.TryParse uses the current culture. Where the decimal separator is a comma,
-            // the split on ',' breaks decimal input.
+            // The numbers are read with the invariant culture, so the decimal point is always '.'
+            // whatever the system's separator, and the ',' only separates X from Y.
             string[] parts = input.Split(',');
             if (parts.Length != 2 ||
-                !double.TryParse(parts[0], out double x) ||
-                !double.TryParse(parts[1], out double y))
+                !double.TryParse(parts[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double x) ||
+                !double.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double y))
             {
                 MessageBox.Show("输入格式错误，请输入：X,Y");
                 return;
@@ -494,21 +516,20 @@ namespace VisionPickPlace
             // The area is floored at 1 and the aspect at 0.01 so that a zero feature still gives
             // positive bounds.
             double actualArea = Math.Max(1, f.Area);
-            // Min and max are both the measured value times 1.0, so the rule starts with zero
-            // tolerance. Example: an area of 250 gives MinArea = MaxArea = 250, and the bounds
-            // must be widened in the rule editor before real parts pass.
-            rule.MinArea = actualArea * 1.0;
-            rule.MaxArea = actualArea * 1.0;
+            // The bounds allow 20% either side of the measured value, so parts that vary slightly
+            // from the taught one still pass. Example: an area of 250 gives 200 to 300.
+            rule.MinArea = actualArea * 0.8;
+            rule.MaxArea = actualArea * 1.2;
 
             // 3. 圆度检测：下限直接由 ROI 自动生成
             rule.EnableCircularity = true;
-            rule.MinCircularity = Math.Max(0.0, f.Circularity * 1.0);
+            rule.MinCircularity = Math.Max(0.0, f.Circularity * 0.8);
 
             // 4. 长宽比检测：长宽比例检测直接由 ROI 自动生成
             rule.EnableAspectRatio = true;
             double actualAspect = Math.Max(0.01, f.Aspect);
-            rule.MinAspect = actualAspect * 1.0;
-            rule.MaxAspect = actualAspect * 1.0;
+            rule.MinAspect = actualAspect * 0.8;
+            rule.MaxAspect = actualAspect * 1.2;
 
             rule.StandardCenterX = f.Center.X;
             rule.StandardCenterY = f.Center.Y;

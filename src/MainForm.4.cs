@@ -703,6 +703,7 @@ namespace VisionPickPlace
         {
             if (SendSystemShortCommand(CMD_ID_SHORT.HOST_CMD_SYSTEM_HARD_PAUSE, "立刻暂停"))
             {
+                MarkRunningProgramSlotsPaused();
                 SetStatus("已执行立刻暂停，全部任务已暂停并释放资源");
             }
         }
@@ -711,6 +712,7 @@ namespace VisionPickPlace
         {
             if (SendSystemShortCommand(CMD_ID_SHORT.HOST_CMD_SYSTEM_SOFT_PAUSE, "缓冲暂停"))
             {
+                MarkRunningProgramSlotsPaused();
                 SetStatus("已请求缓冲暂停，当前指令完成后暂停并保持资源");
             }
         }
@@ -776,10 +778,8 @@ namespace VisionPickPlace
             }
             if (_programSlotUiStates.Take(10).Any(s => s == ProgramSlotUiState.Running))
             {
+                // The pause marks the running slots paused only when the MCU accepts it.
                 btnSystemSoftPauseClick();
-                // Slots are marked paused even if the pause command failed, because the result of
-                // the call above is not checked.
-                MarkRunningProgramSlotsPaused();
                 return;
             }
             btnSystemRunOrResumeClick();
@@ -795,7 +795,6 @@ namespace VisionPickPlace
             if (_programSlotUiStates.Take(10).Any(s => s == ProgramSlotUiState.Running))
             {
                 btnSystemHardPauseClick();
-                MarkRunningProgramSlotsPaused();
                 return;
             }
             btnSystemRunOrResumeClick();
@@ -879,7 +878,6 @@ namespace VisionPickPlace
             // Pressing the button gives a hard pause and releasing it gives a resume, so a full
             // click pauses only while the button is held.
             btnSystemHardPauseClick();
-            MarkRunningProgramSlotsPaused();
         }
 
         private void lblPhysicalHardPauseResumeButton_MouseUp(object sender, MouseEventArgs e)

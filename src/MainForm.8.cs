@@ -27,7 +27,7 @@ namespace VisionPickPlace
                 && displayNames.ValueKind != JsonValueKind.Null
                 && displayNames.ValueKind != JsonValueKind.Undefined)
             {
-                return JsonSerializer.Deserialize<DisplayNameConfig>(displayNames.GetRawText());
+                return JsonSerializer.Deserialize<DisplayNameConfig>(displayNames.GetRawText(), new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
             }
 
             if (TryGetJsonProperty(document.RootElement, "X", out _)
@@ -36,7 +36,7 @@ namespace VisionPickPlace
                 || TryGetJsonProperty(document.RootElement, "Programs", out _)
                 || TryGetJsonProperty(document.RootElement, "Variables", out _))
             {
-                return JsonSerializer.Deserialize<DisplayNameConfig>(json);
+                return JsonSerializer.Deserialize<DisplayNameConfig>(json, new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
             }
 
             return null;

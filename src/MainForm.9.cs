@@ -530,11 +530,12 @@ public partial class MainForm
         var isSelected = radio.Checked;
         var isSpecial = IsProgramTestSlot(slotIndex);
         var hasLabelMismatch = _programLabelMismatchSlots.Contains(slotIndex);
-        radio.Font = new Font(radio.Font, isSelected ? FontStyle.Bold : FontStyle.Regular);
-        nameLabel.Font = new Font(nameLabel.Font, isSelected ? FontStyle.Bold : FontStyle.Regular);
-        statusLabel.Font = new Font(
-            statusLabel.Font,
-            isSpecial ? (isSelected ? FontStyle.Bold | FontStyle.Italic : FontStyle.Italic) : (isSelected ? FontStyle.Bold : FontStyle.Regular));
+        // A new font is made only when the style changes, so repeated updates create none.
+        var selectedStyle = isSelected ? FontStyle.Bold : FontStyle.Regular;
+        var statusStyle = isSpecial ? (isSelected ? FontStyle.Bold | FontStyle.Italic : FontStyle.Italic) : selectedStyle;
+        if (radio.Font.Style != selectedStyle) radio.Font = new Font(radio.Font, selectedStyle);
+        if (nameLabel.Font.Style != selectedStyle) nameLabel.Font = new Font(nameLabel.Font, selectedStyle);
+        if (statusLabel.Font.Style != statusStyle) statusLabel.Font = new Font(statusLabel.Font, statusStyle);
         radio.ForeColor = hasLabelMismatch ? LabelMismatchColor : isSpecial ? ProgramSlotSpecialColor : SystemColors.ControlText;
         nameLabel.ForeColor = hasLabelMismatch ? LabelMismatchColor : isSpecial ? ProgramSlotSpecialColor : isSelected ? Color.Navy : SystemColors.ControlText;
         statusLabel.ForeColor = hasLabelMismatch ? LabelMismatchColor : isSpecial ? ProgramSlotSpecialColor : GetProgramSlotUiStateColor(_programSlotUiStates[slotIndex]);

@@ -44,7 +44,7 @@ namespace VisionPickPlace
             MigrateUiTextEntry("Control.lblAxisMax.Text", "三轴最大脉冲 X/Y/Z", "四轴最大脉冲 X/Y/Z/R", "Axis Max Pulses X/Y/Z", "Axis Max Pulses X/Y/Z/R");
             MigrateUiTextEntry("Control.checkBoxRAxisLimitEnabled.Text", "启用R轴限位(X3)", "启用R轴原点(X3)", "Enable R Limit (X3)", "Enable R home (X3)");
             MigrateUiTextEntry("Control.lblPulseEquivalent.Text", "脉冲当量(nm/pulse)", "脉冲长度(纳米)当量", "脉冲当量(nm/pulse)", "Pulse Length Equivalent (nm/pulse)");
-            MigrateUiTextEntry("脉冲当量(nm/pulse)", "脉冲当量(nm/pulse)", "脉冲长度(纳米)当量", "Pulse Equivalent (nm/pulse)", "Pulse Length Equivalent (nm/pulse)");
+            MigrateUiTextEntry("Control.lblPulseEquivalent.Text", "脉冲当量(nm/pulse)", "脉冲长度(纳米)当量", "Pulse Equivalent (nm/pulse)", "Pulse Length Equivalent (nm/pulse)");
             MigrateUiTextEntry("Control.btnProgramPointDownloadToMcu.Text", "下载MCU", "保存并下载", "Download MCU", "Save and Download");
             MigrateUiTextEntry("Control.btnProgramPointReadFromMcu.Text", "读取MCU", "从MCU读取", "Read MCU", "Load From MCU");
             MigrateUiTextEntry("Control.btnProgramReadFromMcu.Text", "读取", "从MCU读取", "Read", "Load From MCU");

@@ -212,6 +212,13 @@ public class MachineJobTests
             Click((Button)Field(form, "btnProgramMoveToSelectedPoint"));
             Pump(() => Axis(pos, "X") == 5000 && Axis(pos, "Y") == 3000 && Axis(pos, "Z") == 200 && Axis(pos, "R") == 0, 5000);
 
+            // A jog past zero shows the negative position the machine reports.
+            ((NumericUpDown)Field(jog, "nudStep")).Value = 6000;
+            Click((Button)Field(jog, "btnXMinus"));
+            Pump(() => Axis(pos, "X") == -1000, 5000);
+            Click((Button)Field(jog, "btnXPlus"));
+            Pump(() => Axis(pos, "X") == 5000, 5000);
+
             // A negative coordinate is refused and the machine stays where it is.
             SetPoint(form, grid, 0, "-100", "0", "0", "0");
             List<string> prompts = AnswerDialogs(() => Click((Button)Field(form, "btnProgramMoveToSelectedPoint")));

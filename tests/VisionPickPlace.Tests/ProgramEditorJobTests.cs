@@ -149,6 +149,12 @@ public class ProgramEditorJobTests
                 var ioCombo = (DataGridViewComboBoxCell)ParamValueCell(form, "io_index");
                 ioCombo.Value = ioCombo.Items[3];
 
+                // A bare number typed as the indexer's target shows as the motor it is sent as.
+                int indexerRow = Array.IndexOf(SequenceTypes(form), "RUN_INDEXER");
+                ParamsOf(sequence.Rows[indexerRow].Tag)["target"] = "3";
+                SelectRow(sequence, indexerRow);
+                Assert.Equal(Call(form, "GetMotorDisplayText", 3), ParamValueCell(form, "target").Value);
+
                 List<string> dialogs = AnswerDialogs(() => Click(Get<Button>(form, "btnProgramDownloadToMcu")));
                 Assert.Empty(dialogs);
                 Assert.Contains("已保存并下载到MCU", Status(form));

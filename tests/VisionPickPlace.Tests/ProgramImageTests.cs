@@ -77,6 +77,20 @@ public class ProgramImageTests
     }
 
     [Fact]
+    public void EveryShownOperationNameMapsBackToAnOperationType()
+    {
+        foreach (string table in new[] { "UiTextZh", "UiTextEn", "UiTextPt" })
+        {
+            var texts = (Dictionary<string, string>)typeof(MainForm).GetField(table, AnyMember).GetValue(null);
+            foreach (KeyValuePair<string, string> op in texts.Where(t => t.Key.StartsWith("ProgramOp.", StringComparison.Ordinal)))
+            {
+                string type = (string)Method("NormalizeProgramOperationType").Invoke(null, new object[] { op.Value });
+                Assert.True(texts.ContainsKey("ProgramOp." + type), $"{table} {op.Key} \"{op.Value}\" maps to {type}");
+            }
+        }
+    }
+
+    [Fact]
     public void EllipseRecordIsWrittenAndAcceptedAtThirtyTwoBytes()
     {
         MainForm form = CreateForm();

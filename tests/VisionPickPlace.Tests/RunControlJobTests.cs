@@ -89,6 +89,14 @@ public class RunControlJobTests
             Click(Btn(form, "btnOperationResume"));
             Pump(() => State(states, 0) == "Running", 5000);
 
+            // A pause the machine does not answer leaves the slot running.
+            TypeOnMachineConsole("mute on");
+            PumpFor(300);
+            Click(Btn(form, "btnOperationRunPauseResume"));
+            Assert.Equal("Running", State(states, 0));
+            TypeOnMachineConsole("mute off");
+            PumpFor(300);
+
             // The heartbeat never reports a slot stopped: the stop marks it, so it can run again.
             Click(Btn(form, "btnOperationHardStop"));
             Assert.Equal("已执行立刻停机，全部任务和电机已停止", StatusText(form));

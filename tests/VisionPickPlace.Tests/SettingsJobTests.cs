@@ -40,7 +40,9 @@ public class SettingsJobTests
             bool wasMultiAxis = multiAxis.Checked;
             Click(switchMode);
             Assert.Equal(!wasMultiAxis, multiAxis.Checked);
-            ((CheckBox)Field(form, "checkBoxVisionEnabled")).Checked = false;
+            ((CheckBox)Field(form, "checkBoxVisionEnabled")).Checked = true;
+            var axisMaxR = (TextBox)Field(form, "txtAxisMaxR");
+            axisMaxR.Text = "36000";
             startRate.Text = "1500";
             Call(form, "SelectXInputCombo", hardStop, 7u);
             hardStopType.SelectedIndex = 1;
@@ -58,6 +60,7 @@ public class SettingsJobTests
             // Spoil the screen, then read the machine's copy back.
             Click(switchMode);
             startRate.Text = "999";
+            axisMaxR.Text = "1";
             Call(form, "SelectXInputCombo", hardStop, uint.MaxValue);
             generalGrid.Rows[4].Cells[1].Value = "4321";
             Click((Button)Field(form, "btnReadMotorSpeedConfig"));
@@ -66,6 +69,9 @@ public class SettingsJobTests
                 && (uint)Call(form, "GetSelectedXInput", hardStop) == 7u
                 && hardStopType.SelectedIndex == 1
                 && Convert.ToString(generalGrid.Rows[4].Cells[1].Value) == "5000", 10000);
+            Assert.Equal("36000", axisMaxR.Text);
+            // Vision runs after the read when the machine has it on in interpolation mode.
+            Assert.Equal(multiAxis.Checked, (bool)Field(form, "_visionEnabled"));
         }
         finally
         {

@@ -134,6 +134,10 @@ public class VisionJobTests
             int x0 = Axis(pos, "X");
             int y0 = Axis(pos, "Y");
 
+            // Before any matrix is solved, testing one says so.
+            tabs.SelectedTab = (TabPage)Field(form, "tabpageW2M");
+            Assert.Equal(new[] { "矩阵未初始化" }, AnswerDialogs(() => Click(Btn(form, "btnTestMatrix"))).ToArray());
+
             // Six machine stops 1000 pulses apart; the part shows 100 px further per stop and
             // lies 10 world units further.
             var stops = new[] { (0, 0), (1, 0), (1, 1), (0, 1), (2, 1), (2, 0) };

@@ -60,6 +60,11 @@ public class VisionTests
         Assert.Equal(7.0, moved.OffsetX, 3);
         Assert.Equal(-4.0, moved.OffsetY, 3);
 
+        // A part a few pixels larger passes too.
+        Freeze(control, PartImage(100, 100, 124, 62));
+        Assert.True(control.TryGetRoiResult(RoiSourceMode.SavedRoi, rule, roiById, 1, out _, out RoiFeature larger, out msg), msg);
+        Assert.True(CvHelper.EvaluateRoiFeature(larger, rule), larger.FailReason);
+
         // A bigger part breaks the area and aspect bounds.
         Freeze(control, PartImage(100, 100, 150, 60));
         Assert.True(control.TryGetRoiResult(RoiSourceMode.SavedRoi, rule, roiById, 1, out _, out RoiFeature bigger, out msg), msg);
