@@ -445,8 +445,8 @@ namespace VisionPickPlace
 
                 systemConfigPayload = true;
                 // Payload 7 is versioned by length. 77 bytes is the oldest layout, 85 adds
-                // HomeInitR and RunEndR, 93 adds the R-axis maximum at 77..80, 97 adds reset rate and 101 adds
-                // the trailing R-angle value.
+                // HomeInitR and RunEndR, 93 adds the R-axis maximum after Z, 97 adds reset rate and
+                // 101 adds the trailing R-angle value.
                 bool hasRunEndConfig = payload.Length >= 85;
                 bool hasRAnglePulseEquivalent = payload.Length >= 93;
                 // With run-end config, AxisMax X/Y/Z starts at 65. Without it, there are 8 fewer
@@ -500,7 +500,7 @@ namespace VisionPickPlace
                     AxisMaxX = ParseUInt32Be(payload[axisMaxOffsetLegacy], payload[axisMaxOffsetLegacy + 1], payload[axisMaxOffsetLegacy + 2], payload[axisMaxOffsetLegacy + 3]),
                     AxisMaxY = ParseUInt32Be(payload[axisMaxOffsetLegacy + 4], payload[axisMaxOffsetLegacy + 5], payload[axisMaxOffsetLegacy + 6], payload[axisMaxOffsetLegacy + 7]),
                     AxisMaxZ = ParseUInt32Be(payload[axisMaxOffsetLegacy + 8], payload[axisMaxOffsetLegacy + 9], payload[axisMaxOffsetLegacy + 10], payload[axisMaxOffsetLegacy + 11]),
-                    AxisMaxR = hasRAnglePulseEquivalent ? ParseUInt32Be(payload[77], payload[78], payload[79], payload[80]) : 0,
+                    AxisMaxR = hasRAnglePulseEquivalent ? ParseUInt32Be(payload[axisMaxOffsetLegacy + 12], payload[axisMaxOffsetLegacy + 13], payload[axisMaxOffsetLegacy + 14], payload[axisMaxOffsetLegacy + 15]) : 0,
                     VisionEnabled = payload.Length > arcOffsetLegacy + 3 ? ParseUInt32Be(payload[arcOffsetLegacy], payload[arcOffsetLegacy + 1], payload[arcOffsetLegacy + 2], payload[arcOffsetLegacy + 3]) != 0 : false,
                     ArcAccelerationStepsPerS2 = payload.Length > pulseOffsetLegacy + 3 ? ParseUInt32Be(payload[pulseOffsetLegacy], payload[pulseOffsetLegacy + 1], payload[pulseOffsetLegacy + 2], payload[pulseOffsetLegacy + 3]) : 100000u,
                     PulseEquivalentNm = raPulseOffset >= 0 && payload.Length > raPulseOffset + 3 ? ParseUInt32Be(payload[raPulseOffset], payload[raPulseOffset + 1], payload[raPulseOffset + 2], payload[raPulseOffset + 3]) : 9375u,

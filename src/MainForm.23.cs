@@ -173,8 +173,8 @@ namespace VisionPickPlace
         /// initializer uses indexer assignment, so such a duplicate silently
         /// overwrites the earlier entry and throws nothing. "移动到XYZR" and "Move to XYZR" resolve to
         /// MOVE_XYZR. This means a MOVE_XYZ step, whose UI text is the same, comes back as
-        /// MOVE_XYZR when it is mapped by display name, and so does the Portuguese "Mover para XYZR".
-        /// RUN_INDEXER maps to itself, so the canonical spelling is also accepted as input.
+        /// MOVE_XYZR when it is mapped by display name, and so does the Portuguese "Mover para
+        /// XYZR". RUN_INDEXER maps to itself, so the canonical spelling is also accepted as input.
         /// </summary>
         private static readonly Dictionary<string, string> ProgramOperationDisplayNameToType =
             new(StringComparer.OrdinalIgnoreCase)

@@ -441,7 +441,7 @@ namespace VisionPickPlace
                 MessageBox.Show("No valid vision coordinate");
                 return;
             }
-            if (affineData?.affineMatrixVtoW == null)
+            if (affineData.affineMatrixVtoW == null)
             {
                 MessageBox.Show("矩阵未初始化");
                 return;
@@ -457,7 +457,7 @@ namespace VisionPickPlace
                 MessageBox.Show("No valid vision coordinate");
                 return;
             }
-            if (affineData?.affineMatrixVtoM == null)
+            if (affineData.affineMatrixVtoM == null)
             {
                 MessageBox.Show("矩阵未初始化");
                 return;
@@ -468,7 +468,7 @@ namespace VisionPickPlace
 
         private void TestMatrixW2M()
         {
-            if (affineData?.affineMatrixWtoM == null)
+            if (affineData.affineMatrixWtoM == null)
             {
                 MessageBox.Show("矩阵未初始化");
                 return;

@@ -172,9 +172,9 @@ namespace VisionPickPlace
 
                 selector.AutoSize = true;
                 selector.Text = IsProgramTestSlot(i) ? T("Program.InstructionTestShort") : i.ToString(CultureInfo.InvariantCulture);
-                // Centres the radio button in its cell using its preferred width, on the row at y 18
-                // above the name and status rows. If the button is wider than the cell, it starts
-                // at the cell's left edge.
+                // Centres the radio button in its cell using its preferred width, on the row at
+                // y 18 above the name and status rows. If the button is wider than the cell, it
+                // starts at the cell's left edge.
                 selector.Location = new Point(startX + Math.Max(0, (cellWidth - selector.PreferredSize.Width) / 2), 18);
 
                 // The name and status rows are each 14 px high and sit at fixed y offsets of 36

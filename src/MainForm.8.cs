@@ -23,11 +23,14 @@ namespace VisionPickPlace
         {
             string json = File.ReadAllText(filePath);
             using JsonDocument document = JsonDocument.Parse(json);
+            // Group and name keys match the properties whatever their letter case, as the
+            // section lookup below does.
+            var options = new JsonSerializerOptions { PropertyNameCaseInsensitive = true };
             if (TryGetJsonProperty(document.RootElement, "DisplayNames", out JsonElement displayNames)
                 && displayNames.ValueKind != JsonValueKind.Null
                 && displayNames.ValueKind != JsonValueKind.Undefined)
             {
-                return JsonSerializer.Deserialize<DisplayNameConfig>(displayNames.GetRawText(), new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+                return JsonSerializer.Deserialize<DisplayNameConfig>(displayNames.GetRawText(), options);
             }
 
             if (TryGetJsonProperty(document.RootElement, "X", out _)
@@ -36,7 +39,7 @@ namespace VisionPickPlace
                 || TryGetJsonProperty(document.RootElement, "Programs", out _)
                 || TryGetJsonProperty(document.RootElement, "Variables", out _))
             {
-                return JsonSerializer.Deserialize<DisplayNameConfig>(json, new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+                return JsonSerializer.Deserialize<DisplayNameConfig>(json, options);
             }
 
             return null;
