@@ -1,7 +1,0 @@
-using System.Windows.Forms;
-
-namespace VisionPickPlace;
-
-partial class MainForm
-{
-}
