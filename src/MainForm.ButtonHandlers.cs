@@ -435,7 +435,7 @@ namespace VisionPickPlace
             // integers (1 + 4 × 4).
             byte[] data = new byte[17];
             int off = 0;
-            data[off++] = HEARTBEAT_LCM_INFO_ALT_LEGACY_OFFSET;
+            data[off++] = 0x0F;
             WriteInt32BE(data, ref off, x);
             WriteInt32BE(data, ref off, y);
             WriteInt32BE(data, ref off, z);

@@ -319,7 +319,7 @@ namespace VisionPickPlace
                 byte kind = payload[0];
                 if (kind != 6 && kind != 7 &&
                     kind != 9 && kind != 10 &&
-                    kind != 11 && kind != HEARTBEAT_AXIS_LEGACY_BYTES &&
+                    kind != 11 && kind != 12 &&
                     kind != 13)
                 {
                     return;
@@ -350,7 +350,7 @@ namespace VisionPickPlace
                 return;
             }
 
-            if (cmd == HEARTBEAT_AXIS_LEGACY_BYTES)
+            if (cmd == 12)
             {
                 HandleRoiOffsetRequestFromMcu(payload);
                 return;
@@ -417,8 +417,8 @@ namespace VisionPickPlace
             try
             {
                 // === 你已经定死的条件 ===
-                int W = ROI_OFFSET_MAX_WAIT_MS;
-                int H = CMD_TIMEOUT_MS;
+                int W = 3000;
+                int H = 2000;
                 const int cols = 11;       // 列数
                 const int rows = 8;       // 行数
                 const int chessSize = 240;

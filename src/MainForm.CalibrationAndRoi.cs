@@ -124,7 +124,7 @@ namespace VisionPickPlace
             // 9 bytes = one leading byte + two big-endian Int32 targets (X, then Y).
             byte[] moveData = new byte[9];
             int idx = 0;
-            moveData[idx++] = HEARTBEAT_LCM_INFO_ALT_LEGACY_OFFSET;
+            moveData[idx++] = 0x0F;
             WriteInt32BE(moveData, ref idx, targetMxPulse);
             WriteInt32BE(moveData, ref idx, targetMyPulse);
 

@@ -186,11 +186,11 @@ namespace VisionPickPlace
             groupBox1.Height = Math.Max(groupBox1.Height, 108);
             btnTaskPageMultiAxisReset.Visible = true;
             btnTaskPageSystemReset.Visible = true;
-            btnTaskPageMultiAxisReset.SetBounds(HEARTBEAT_AXIS_LEGACY_BYTES, 28, halfWidth, StartupLoadProgramProgressStart);
-            btnTaskPageSystemReset.SetBounds(HEARTBEAT_AXIS_LEGACY_BYTES + halfWidth + 8, 28, halfWidth, StartupLoadProgramProgressStart);
+            btnTaskPageMultiAxisReset.SetBounds(12, 28, halfWidth, 30);
+            btnTaskPageSystemReset.SetBounds(12 + halfWidth + 8, 28, halfWidth, 30);
             btnOpenOperationPanel.Text = T("Control.btnOpenOperationPanel.Text");
             btnOpenOperationPanel.Visible = true;
-            btnOpenOperationPanel.SetBounds(HEARTBEAT_AXIS_LEGACY_BYTES, 66, width, StartupLoadProgramProgressStart);
+            btnOpenOperationPanel.SetBounds(12, 66, width, 30);
         }
 
         private void ApplyOperationPanelButtonText()
@@ -446,7 +446,7 @@ namespace VisionPickPlace
 
                 output = process.StandardOutput.ReadToEnd();
                 _ = process.StandardError.ReadToEnd();
-                if (!process.WaitForExit(ROI_OFFSET_SEND_TIMEOUT_MS))
+                if (!process.WaitForExit(1500))
                 {
                     try { process.Kill(); } catch { }
                     return false;

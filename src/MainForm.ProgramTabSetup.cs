@@ -292,7 +292,7 @@ public partial class MainForm : Form
                 Name = $"colGlobalVariable{i}",
                 HeaderText = $"V{i}",
                 SortMode = DataGridViewColumnSortMode.NotSortable,
-                MinimumWidth = HEARTBEAT_LCM_INFO_OFFSET
+                MinimumWidth = 32
             };
             column.HeaderCell.ToolTipText = GetProgramVariableDisplayText(i);
             dgvGlobalVariables.Columns.Add(column);
