@@ -568,7 +568,7 @@ namespace VisionPickPlace
             HideTestPrecisionResultStatus();
             // RUN_ALL takes one argument byte. This handler sends 1, while the single-run handler
             // sends 0 through the same command.
-            byte[] arg = new byte[] { 1 };
+            byte[] arg = new byte[] { PROGRAM_RUN_ALL_MODE_CONTINUOUS };
             bool ok = SendProgramControlCommand(CMD_ID_LONG.HOST_CMD_PROGRAM_RUN_ALL, arg, CMD_TIMEOUT_MS);
             if (!ok && !IsLastCommandDenied() && HasRunnableProgramSlots())
             {
@@ -605,7 +605,7 @@ namespace VisionPickPlace
                 return;
             }
             HideTestPrecisionResultStatus();
-            byte[] arg = new byte[] { 0 };
+            byte[] arg = new byte[] { PROGRAM_RUN_ALL_MODE_SINGLE };
             bool ok = SendProgramControlCommand(CMD_ID_LONG.HOST_CMD_PROGRAM_RUN_ALL, arg, CMD_TIMEOUT_MS);
             if (!ok && !IsLastCommandDenied() && HasRunnableProgramSlots())
             {
@@ -634,7 +634,7 @@ namespace VisionPickPlace
             // which slots are empty.
             SaveActiveProgramSlotFromUi();
             int changedCount = 0;
-            for (int slot = 0; slot < 10; slot++)
+            for (int slot = 0; slot < SystemProgramSlotCount; slot++)
             {
                 if (IsProgramSlotEmpty(_programSlots[slot]))
                 {
@@ -653,7 +653,7 @@ namespace VisionPickPlace
         {
             // Also saves the active slot first, so an edited but unsaved slot counts as runnable.
             SaveActiveProgramSlotFromUi();
-            for (int slot = 0; slot < 10; slot++)
+            for (int slot = 0; slot < SystemProgramSlotCount; slot++)
             {
                 if (!IsProgramSlotEmpty(_programSlots[slot]))
                 {
@@ -732,7 +732,7 @@ namespace VisionPickPlace
         private int MarkPausedProgramSlotsRunning()
         {
             int changedCount = 0;
-            for (int slot = 0; slot < 10; slot++)
+            for (int slot = 0; slot < SystemProgramSlotCount; slot++)
             {
                 if (_programSlotUiStates[slot] == ProgramSlotUiState.Paused)
                 {
@@ -746,7 +746,7 @@ namespace VisionPickPlace
         private int MarkRunningProgramSlotsPaused()
         {
             int changedCount = 0;
-            for (int slot = 0; slot < 10; slot++)
+            for (int slot = 0; slot < SystemProgramSlotCount; slot++)
             {
                 if (_programSlotUiStates[slot] == ProgramSlotUiState.Running)
                 {
@@ -771,12 +771,12 @@ namespace VisionPickPlace
             // This one button covers three actions: resume if any slot is paused, else buffered
             // pause if any slot is running, else run. Paused is checked first, so a mix of paused
             // and running slots resumes.
-            if (_programSlotUiStates.Take(10).Any(s => s == ProgramSlotUiState.Paused))
+            if (_programSlotUiStates.Take(SystemProgramSlotCount).Any(s => s == ProgramSlotUiState.Paused))
             {
                 btnPhysicalResumeClick();
                 return;
             }
-            if (_programSlotUiStates.Take(10).Any(s => s == ProgramSlotUiState.Running))
+            if (_programSlotUiStates.Take(SystemProgramSlotCount).Any(s => s == ProgramSlotUiState.Running))
             {
                 // The pause marks the running slots paused only when the MCU accepts it.
                 btnSystemSoftPauseClick();
@@ -787,12 +787,12 @@ namespace VisionPickPlace
 
         private void btnPhysicalRunPauseResumeClick()
         {
-            if (_programSlotUiStates.Take(10).Any(s => s == ProgramSlotUiState.Paused))
+            if (_programSlotUiStates.Take(SystemProgramSlotCount).Any(s => s == ProgramSlotUiState.Paused))
             {
                 btnPhysicalResumeClick();
                 return;
             }
-            if (_programSlotUiStates.Take(10).Any(s => s == ProgramSlotUiState.Running))
+            if (_programSlotUiStates.Take(SystemProgramSlotCount).Any(s => s == ProgramSlotUiState.Running))
             {
                 btnSystemHardPauseClick();
                 return;

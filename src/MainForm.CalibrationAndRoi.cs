@@ -919,8 +919,8 @@ namespace VisionPickPlace
             // [0]=1, [1]=1, [2..5]requestedRoiId, [6..9]roiId, [10..13]dx, [14..17]dy, [18..21]dAngle*10
             byte[] data = new byte[22];
             int idx = 0;
-            data[idx++] = 0x01;
-            data[idx++] = 1;
+            data[idx++] = ROI_OFFSET_RECORD_TYPE;
+            data[idx++] = ROI_OFFSET_RECORD_TOTAL_COUNT;
             WriteInt32BE(data, ref idx, requestedRoiId);
             WriteInt32BE(data, ref idx, roiId);
             WriteInt32BE(data, ref idx, dxPulse);
@@ -946,8 +946,8 @@ namespace VisionPickPlace
                 return false;
             }
 
-            int dxPulse = PixelOffsetToPulse(feature.OffsetX, 1);
-            int dyPulse = PixelOffsetToPulse(feature.OffsetY, 1);
+            int dxPulse = PixelOffsetToPulse(feature.OffsetX, ROI_OFFSET_SIGN_X);
+            int dyPulse = PixelOffsetToPulse(feature.OffsetY, ROI_OFFSET_SIGN_Y);
             // The angle is sent in tenths of a degree with banker's rounding. Example: -3.47°
             // gives -34.7, which becomes -35, and 1.25° gives 12.5, which becomes 12.
             int dAngleX10 = ClampToInt32((long)Math.Round(feature.AngleOffset * 10.0));

@@ -33,18 +33,18 @@ namespace VisionPickPlace
         private BindingSource bsRoi = new BindingSource();
         private BindingSource bsRule = new BindingSource();
         private MachinePosition machinePos = new MachinePosition();
-        private readonly byte[] heartbeatYBytes = new byte[8];
-        private readonly byte[] heartbeatXBytes = new byte[8];
+        private readonly byte[] heartbeatYBytes = new byte[HEARTBEAT_IO_GROUP_BYTES];
+        private readonly byte[] heartbeatXBytes = new byte[HEARTBEAT_IO_GROUP_BYTES];
         private DateTime lastHeartbeatLocalTime = DateTime.MinValue;
-        private readonly Button[] yStateButtons = new Button[24];
-        private readonly bool[] yStateButtonActive = new bool[24];
-        private readonly CheckBox[] xStateCheckBoxes = new CheckBox[40];
-        private readonly Button[] motorStateButtons = new Button[8];
-        private readonly bool[] motorStateButtonActive = new bool[8];
+        private readonly Button[] yStateButtons = new Button[Y_IO_STATUS_COUNT];
+        private readonly bool[] yStateButtonActive = new bool[Y_IO_STATUS_COUNT];
+        private readonly CheckBox[] xStateCheckBoxes = new CheckBox[X_IO_STATUS_COUNT];
+        private readonly Button[] motorStateButtons = new Button[DisplayMotorNameCount];
+        private readonly bool[] motorStateButtonActive = new bool[DisplayMotorNameCount];
         private PixelPulseRatioConfig pixelPulseRatio = PixelPulseRatioConfig.CreateDefault();
         private DisplayNameConfig displayNames = DisplayNameConfig.CreateDefault();
         private Dictionary<string, UiTextEntry> uiTextResources = new(StringComparer.Ordinal);
-        private readonly List<ProgramSlotModel> _programSlots = Enumerable.Range(0, 11)
+        private readonly List<ProgramSlotModel> _programSlots = Enumerable.Range(0, ProgramSlotCount)
             .Select(_ => CreateDefaultProgramSlotModel())
             .ToList();
         private readonly List<ProgramPointFileItem> _programPoints = new();
@@ -52,10 +52,10 @@ namespace VisionPickPlace
         private readonly HashSet<int> _programLabelMismatchSlots = new();
         private readonly Dictionary<int, HashSet<int>> _programLabelMismatchRowsBySlot = new();
         private readonly HashSet<int> _programPointLabelMismatchRows = new();
-        private readonly RadioButton[] _programSelectors = new RadioButton[11];
-        private readonly System.Windows.Forms.Label[] _programSelectorNameLabels = new System.Windows.Forms.Label[11];
-        private readonly System.Windows.Forms.Label[] _programSelectorStatusLabels = new System.Windows.Forms.Label[11];
-        private readonly ProgramSlotUiState[] _programSlotUiStates = new ProgramSlotUiState[11];
+        private readonly RadioButton[] _programSelectors = new RadioButton[ProgramSlotCount];
+        private readonly System.Windows.Forms.Label[] _programSelectorNameLabels = new System.Windows.Forms.Label[ProgramSlotCount];
+        private readonly System.Windows.Forms.Label[] _programSelectorStatusLabels = new System.Windows.Forms.Label[ProgramSlotCount];
+        private readonly ProgramSlotUiState[] _programSlotUiStates = new ProgramSlotUiState[ProgramSlotCount];
         private readonly Dictionary<byte, ushort> _taskStackBaselineFreeWords = new();
         private string _lastVisionInitError = string.Empty;
 
@@ -242,7 +242,7 @@ namespace VisionPickPlace
 
             for (int i = 0; i < combos.Length; i++)
             {
-                FillPhysicalButtonTypeCombo(combos[i], 0, IsMomentaryOnlyPhysicalButtonIndex(i));
+                FillPhysicalButtonTypeCombo(combos[i], PhysicalButtonTypeMomentary, IsMomentaryOnlyPhysicalButtonIndex(i));
             }
         }
 
@@ -287,7 +287,7 @@ namespace VisionPickPlace
                 combo.Items.Add(T("PhysicalButtonType.Hold"));
             }
 
-            SelectPhysicalButtonTypeCombo(combo, lockedToMomentary ? 0 : selectedType);
+            SelectPhysicalButtonTypeCombo(combo, lockedToMomentary ? PhysicalButtonTypeMomentary : selectedType);
             combo.Enabled = !lockedToMomentary;
             combo.TabStop = !lockedToMomentary;
         }
@@ -297,18 +297,18 @@ namespace VisionPickPlace
             if (combo == null)
                 return;
 
-            int index = type == 1 && combo.Items.Count > 1 ? 1 : 0;
+            int index = type == PhysicalButtonTypeHold && combo.Items.Count > 1 ? 1 : 0;
             combo.SelectedIndex = index;
         }
 
         private static uint GetSelectedPhysicalButtonType(ComboBox? combo)
         {
-            return combo?.SelectedIndex == 1 ? 1u : 0u;
+            return combo?.SelectedIndex == 1 ? PhysicalButtonTypeHold : PhysicalButtonTypeMomentary;
         }
         private static bool PhysicalButtonTypeComboEquals(ComboBox? combo, uint expected)
         {
             uint actualType = GetSelectedPhysicalButtonType(combo);
-            uint expectedType = expected == 1 ? 1u : 0u;
+            uint expectedType = expected == PhysicalButtonTypeHold ? PhysicalButtonTypeHold : PhysicalButtonTypeMomentary;
             return actualType == expectedType;
         }
         private static string GetApplicationDisplayVersion()
@@ -467,8 +467,8 @@ namespace VisionPickPlace
             {
                 _generalMotorSettingsGrid.Rows.Add(
                     GetMotorDisplayText(axis),
-                    4000u.ToString(CultureInfo.InvariantCulture),
-                    FormatMotorDivider(4000u));
+                    MotorDefaultRateHz.ToString(CultureInfo.InvariantCulture),
+                    FormatMotorDivider(MotorDefaultRateHz));
             }
             _groupBoxGeneralMotorSettings.Controls.Add(_generalMotorSettingsGrid);
 
@@ -478,8 +478,8 @@ namespace VisionPickPlace
             {
                 _multiAxisAuxMotorSettingsGrid.Rows.Add(
                     GetMotorDisplayText(axis),
-                    4000u.ToString(CultureInfo.InvariantCulture),
-                    FormatMotorDivider(4000u));
+                    MotorDefaultRateHz.ToString(CultureInfo.InvariantCulture),
+                    FormatMotorDivider(MotorDefaultRateHz));
             }
             _groupBoxMultiAxisAuxMotorSettings.Controls.Add(_multiAxisAuxMotorSettingsGrid);
 

@@ -46,9 +46,9 @@ namespace VisionPickPlace
 
         private void WireProgramSlotNameLabelEvents()
         {
-            // The bound of 11 matches the eleven array entries filled in
+            // ProgramSlotCount matches the eleven array entries filled in
             // InitializeProgramSlotSelectorLabelReferences.
-            for (int i = 0; i < 11; i++)
+            for (int i = 0; i < ProgramSlotCount; i++)
             {
                 Label? label = _programSelectorNameLabels[i];
                 if (label == null)
@@ -805,13 +805,12 @@ namespace VisionPickPlace
                 if (!config.X.ContainsKey($"X{i}")) config.X.Add($"X{i}", string.Empty);
             }
 
-            // Y and M use fixed counts of 24 and 8, unlike X, Programs and Variables.
-            for (int i = 0; i < 24; i++)
+            for (int i = 0; i < Y_IO_STATUS_COUNT; i++)
             {
                 if (!config.Y.ContainsKey($"Y{i}")) config.Y.Add($"Y{i}", string.Empty);
             }
 
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < DisplayMotorNameCount; i++)
             {
                 if (!config.M.ContainsKey($"M{i}")) config.M.Add($"M{i}", string.Empty);
             }

@@ -104,7 +104,7 @@ public partial class MainForm : Form
     {
         // The fallback of 4000 Hz is used whenever the UI value is missing or invalid. No error is
         // reported in that case.
-        return TryGetMotorDefaultRateFromUi(motorIndex, out uint rateHz) ? rateHz : 4000u;
+        return TryGetMotorDefaultRateFromUi(motorIndex, out uint rateHz) ? rateHz : MotorDefaultRateHz;
     }
 
     private bool RunMotorDefaultTest(int motorIndex)
@@ -318,7 +318,7 @@ public partial class MainForm : Form
 
         // Command 0x1B uses a sub-command in byte 0: 0x00 reads, 0x01 writes one variable, and
         // 0x02 clears all.
-        byte[] payload = [0x00];
+        byte[] payload = [GlobalVariableDebugReadAction];
         bool ok = serial.SendCommandSync(0x1B, payload, CMD_TIMEOUT_SET_CONFIG_MS);
         if (!ok)
         {
@@ -396,7 +396,7 @@ public partial class MainForm : Form
         byte[] payload = new byte[6];
         int offset = 0;
         // Write payload layout: [0x01][variable index][value as big-endian uint32].
-        payload[offset++] = 0x01;
+        payload[offset++] = GlobalVariableDebugWriteAction;
         payload[offset++] = (byte)current.ColumnIndex;
         WriteUInt32BE(payload, ref offset, value);
 
@@ -419,7 +419,7 @@ public partial class MainForm : Form
             return false;
         }
 
-        byte[] payload = [0x02];
+        byte[] payload = [GlobalVariableDebugClearAction];
         bool ok = serial.SendCommandSync(0x1B, payload, CMD_TIMEOUT_SET_CONFIG_MS);
         if (!ok)
         {
@@ -471,7 +471,7 @@ public partial class MainForm : Form
 
         // Rows 0–10 are the eleven program slots, with slot 10 being the test slot. Row 11 is the
         // global point table. Other code indexes rows by these positions.
-        for (int slot = 0; slot < 11; slot++)
+        for (int slot = 0; slot < ProgramSlotCount; slot++)
         {
             dgvProgramUsage.Rows.Add(
                 GetProgramSlotKeyText(slot),
@@ -493,7 +493,7 @@ public partial class MainForm : Form
         string status, Color foreColor)
     {
         // Only program-slot rows 0–10 are written here. Row 11 is handled by SetPointUsageGridRow.
-        if (dgvProgramUsage == null || slotIndex < 0 || slotIndex >= 11)
+        if (dgvProgramUsage == null || slotIndex < 0 || slotIndex >= ProgramSlotCount)
         {
             return;
         }
@@ -516,7 +516,7 @@ public partial class MainForm : Form
         }
 
         EnsureProgramUsageGridRows();
-        DataGridViewRow row = dgvProgramUsage.Rows[11];
+        DataGridViewRow row = dgvProgramUsage.Rows[ProgramSlotCount];
         row.Cells["colUsageSlot"].Value = T("ProgramUsage.PointTable");
         row.Cells["colUsageName"].Value = T("ProgramUsage.GlobalPointTable");
         // A single number is shown when the local and controller sizes agree. Otherwise both
@@ -538,7 +538,7 @@ public partial class MainForm : Form
 
         // Missing slot rows are refilled in order, and then the point-table row is appended once.
         // This guarantees that Rows[11] exists for the callers.
-        while (dgvProgramUsage.Rows.Count < 11)
+        while (dgvProgramUsage.Rows.Count < ProgramSlotCount)
         {
             int slot = dgvProgramUsage.Rows.Count;
             dgvProgramUsage.Rows.Add(
@@ -549,7 +549,7 @@ public partial class MainForm : Form
                 T("ProgramUsage.Local"));
         }
 
-        if (dgvProgramUsage.Rows.Count == 11)
+        if (dgvProgramUsage.Rows.Count == ProgramSlotCount)
         {
             dgvProgramUsage.Rows.Add(
                 T("ProgramUsage.PointTable"),
@@ -633,14 +633,14 @@ public partial class MainForm : Form
         _programSelectors[7] = rbProgram7;
         _programSelectors[8] = rbProgram8;
         _programSelectors[9] = rbProgram9;
-        _programSelectors[10] = rbProgramTest;
+        _programSelectors[ProgramTestSlotIndex] = rbProgramTest;
         InitializeProgramSlotSelectorLabelReferences();
         EnsureProgramSlotSelectorLabels();
         WireProgramSlotNameLabelEvents();
         LayoutProgramSlotSelectorVisuals();
         groupBoxSelectProgram.Resize += (_, _) => LayoutProgramSlotSelectorVisuals();
 
-        for (int i = 0; i < 11; i++)
+        for (int i = 0; i < ProgramSlotCount; i++)
         {
             // The loop index is copied into a local so that each lambda captures its own slot
             // number.
@@ -663,7 +663,7 @@ public partial class MainForm : Form
         }
 
         ResetAllProgramSlotUiStatesFromContent();
-        for (int i = 0; i < 11; i++)
+        for (int i = 0; i < ProgramSlotCount; i++)
         {
             UpdateProgramSlotSelectorEmphasis(i);
         }
