@@ -62,12 +62,9 @@ namespace VisionPickPlace
             }
             UserVisionControl.ShowBaseRoiRect(roiRect);
 
-            Rectangle resultRect;
-            RoiFeature feature;
-            string message;
             // GetRoiRectById is passed as a delegate, so the saved rectangle is looked up by the
             // vision control rather than taken from roiRect.
-            if (!UserVisionControl.TryGetRoiResult(RoiSourceMode.SavedRoi, baseRoi.Rule, GetRoiRectById, roiId, out resultRect, out feature, out message))
+            if (!UserVisionControl.TryGetRoiResult(RoiSourceMode.SavedRoi, baseRoi.Rule, GetRoiRectById, roiId, out Rectangle resultRect, out RoiFeature feature, out string message))
             {
                 errorMessage = message;
                 if (showUiMessage)
@@ -113,11 +110,8 @@ namespace VisionPickPlace
         /// </summary>
         private bool EvaluateRoiById(int roiId, int requestedRoiId = 0, bool showUiMessage = true, bool sendToMcu = false)
         {
-            VisionROIDefine baseRoi;
-            RoiFeature currentFeature;
-            string errorMessage;
             // Nothing is sent to the MCU unless evaluation fully passes.
-            if (!TryEvaluateRoiFeatureById(roiId, showUiMessage, out baseRoi, out currentFeature, out errorMessage))
+            if (!TryEvaluateRoiFeatureById(roiId, showUiMessage, out VisionROIDefine baseRoi, out RoiFeature currentFeature, out string errorMessage))
             {
                 return false;
             }
@@ -153,10 +147,7 @@ namespace VisionPickPlace
                 return;
             }
 
-            Rectangle screenRect;
-            RoiFeature currentFeature;
-            string errorMessage;
-            if (!UserVisionControl.TryGetCurrentRoiResult(out screenRect, out currentFeature, out errorMessage))
+            if (!UserVisionControl.TryGetCurrentRoiResult(out Rectangle screenRect, out RoiFeature currentFeature, out string errorMessage))
             {
                 MessageBox.Show(errorMessage, "设置为当前ROI", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
@@ -407,7 +398,7 @@ namespace VisionPickPlace
         /// </summary>
         private void btnProgramMoveToSelectedPointClick()
         {
-            if ((object)dgvProgramPoints.CurrentCell == null)
+            if (dgvProgramPoints.CurrentCell == null)
             {
                 MessageBox.Show("请先选择一个任务点");
                 return;
@@ -423,8 +414,7 @@ namespace VisionPickPlace
             int z = ParseProgramPointCell(row.Cells[colProgramPointZ.Name].Value);
             int r = ParseProgramPointCell(row.Cells[colProgramPointR.Name].Value);
 
-            string warning;
-            if (!TryValidateProgramPointCoordinates(x, y, z, r, rowIndex, out warning))
+            if (!TryValidateProgramPointCoordinates(x, y, z, r, rowIndex, out string warning))
             {
                 MessageBox.Show(warning);
                 SetStatus(warning);

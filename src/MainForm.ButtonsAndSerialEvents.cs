@@ -73,7 +73,7 @@ namespace VisionPickPlace
 
             // 强转为 Button 类型，确保是按钮
             var btn = controls[0] as Button ;
-            if (btn == null || btn == null)
+            if (btn == null)
                 throw new InvalidOperationException($"Error: Control '{buttonName}' is not a Button.");
 
             // 注册按钮点击处理字典（只注册一次）

@@ -297,8 +297,7 @@ namespace VisionPickPlace
             if (combo == null)
                 return;
 
-            int index = type == PhysicalButtonTypeHold && combo.Items.Count > 1 ? 1 : 0;
-            combo.SelectedIndex = index;
+            combo.SelectedIndex = type == PhysicalButtonTypeHold && combo.Items.Count > 1 ? 1 : 0;
         }
 
         private static uint GetSelectedPhysicalButtonType(ComboBox? combo)

@@ -117,8 +117,7 @@ public partial class MainForm : Form
             return false;
         }
 
-        uint rateHz;
-        if (!TryGetMotorDefaultRateFromUi(motorIndex, out rateHz))
+        if (!TryGetMotorDefaultRateFromUi(motorIndex, out uint rateHz))
         {
             MessageBox.Show($"M{motorIndex} 默认速度必须在 1-{ProgramRunMotorMaxSpeedHz} Hz 之间");
             return false;
