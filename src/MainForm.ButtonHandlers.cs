@@ -809,17 +809,17 @@ namespace VisionPickPlace
         {
             if (btnOperationHardStopReset != null)
             {
-                btnOperationHardStopReset.MouseDown -= lblPhysicalHardStopResetButton_MouseDown;
-                btnOperationHardStopReset.MouseUp -= lblPhysicalHardStopResetButton_MouseUp;
-                btnOperationHardStopReset.MouseDown += lblPhysicalHardStopResetButton_MouseDown;
-                btnOperationHardStopReset.MouseUp += lblPhysicalHardStopResetButton_MouseUp;
+                btnOperationHardStopReset.MouseDown -= btnOperationHardStopReset_MouseDown;
+                btnOperationHardStopReset.MouseUp -= btnOperationHardStopReset_MouseUp;
+                btnOperationHardStopReset.MouseDown += btnOperationHardStopReset_MouseDown;
+                btnOperationHardStopReset.MouseUp += btnOperationHardStopReset_MouseUp;
             }
             if (btnOperationHardPauseResume != null)
             {
-                btnOperationHardPauseResume.MouseDown -= lblPhysicalHardPauseResumeButton_MouseDown;
-                btnOperationHardPauseResume.MouseUp -= lblPhysicalHardPauseResumeButton_MouseUp;
-                btnOperationHardPauseResume.MouseDown += lblPhysicalHardPauseResumeButton_MouseDown;
-                btnOperationHardPauseResume.MouseUp += lblPhysicalHardPauseResumeButton_MouseUp;
+                btnOperationHardPauseResume.MouseDown -= btnOperationHardPauseResume_MouseDown;
+                btnOperationHardPauseResume.MouseUp -= btnOperationHardPauseResume_MouseUp;
+                btnOperationHardPauseResume.MouseDown += btnOperationHardPauseResume_MouseDown;
+                btnOperationHardPauseResume.MouseUp += btnOperationHardPauseResume_MouseUp;
             }
         }
 
@@ -827,7 +827,7 @@ namespace VisionPickPlace
         /// Pressing the button gives a hard stop and releasing it gives a system reset, so one
         /// click always does both in that order.
         /// </summary>
-        private void lblPhysicalHardStopResetButton_MouseDown(object sender, MouseEventArgs e)
+        private void btnOperationHardStopReset_MouseDown(object sender, MouseEventArgs e)
         {
             if (e.Button != MouseButtons.Left)
             {
@@ -842,7 +842,7 @@ namespace VisionPickPlace
             MarkAllProgramSlotsStopped();
         }
 
-        private async void lblPhysicalHardStopResetButton_MouseUp(object sender, MouseEventArgs e)
+        private async void btnOperationHardStopReset_MouseUp(object sender, MouseEventArgs e)
         {
             if (e.Button != MouseButtons.Left)
             {
@@ -855,7 +855,7 @@ namespace VisionPickPlace
             await SendSystemResetAndRestartHostAsync("系统复位");
         }
 
-        private void lblPhysicalHardPauseResumeButton_MouseDown(object sender, MouseEventArgs e)
+        private void btnOperationHardPauseResume_MouseDown(object sender, MouseEventArgs e)
         {
             if (e.Button != MouseButtons.Left)
             {
@@ -870,7 +870,7 @@ namespace VisionPickPlace
             btnSystemHardPauseClick();
         }
 
-        private void lblPhysicalHardPauseResumeButton_MouseUp(object sender, MouseEventArgs e)
+        private void btnOperationHardPauseResume_MouseUp(object sender, MouseEventArgs e)
         {
             if (e.Button != MouseButtons.Left)
             {
