@@ -45,13 +45,13 @@ namespace VisionPickPlace
             if (btnProgramDownloadToMcu != null) btnProgramDownloadToMcu.Enabled = !busy;
             if (btnProgramReadAllFromMcu != null) btnProgramReadAllFromMcu.Enabled = !busy;
             if (btnProgramUsageStatFromMcu != null) btnProgramUsageStatFromMcu.Enabled = !busy;
-            if (busy) SetStatus($"任务传输中... 当前槽位 {_activeProgramIndex + 1}/{11}");
+            if (busy) SetStatus($"任务传输中... 当前槽位 {_activeProgramIndex + 1}/{ProgramSlotCount}");
         }
 
         private void UpdateProgramUsageMonitor()
         {
             var points = GetProgramPointSnapshotForUsage();
-            for (var slotIndex = 0; slotIndex < 11; slotIndex++)
+            for (var slotIndex = 0; slotIndex < ProgramSlotCount; slotIndex++)
             {
                 // The active slot comes from the grid because its edits may not yet be in
                 // _programSlots.
@@ -108,7 +108,7 @@ namespace VisionPickPlace
                 var usedTaskBytes = 0;
                 var validSlotCount = 0;
                 var emptySlotCount = 0;
-                for (var slotIndex = 0; slotIndex < 11; slotIndex++)
+                for (var slotIndex = 0; slotIndex < ProgramSlotCount; slotIndex++)
                 {
                     SetStatus($"MCU任务空间统计: {GetProgramSlotStatusName(slotIndex)}");
                     // Any read failure, including a timeout or a bad reply, is counted and shown
@@ -250,7 +250,7 @@ namespace VisionPickPlace
                 }
             }
 
-            programBytes = ProgramVariableCount + program.Count;
+            programBytes = ProgramOpFlashHeaderSize + program.Count;
             error = string.Empty;
             return true;
         }
@@ -300,12 +300,12 @@ namespace VisionPickPlace
             var xText = txtAxisMaxX.Text.Trim();
             var yText = txtAxisMaxY.Text.Trim();
             var zText = txtAxisMaxZ.Text.Trim();
-            // If all three fields are blank, X and Y default to 31360 and Z to DefaultAxisMaxZ. If
-            // only some are blank, the empty ones fail to parse and the whole read fails.
+            // If all three fields are blank, the default axis maxima are used. If only some are
+            // blank, the empty ones fail to parse and the whole read fails.
             if (xText.Length == 0 && yText.Length == 0 && zText.Length == 0)
             {
-                maxX = 31360;
-                maxY = 31360;
+                maxX = DefaultAxisMaxX;
+                maxY = DefaultAxisMaxY;
                 maxZ = DefaultAxisMaxZ;
                 maxR = 0;
                 return true;
@@ -422,9 +422,9 @@ namespace VisionPickPlace
                 }
             }
 
-            // The limit counts ProgramVariableCount as the header length, the same sum
-            // TryBuildProgramSlotUsage reports, so the local usage figure and this limit agree.
-            var slotSize = ProgramVariableCount + program.Count;
+            // The limit counts the header as well, the same sum TryBuildProgramSlotUsage reports,
+            // so the local usage figure and this limit agree.
+            var slotSize = ProgramOpFlashHeaderSize + program.Count;
             if (slotSize > ProgramOpSlotMaxImageSize)
             {
                 image = Array.Empty<byte>();
@@ -433,12 +433,12 @@ namespace VisionPickPlace
             }
 
             var buffer = new List<byte>(slotSize);
-            // The header is magic (u32), version 1 (u16), header size ProgramVariableCount (u16),
-            // program length (u32) and two zero u32 words, all little-endian.
-            // TryParseProgramSlotImage rejects any version other than 1.
+            // The header is magic (u32), version 1 (u16), header size 20 (u16), program length
+            // (u32) and two zero u32 words, all little-endian. TryParseProgramSlotImage rejects
+            // any version other than 1.
             AppendUInt32LE(buffer, ProgramOpFlashMagic);
-            AppendUInt16LE(buffer, 1);
-            AppendUInt16LE(buffer, ProgramVariableCount);
+            AppendUInt16LE(buffer, ProgramOpFlashVersion);
+            AppendUInt16LE(buffer, ProgramOpFlashHeaderSize);
             AppendUInt32LE(buffer, (uint)program.Count);
             AppendUInt32LE(buffer, 0u);
             AppendUInt32LE(buffer, 0u);
@@ -592,7 +592,7 @@ namespace VisionPickPlace
                 (byte)(offset & 0xFF),
                 (byte)requestLen
             };
-            if (!serial.SendCommandSync(4, packet, CMD_TIMEOUT_SET_CONFIG_MS))
+            if (!serial.SendCommandSync(PROTO_GET_PROGRAM_OP, packet, CMD_TIMEOUT_SET_CONFIG_MS))
             {
                 payload = Array.Empty<byte>();
                 error = "request failed";
@@ -644,7 +644,7 @@ namespace VisionPickPlace
         {
             slot = CreateDefaultProgramSlotModel();
             error = string.Empty;
-            if (image.Length < ProgramVariableCount)
+            if (image.Length < ProgramOpFlashHeaderSize)
             {
                 error = "image too small";
                 return false;
@@ -661,12 +661,12 @@ namespace VisionPickPlace
                 error = $"invalid magic: 0x{magic:X8}";
                 return false;
             }
-            if (version != 1)
+            if (version != ProgramOpFlashVersion)
             {
                 error = $"unsupported version: {version}";
                 return false;
             }
-            if (headerSize < ProgramVariableCount)
+            if (headerSize < ProgramOpFlashHeaderSize)
             {
                 error = $"invalid header size: {headerSize}";
                 return false;
@@ -822,8 +822,8 @@ namespace VisionPickPlace
                 19 => recordSize >= 8 ? 8 : 4,
                 20 => 8,
                 21 => 12,
-                22 => ProgramVariableCount,
-                23 => ProgramVariableCount,
+                22 => 20,
+                23 => 20,
                 24 => 12,
                 25 => 16,
                 _ => 0
@@ -905,7 +905,7 @@ namespace VisionPickPlace
                 Buffer.BlockCopy(image, offset, packet, pos, remain);
                 // Sending stops at the first failed chunk. Chunks already sent are not undone
                 // here.
-                if (!serial.SendCommandSync(3, packet, CMD_TIMEOUT_MS))
+                if (!serial.SendCommandSync(PROTO_SET_PROGRAM_OP, packet, CMD_TIMEOUT_MS))
                 {
                     return false;
                 }
