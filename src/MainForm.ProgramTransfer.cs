@@ -273,8 +273,7 @@ public partial class MainForm : Form
         PopulateDisplayNameTree();
         LoadProgramSlotIntoUi(_activeProgramIndex);
         UpdateProgramGroupTitles();
-        // There are 11 slots, indexes 0 to 10, and the same bound is used throughout this file.
-        for (var slotIndex = 0; slotIndex < 11; slotIndex++)
+        for (var slotIndex = 0; slotIndex < ProgramSlotCount; slotIndex++)
         {
             ApplyProgramSlotUiState(slotIndex);
         }
@@ -303,7 +302,7 @@ public partial class MainForm : Form
         foreach (var slotItem in model.Programs ?? Enumerable.Empty<ProgramSlotFileItem>())
         {
             var slotIndex = slotItem.ProgramIndex;
-            if (slotIndex < 0 || slotIndex >= 11)
+            if (slotIndex < 0 || slotIndex >= ProgramSlotCount)
             {
                 continue;
             }
@@ -330,10 +329,10 @@ public partial class MainForm : Form
                 {
                     mismatchedRowsForSlot.Add(rowIndex);
                     mismatchedRowCount++;
-                    // One cap covers both the per-row messages and the row-count messages. The
-                    // overflow note counts rows only. For example, with 12 differing rows and a
-                    // cap of 8, the note reads "另有 4 行".
-                    if (mismatchMessages.Count < ProgramVariableCount)
+                    // One cap of 20 covers both the per-row messages and the row-count messages.
+                    // The overflow note counts rows only. For example, with 25 differing rows the
+                    // note reads "另有 5 行".
+                    if (mismatchMessages.Count < 20)
                     {
                         var localType = NormalizeProgramOperationType(localSlot.Operations[rowIndex].Type);
                         var mcuType = NormalizeProgramOperationType(mcuSlot.Operations[rowIndex].Type);
@@ -350,7 +349,7 @@ public partial class MainForm : Form
             {
                 rowCountMismatchCount++;
                 _programLabelMismatchSlots.Add(slotIndex);
-                if (mismatchMessages.Count < ProgramVariableCount)
+                if (mismatchMessages.Count < 20)
                 {
                     mismatchMessages.Add(
                         $"{GetProgramSlotStatusName(slotIndex)} 行数不一致: 本地 {localSlot.Operations.Count} 行, MCU {mcuSlot.Operations.Count} 行");
@@ -369,9 +368,9 @@ public partial class MainForm : Form
             matchedProgramSlots.Add(slotIndex);
         }
 
-        if (mismatchedRowCount > ProgramVariableCount)
+        if (mismatchedRowCount > 20)
         {
-            mismatchMessages.Add($"另有 {mismatchedRowCount - ProgramVariableCount} 行指令不一致未列出");
+            mismatchMessages.Add($"另有 {mismatchedRowCount - 20} 行指令不一致未列出");
         }
     }
 
@@ -574,16 +573,16 @@ public partial class MainForm : Form
         try
         {
             SaveActiveProgramSlotFromUi();
-            if (confirmEmptySlots && !ConfirmEmptyProgramSlotDownloads(Enumerable.Range(0, 11)))
+            if (confirmEmptySlots && !ConfirmEmptyProgramSlotDownloads(Enumerable.Range(0, ProgramSlotCount)))
             {
                 SetStatus("全部任务下载已取消: 存在空任务");
                 return false;
             }
 
             StopProgramTasksBeforeStorageWrite();
-            for (var slotIndex = 0; slotIndex < 11; slotIndex++)
+            for (var slotIndex = 0; slotIndex < ProgramSlotCount; slotIndex++)
             {
-                SetStatus($"下载任务进度: {slotIndex + 1}/{11}");
+                SetStatus($"下载任务进度: {slotIndex + 1}/{ProgramSlotCount}");
                 if (!TryBuildProgramSlotImage(_programSlots[slotIndex], out var image, out var error))
                 {
                     var slotName = GetProgramSlotStatusName(slotIndex);
@@ -604,7 +603,7 @@ public partial class MainForm : Form
                     return false;
                 }
             }
-            SetStatus($"全部任务已下载到MCU: {11}个槽位");
+            SetStatus($"全部任务已下载到MCU: {ProgramSlotCount}个槽位");
             return true;
         }
         finally
@@ -655,15 +654,15 @@ public partial class MainForm : Form
                 }
             }
 
-            for (var slotIndex = 0; slotIndex < 11; slotIndex++)
+            for (var slotIndex = 0; slotIndex < ProgramSlotCount; slotIndex++)
             {
                 SetStatus(StartupText(
-                    $"读取任务进度: {slotIndex + 1}/{11}",
-                    $"Task read progress: {slotIndex + 1}/{11}"));
+                    $"读取任务进度: {slotIndex + 1}/{ProgramSlotCount}",
+                    $"Task read progress: {slotIndex + 1}/{ProgramSlotCount}"));
                 UpdateStartupLoadProgress(
                     StartupText("正在读取任务...", "Reading tasks..."),
-                    ScaleProgress(StartupLoadSlotProgressStart, StartupLoadProgramProgressEnd, slotIndex, 11),
-                    $"{slotIndex + 1}/{11} {GetProgramSlotStatusName(slotIndex)}");
+                    ScaleProgress(StartupLoadSlotProgressStart, StartupLoadProgramProgressEnd, slotIndex, ProgramSlotCount),
+                    $"{slotIndex + 1}/{ProgramSlotCount} {GetProgramSlotStatusName(slotIndex)}");
                 if (!TryReadProgramSlotImageWithRetry(slotIndex, out var slot, out error))
                 {
                     slot = CreateDefaultProgramSlotModel();
@@ -688,8 +687,8 @@ public partial class MainForm : Form
                 UpdateProgramSlotUiStateFromContent(slotIndex);
                 UpdateStartupLoadProgress(
                     StartupText("正在读取任务...", "Reading tasks..."),
-                    ScaleProgress(StartupLoadSlotProgressStart, StartupLoadProgramProgressEnd, slotIndex + 1, 11),
-                    $"{slotIndex + 1}/{11} {GetProgramSlotStatusName(slotIndex)}");
+                    ScaleProgress(StartupLoadSlotProgressStart, StartupLoadProgramProgressEnd, slotIndex + 1, ProgramSlotCount),
+                    $"{slotIndex + 1}/{ProgramSlotCount} {GetProgramSlotStatusName(slotIndex)}");
             }
 
             LoadProgramSlotIntoUi(_activeProgramIndex);
@@ -698,8 +697,8 @@ public partial class MainForm : Form
             LoadInstructionTestSlotIntoGrid();
             UpdateProgramGroupTitles();
             SetStatus(StartupText(
-                $"全部读取完成: 有内容 {successCount}/{11}，空任务 {emptyCount}",
-                $"Read all complete: populated {successCount}/{11}, empty tasks {emptyCount}"));
+                $"全部读取完成: 有内容 {successCount}/{ProgramSlotCount}，空任务 {emptyCount}",
+                $"Read all complete: populated {successCount}/{ProgramSlotCount}, empty tasks {emptyCount}"));
             return true;
         }
         finally
@@ -723,7 +722,7 @@ public partial class MainForm : Form
             }
 
             StopProgramTasksBeforeStorageWrite();
-            SetStatus($"下载任务进度: {_activeProgramIndex + 1}/{11}");
+            SetStatus($"下载任务进度: {_activeProgramIndex + 1}/{ProgramSlotCount}");
             if (!TryBuildProgramSlotImage(_programSlots[_activeProgramIndex], out var image, out var error))
             {
                 MessageBox.Show(GetProgramSlotStatusName(_activeProgramIndex) + "下载编译失败: " + error);
@@ -771,8 +770,8 @@ public partial class MainForm : Form
 
             SaveActiveProgramSlotFromUi();
             SetStatus(StartupText(
-                $"读取任务进度: {_activeProgramIndex + 1}/{11}",
-                $"Task read progress: {_activeProgramIndex + 1}/{11}"));
+                $"读取任务进度: {_activeProgramIndex + 1}/{ProgramSlotCount}",
+                $"Task read progress: {_activeProgramIndex + 1}/{ProgramSlotCount}"));
             if (!TryReadProgramSlotImage(_activeProgramIndex, out var slot, out var readError))
             {
                 MessageBox.Show(StartupText(
@@ -808,7 +807,7 @@ public partial class MainForm : Form
         List<string> emptySlotNames = [];
         foreach (var slotIndex in slotIndexes)
         {
-            if (slotIndex < 0 || slotIndex >= 11)
+            if (slotIndex < 0 || slotIndex >= ProgramSlotCount)
             {
                 continue;
             }
