@@ -212,9 +212,9 @@ public partial class MainForm
         // A plain number without the flag is a literal point index and is returned unchanged. Only
         // non-numeric text is tried as a variable name.
         if (!uint.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out _) &&
-            TryParseProgramVariableIndex(text, out var variableIndexText))
+            TryParseProgramVariableIndex(text, out var namedVariableIndex))
         {
-            return GetProgramVariableDisplayText(variableIndexText);
+            return GetProgramVariableDisplayText(namedVariableIndex);
         }
 
         return text;
@@ -282,7 +282,7 @@ public partial class MainForm
 
     private void ApplyProgramDisplayNames()
     {
-        for (var i = 0; i < 11; i++)
+        for (var i = 0; i < ProgramSlotCount; i++)
         {
             ApplyProgramSlotUiState(i);
         }
@@ -296,7 +296,7 @@ public partial class MainForm
 
     private void RenameProgramSlot(int slotIndex)
     {
-        if (slotIndex < 0 || slotIndex >= 11)
+        if (slotIndex < 0 || slotIndex >= ProgramSlotCount)
         {
             return;
         }
@@ -352,7 +352,7 @@ public partial class MainForm
 
     private void ApplyProgramSlotUiState(int slotIndex)
     {
-        if (slotIndex < 0 || slotIndex >= 11)
+        if (slotIndex < 0 || slotIndex >= ProgramSlotCount)
         {
             return;
         }
@@ -514,7 +514,7 @@ public partial class MainForm
 
     private void UpdateProgramSlotSelectorEmphasis(int slotIndex)
     {
-        if (slotIndex < 0 || slotIndex >= 11)
+        if (slotIndex < 0 || slotIndex >= ProgramSlotCount)
         {
             return;
         }
@@ -543,7 +543,7 @@ public partial class MainForm
 
     private void SetProgramSlotUiState(int slotIndex, ProgramSlotUiState state)
     {
-        if (slotIndex < 0 || slotIndex >= 11)
+        if (slotIndex < 0 || slotIndex >= ProgramSlotCount)
         {
             return;
         }
@@ -564,13 +564,13 @@ public partial class MainForm
             return;
         }
 
-        lblInstructionTestStatus.Text = T("Program.InstructionTest") + ": " + GetProgramSlotUiStateText(_programSlotUiStates[10]);
-        lblInstructionTestStatus.ForeColor = GetProgramSlotUiStateColor(_programSlotUiStates[10]);
+        lblInstructionTestStatus.Text = T("Program.InstructionTest") + ": " + GetProgramSlotUiStateText(_programSlotUiStates[ProgramTestSlotIndex]);
+        lblInstructionTestStatus.ForeColor = GetProgramSlotUiStateColor(_programSlotUiStates[ProgramTestSlotIndex]);
     }
 
     private void SetProgramSlotStatusBar(int slotIndex, ProgramSlotUiState state)
     {
-        if (slotIndex < 0 || slotIndex >= 11)
+        if (slotIndex < 0 || slotIndex >= ProgramSlotCount)
         {
             return;
         }
@@ -580,7 +580,7 @@ public partial class MainForm
 
     private void UpdateProgramSlotUiStateFromContent(int slotIndex)
     {
-        if (slotIndex < 0 || slotIndex >= 11)
+        if (slotIndex < 0 || slotIndex >= ProgramSlotCount)
         {
             return;
         }
@@ -601,7 +601,7 @@ public partial class MainForm
     {
         // Unlike UpdateProgramSlotUiStateFromContent, this also discards Running and Paused
         // states.
-        for (var i = 0; i < 11; i++)
+        for (var i = 0; i < ProgramSlotCount; i++)
         {
             _programSlotUiStates[i] = IsProgramSlotEmpty(_programSlots[i]) ? ProgramSlotUiState.Empty : ProgramSlotUiState.Stopped;
             ApplyProgramSlotUiState(i);
@@ -613,7 +613,7 @@ public partial class MainForm
         // Editor contents are saved before the range check. The emptiness test below therefore
         // sees the latest edits, even if the start is refused.
         SaveActiveProgramSlotFromUi();
-        if (slotIndex < 0 || slotIndex >= 11)
+        if (slotIndex < 0 || slotIndex >= ProgramSlotCount)
         {
             return false;
         }
@@ -631,7 +631,7 @@ public partial class MainForm
 
     private bool TryMarkProgramSlotPaused(int slotIndex)
     {
-        if (slotIndex < 0 || slotIndex >= 11)
+        if (slotIndex < 0 || slotIndex >= ProgramSlotCount)
         {
             return false;
         }
@@ -649,7 +649,7 @@ public partial class MainForm
 
     private bool TryMarkProgramSlotDone(int slotIndex)
     {
-        if (slotIndex < 0 || slotIndex >= 11)
+        if (slotIndex < 0 || slotIndex >= ProgramSlotCount)
         {
             return false;
         }
@@ -667,7 +667,7 @@ public partial class MainForm
 
     private bool TryMarkProgramSlotContinue(int slotIndex)
     {
-        if (slotIndex < 0 || slotIndex >= 11)
+        if (slotIndex < 0 || slotIndex >= ProgramSlotCount)
         {
             return false;
         }
@@ -684,7 +684,7 @@ public partial class MainForm
 
     private bool TryMarkProgramSlotStopped(int slotIndex)
     {
-        if (slotIndex < 0 || slotIndex >= 11)
+        if (slotIndex < 0 || slotIndex >= ProgramSlotCount)
         {
             return false;
         }
@@ -707,7 +707,7 @@ public partial class MainForm
         // Only slots 0 to 9 are started. Slot 10 keeps its state; it is the slot the
         // instruction-test label reports. MarkAllProgramSlotsStopped, by contrast, covers all 11
         // slots.
-        for (var slotIndex = 0; slotIndex < 10; slotIndex++)
+        for (var slotIndex = 0; slotIndex < SystemProgramSlotCount; slotIndex++)
         {
             if (IsProgramSlotEmpty(_programSlots[slotIndex]))
             {
@@ -726,7 +726,7 @@ public partial class MainForm
     private int MarkAllProgramSlotsStopped()
     {
         var stoppedCount = 0;
-        for (var slot = 0; slot < 11; slot++)
+        for (var slot = 0; slot < ProgramSlotCount; slot++)
         {
             if (IsProgramSlotEmpty(_programSlots[slot]))
             {
@@ -745,7 +745,7 @@ public partial class MainForm
     private bool SendProgramControlCommand(
         CMD_ID_LONG cmd,
         byte[]? param = null,
-        int timeoutMs = 2000)
+        int timeoutMs = CMD_TIMEOUT_MS)
     {
         // Without an open, connected port nothing is sent. The status bar explains why, and false
         // is returned.
