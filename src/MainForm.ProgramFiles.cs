@@ -102,15 +102,15 @@ namespace VisionPickPlace
             {
                 if (!model.Parameters.ContainsKey("axis"))
                 {
-                    model.Parameters["axis"] = "X";
+                    model.Parameters["axis"] = DefaultTestPrecisionAxis;
                 }
                 if (!model.Parameters.ContainsKey("test_pulse_count"))
                 {
-                    model.Parameters["test_pulse_count"] = 10000u.ToString(CultureInfo.InvariantCulture);
+                    model.Parameters["test_pulse_count"] = DefaultTestPrecisionPulseCount.ToString(CultureInfo.InvariantCulture);
                 }
                 if (!model.Parameters.ContainsKey("test_count"))
                 {
-                    model.Parameters["test_count"] = ((ushort)10).ToString(CultureInfo.InvariantCulture);
+                    model.Parameters["test_count"] = DefaultTestPrecisionCount.ToString(CultureInfo.InvariantCulture);
                 }
                 return;
             }
@@ -213,7 +213,7 @@ namespace VisionPickPlace
 
             // All 11 slots are written, including empty ones. NormalizeProgramSlotModel also
             // changes the live slot in place.
-            for (int i = 0; i < 11; i++)
+            for (int i = 0; i < ProgramSlotCount; i++)
             {
                 ProgramSlotModel slot = _programSlots[i];
                 NormalizeProgramSlotModel(slot);
@@ -243,7 +243,7 @@ namespace VisionPickPlace
             _programPointLabelMismatchRows.Clear();
             // All 11 slots are reset first, so any slot absent from the file ends up as a default
             // slot rather than keeping the previous content.
-            for (int i = 0; i < 11; i++)
+            for (int i = 0; i < ProgramSlotCount; i++)
             {
                 _programSlots[i] = CreateDefaultProgramSlotModel();
             }
@@ -255,7 +255,7 @@ namespace VisionPickPlace
                 {
                     // Entries with an index outside 0..10 are ignored. When two entries share an
                     // index, the later one replaces the earlier one.
-                    if (slotItem.ProgramIndex >= 0 && slotItem.ProgramIndex < 11)
+                    if (slotItem.ProgramIndex >= 0 && slotItem.ProgramIndex < ProgramSlotCount)
                     {
                         var slot = new ProgramSlotModel
                         {
@@ -650,7 +650,7 @@ namespace VisionPickPlace
                 SaveActiveProgramSlotFromUi();
                 // The active slot is read from the UI before the empty check, so unsaved edits
                 // count when checking for empty tasks.
-                if (!ConfirmEmptyProgramSlotDownloads(Enumerable.Range(0, 11)))
+                if (!ConfirmEmptyProgramSlotDownloads(Enumerable.Range(0, ProgramSlotCount)))
                 {
                     SetStatus("config_default 保存已取消: 存在空任务");
                     return false;
