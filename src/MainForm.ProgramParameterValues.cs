@@ -45,7 +45,7 @@ namespace VisionPickPlace
                 // Open, 0 and False all map to 60. Close, 1 and True all map to 61.
                 // TryEncodeProgramIoValue uses the opposite order for the same words, with close =
                 // 0 and open = 1.
-                inputIndex = 60;
+                inputIndex = ProgramValueFalseIndex;
                 error = string.Empty;
                 return true;
             }
@@ -54,7 +54,7 @@ namespace VisionPickPlace
                 string.Equals(trimmed, "True", StringComparison.OrdinalIgnoreCase) ||
                 IsProgramXStateCloseText(trimmed))
             {
-                inputIndex = 61;
+                inputIndex = ProgramValueTrueIndex;
                 error = string.Empty;
                 return true;
             }
@@ -183,7 +183,7 @@ namespace VisionPickPlace
             // motor 3 rather than Y3.
             if (byte.TryParse(trimmed, NumberStyles.Integer, CultureInfo.InvariantCulture, out yIndex))
             {
-                return yIndex < 24;
+                return yIndex < Y_IO_STATUS_COUNT;
             }
 
             if (!trimmed.StartsWith("Y", StringComparison.OrdinalIgnoreCase))
@@ -200,7 +200,7 @@ namespace VisionPickPlace
 
             return digitsEnd > digitsStart &&
                    byte.TryParse(trimmed.Substring(digitsStart, digitsEnd - digitsStart), NumberStyles.Integer, CultureInfo.InvariantCulture, out yIndex) &&
-                   yIndex < 24;
+                   yIndex < Y_IO_STATUS_COUNT;
         }
 
         private static bool TryEncodeProgramIoValue(string text, out byte value)
@@ -303,7 +303,7 @@ namespace VisionPickPlace
 
             if (TryEncodeProgramInputIndex(compareSourceText, out byte encodedInputIndex, out string inputError))
             {
-                compareSource = 5;
+                compareSource = ProgramCompareSourceValueIndex;
                 compareIndex = encodedInputIndex;
                 error = string.Empty;
                 return true;
@@ -319,7 +319,7 @@ namespace VisionPickPlace
                 // to parse as a uint32 through TryGetUInt32Param.
                 if (TryParseProgramBooleanValue(GetProgramParam(model, "compare_value", "0"), out bool booleanValue))
                 {
-                    compareValue = booleanValue ? (uint)1 : 0;
+                    compareValue = booleanValue ? 1u : 0;
                     error = string.Empty;
                     return true;
                 }
@@ -376,7 +376,7 @@ namespace VisionPickPlace
             switch (text.Trim())
             {
                 case "=":
-                    mode = 0;
+                    mode = PROGRAM_VAR_MODE_SET;
                     error = string.Empty;
                     return true;
                 case "+":
@@ -482,7 +482,7 @@ namespace VisionPickPlace
 
         private IEnumerable<string> GetProgramOutputIndexOptions()
         {
-            return Enumerable.Range(0, 24).Select(GetProgramOutputIndexDisplayText);
+            return Enumerable.Range(0, Y_IO_STATUS_COUNT).Select(GetProgramOutputIndexDisplayText);
         }
 
         private string GetProgramOutputIndexDisplayText(int index)
