@@ -21,9 +21,9 @@ public partial class MainForm
             case "TEST_PRECISION":
                 AddProgramParamTextRow(model, LocalText("说明", "Description"), LocalText("单轴Home后按Test脉冲数量往返指定次数并统计误差", "Home one axis, move by the test pulse count repeatedly, and measure error"), null);
                 // The axis is picked from a fixed list of X, Y, Z and R.
-                AddProgramParamKeyComboRow(model, "axis", GetProgramParamValue(model, "axis", "X"), new[] { "X", "Y", "Z", "R" });
-                AddProgramParamTextRow(model, LocalText("Test脉冲数量", "Test Pulse Count"), GetProgramParamValue(model, "test_pulse_count", 10000u.ToString(CultureInfo.InvariantCulture)), "test_pulse_count");
-                AddProgramParamTextRow(model, LocalText("测试次数", "Test Count"), GetProgramParamValue(model, "test_count", ((ushort)10).ToString(CultureInfo.InvariantCulture)), "test_count");
+                AddProgramParamKeyComboRow(model, "axis", GetProgramParamValue(model, "axis", DefaultTestPrecisionAxis), new[] { "X", "Y", "Z", "R" });
+                AddProgramParamTextRow(model, LocalText("Test脉冲数量", "Test Pulse Count"), GetProgramParamValue(model, "test_pulse_count", DefaultTestPrecisionPulseCount.ToString(CultureInfo.InvariantCulture)), "test_pulse_count");
+                AddProgramParamTextRow(model, LocalText("测试次数", "Test Count"), GetProgramParamValue(model, "test_count", DefaultTestPrecisionCount.ToString(CultureInfo.InvariantCulture)), "test_count");
                 return;
             case "IO_WRITE":
                 AddProgramParamComboRow(model, LocalText("Y输出", "Y Output"), "io_index", GetProgramOutputIndexDisplayValue(GetProgramParamValue(model, "io_index", "0")), GetProgramOutputIndexOptions().ToArray());
@@ -38,10 +38,10 @@ public partial class MainForm
             case "PICK_PLACE":
                 AddProgramParamPointComboRow(model, "pick_point_index", GetProgramPointIndexDisplayValue(GetProgramParamValue(model, "pick_point_index", "0")), GetProgramPointIndexOptions().ToArray());
                 AddProgramParamPointComboRow(model, "place_point_index", GetProgramPointIndexDisplayValue(GetProgramParamValue(model, "place_point_index", "0")), GetProgramPointIndexOptions().ToArray());
-                AddProgramParamTextRow(model, "safe_z", GetProgramParamValue(model, "safe_z", 0u.ToString(CultureInfo.InvariantCulture)), null);
+                AddProgramParamTextRow(model, "safe_z", GetProgramParamValue(model, "safe_z", DefaultPickSafeZ.ToString(CultureInfo.InvariantCulture)), null);
                 AddProgramParamComboRow(model, LocalText("Y输出", "Y Output"), "io_index", GetProgramOutputIndexDisplayValue(GetProgramParamValue(model, "io_index", DefaultPickIoIndex.ToString(CultureInfo.InvariantCulture))), GetProgramOutputIndexOptions().ToArray());
-                AddProgramParamTextRow(model, LocalText("IO开延时ms", "IO Open Delay ms"), GetProgramParamValue(model, "io_open_delay_ms", 100u.ToString(CultureInfo.InvariantCulture)), "io_open_delay_ms");
-                AddProgramParamTextRow(model, LocalText("IO关延时ms", "IO Close Delay ms"), GetProgramParamValue(model, "io_close_delay_ms", 100u.ToString(CultureInfo.InvariantCulture)), "io_close_delay_ms");
+                AddProgramParamTextRow(model, LocalText("IO开延时ms", "IO Open Delay ms"), GetProgramParamValue(model, "io_open_delay_ms", DefaultPickIoOpenDelayMs.ToString(CultureInfo.InvariantCulture)), "io_open_delay_ms");
+                AddProgramParamTextRow(model, LocalText("IO关延时ms", "IO Close Delay ms"), GetProgramParamValue(model, "io_close_delay_ms", DefaultPickIoCloseDelayMs.ToString(CultureInfo.InvariantCulture)), "io_close_delay_ms");
                 return;
             case "MOVE_XYZ":
             case "MOVE_XYZR":
@@ -129,14 +129,14 @@ public partial class MainForm
                 return;
             case "PICK":
                 AddProgramParamPointComboRow(model, "point_index", GetProgramPointIndexDisplayValue(GetProgramParamValue(model, "point_index", "0")), GetProgramPointIndexOptions().ToArray());
-                AddProgramParamTextRow(model, "safe_z", GetProgramParamValue(model, "safe_z", 0u.ToString(CultureInfo.InvariantCulture)), null);
+                AddProgramParamTextRow(model, "safe_z", GetProgramParamValue(model, "safe_z", DefaultPickSafeZ.ToString(CultureInfo.InvariantCulture)), null);
                 AddProgramParamComboRow(model, LocalText("Y输出", "Y Output"), "io_index", GetProgramOutputIndexDisplayValue(GetProgramParamValue(model, "io_index", DefaultPickIoIndex.ToString(CultureInfo.InvariantCulture))), GetProgramOutputIndexOptions().ToArray());
                 AddProgramParamComboRow(model, LocalText("IO状态", "IO State"), "io_value", GetProgramIoValueDisplayValue(GetProgramParamValue(model, "io_value", "0")), new[] { LocalText("闭合", "Close"), LocalText("断开", "Open") });
                 AddProgramParamTextRow(model, LocalText("IO延时ms", "IO Delay ms"), GetProgramParamValue(model, "io_delay_ms", 100u.ToString(CultureInfo.InvariantCulture)), "io_delay_ms");
                 return;
             case "PLACE":
                 AddProgramParamPointComboRow(model, "point_index", GetProgramPointIndexDisplayValue(GetProgramParamValue(model, "point_index", "0")), GetProgramPointIndexOptions().ToArray());
-                AddProgramParamTextRow(model, "safe_z", GetProgramParamValue(model, "safe_z", 0u.ToString(CultureInfo.InvariantCulture)), null);
+                AddProgramParamTextRow(model, "safe_z", GetProgramParamValue(model, "safe_z", DefaultPickSafeZ.ToString(CultureInfo.InvariantCulture)), null);
                 AddProgramParamComboRow(model, LocalText("Y输出", "Y Output"), "io_index", GetProgramOutputIndexDisplayValue(GetProgramParamValue(model, "io_index", DefaultPickIoIndex.ToString(CultureInfo.InvariantCulture))), GetProgramOutputIndexOptions().ToArray());
                 // PLACE defaults io_value to "1", while PICK defaults it to "0".
                 AddProgramParamComboRow(model, LocalText("IO状态", "IO State"), "io_value", GetProgramIoValueDisplayValue(GetProgramParamValue(model, "io_value", "1")), new[] { LocalText("闭合", "Close"), LocalText("断开", "Open") });
