@@ -25,7 +25,7 @@ namespace VisionPickPlace
 {
     public partial class MainForm : Form
     {
-        // ✅ 下传任务传输带进度 + 禁用页面操作(解决"点下传无反应"假象)
+        // 下传任务传输带进度 + 禁用页面操作
         private void SetProgramTransferBusy(bool busy)
         {
             // Returning early when the state is unchanged means a repeated busy call does not
