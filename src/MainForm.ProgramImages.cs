@@ -133,10 +133,8 @@ namespace VisionPickPlace
                     }
                 }
 
-                var pointTableBytes = 0;
-                var localPointError = string.Empty;
                 var localPoints = GetProgramPointSnapshotForUsage();
-                var hasLocalPointTable = TryBuildPointTableUsage(localPoints, out pointTableBytes, out localPointError);
+                var hasLocalPointTable = TryBuildPointTableUsage(localPoints, out var pointTableBytes, out _);
                 var mcuPointTableBytes = 0;
                 if (TryReadGlobalPointTableImageBytes(out var pointImage, out _))
                 {

@@ -202,7 +202,7 @@ public partial class MainForm : Form
         HashSet<int> matchedProgramSlots = [];
         var matchedProgramCount = 0;
         var mismatchedProgramRowCount = 0;
-        var mismatchedProgramRowCountsCount = 0;
+        var rowCountMismatchSlotCount = 0;
         // The mismatch sets are cleared up front so highlights from an earlier read never survive.
         // If programsOk is false they stay empty.
         _programLabelMismatchSlots.Clear();
@@ -217,14 +217,14 @@ public partial class MainForm : Form
                 matchedProgramSlots,
                 out matchedProgramCount,
                 out mismatchedProgramRowCount,
-                out mismatchedProgramRowCountsCount,
+                out rowCountMismatchSlotCount,
                 programMismatchMessages);
             if (programMismatchMessages.Count > 0)
             {
                 var summary = $"任务: {mismatchedProgramRowCount} 行指令不一致";
-                if (mismatchedProgramRowCountsCount > 0)
+                if (rowCountMismatchSlotCount > 0)
                 {
-                    summary += $"，{mismatchedProgramRowCountsCount} 个槽行数不一致";
+                    summary += $"，{rowCountMismatchSlotCount} 个槽行数不一致";
                 }
                 messages.Add(summary + "。" + string.Join("；", programMismatchMessages));
             }
