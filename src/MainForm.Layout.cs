@@ -187,7 +187,7 @@ namespace VisionPickPlace
                 SetProgramTaskButtonBounds(
                     buttons[i],
                     true,
-                    HEARTBEAT_AXIS_LEGACY_BYTES + (cellWidth + 5) * column,
+                    12 + (cellWidth + 5) * column,
                     20 + 31 * row,
                     cellWidth,
                     26);
@@ -222,7 +222,7 @@ namespace VisionPickPlace
 
             dgvProgramSequence!.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
             colProgramSeqIndex!.AutoSizeMode = DataGridViewAutoSizeColumnMode.None;
-            colProgramSeqIndex.Width = multiAxis ? 38 : HEARTBEAT_COUNTER_OFFSET;
+            colProgramSeqIndex.Width = multiAxis ? 38 : 46;
             
             colProgramSeqType!.AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
             colProgramSeqType.FillWeight = multiAxis ? 25F : 25F;
@@ -246,7 +246,7 @@ namespace VisionPickPlace
         /// </summary>
         private void RestoreProgramEditorPanelLayout()
         {
-            groupBoxProgramTypes!.SetBounds(HEARTBEAT_AXIS_LEGACY_BYTES, 88, 250, 355);
+            groupBoxProgramTypes!.SetBounds(12, 88, 250, 355);
             groupBoxProgramTypes.Anchor = AnchorStyles.Left | AnchorStyles.Top;
             dgvProgramTypes!.Dock = DockStyle.None;
             dgvProgramTypes.SetBounds(10, 24, 230, 257);
@@ -254,7 +254,7 @@ namespace VisionPickPlace
             SetProgramTaskButtonBounds(btnProgramReadAllFromMcu, true, 124, 287, 112, 28);
             SetProgramTaskButtonBounds(btnProgramSaveToFile, true, 6, 321, 230, 28);
 
-            groupBoxProgramParams!.SetBounds(HEARTBEAT_AXIS_LEGACY_BYTES, 449, 250, 197);
+            groupBoxProgramParams!.SetBounds(12, 449, 250, 197);
             groupBoxProgramParams.Anchor = AnchorStyles.Left | AnchorStyles.Top;
             dgvProgramParams!.Dock = DockStyle.None;
             dgvProgramParams.SetBounds(10, 16, 230, 186);
@@ -308,10 +308,10 @@ namespace VisionPickPlace
                 sequenceWidth = innerWidth - typesWidth - paramsWidth - 2 * 10;
             }
 
-            var paramsLeft = HEARTBEAT_AXIS_LEGACY_BYTES + typesWidth + 10;
+            var paramsLeft = 12 + typesWidth + 10;
             var sequenceLeft = paramsLeft + paramsWidth + 10;
 
-            groupBoxProgramTypes!.SetBounds(HEARTBEAT_AXIS_LEGACY_BYTES, contentTop, typesWidth, panelHeight);
+            groupBoxProgramTypes!.SetBounds(12, contentTop, typesWidth, panelHeight);
             groupBoxProgramTypes.Anchor = AnchorStyles.Left | AnchorStyles.Top | AnchorStyles.Bottom;
             var typesListWidth = Math.Max(160, groupBoxProgramTypes.ClientSize.Width - 2 * 10);
             var typesButtonWidth = Math.Max(120, (typesListWidth - 8) / 2);
@@ -319,7 +319,7 @@ namespace VisionPickPlace
             // sits at typesListHeight.
             var typesListHeight = Math.Max(64, groupBoxProgramTypes.ClientSize.Height - 66);
                 dgvProgramTypes!.Dock = DockStyle.None;
-            dgvProgramTypes.SetBounds(10, 24, typesListWidth, Math.Max(150, typesListHeight - HEARTBEAT_LCM_INFO_OFFSET));
+            dgvProgramTypes.SetBounds(10, 24, typesListWidth, Math.Max(150, typesListHeight - 32));
             SetProgramTaskButtonBounds(btnProgramLoadFromFile, true, 10, typesListHeight, typesButtonWidth, 28);
             SetProgramTaskButtonBounds(btnProgramReadAllFromMcu, true, 10 + typesButtonWidth + 8, typesListHeight, typesButtonWidth, 28);
             // The save button spans the full list width on a second row, 6 pixels below the load
@@ -377,9 +377,9 @@ namespace VisionPickPlace
                 groupBoxProgramPointMatrix?.SetBounds(749, 11, 244, 112);
                 groupBoxProgramOffsets?.SetBounds(749, 127, 244, 108);
                 groupBoxProgramJog?.SetBounds(749, 235, 244, 233);
-                groupBoxProgramPointActions?.SetBounds(749, 464, 244, X_IO_STATUS_COUNT);
-                groupBoxProgramPoints?.SetBounds(1007, HEARTBEAT_AXIS_LEGACY_BYTES, 329, 625);
-                SetProgramTaskButtonBounds(btnProgramPointLoadFromLocal, true, VACUUM_Y_IO_INDEX, 92, 90, 28);
+                groupBoxProgramPointActions?.SetBounds(749, 464, 244, 40);
+                groupBoxProgramPoints?.SetBounds(1007, 12, 329, 625);
+                SetProgramTaskButtonBounds(btnProgramPointLoadFromLocal, true, 18, 92, 90, 28);
                 SetProgramTaskButtonBounds(btnProgramPointReadFromMcu, true, 114, 92, 90, 28);
                 SetProgramTaskButtonBounds(btnProgramPointDownloadToMcu, true, 210, 92, 102, 28);
                 if (groupBoxProgramPoints is not null && dgvProgramPoints is not null)
@@ -408,7 +408,7 @@ namespace VisionPickPlace
                     // In single-axis mode groupBox1 sits to the right of the program selector,
                     // with the same top and height, and spans the rest of the width. It is never
                     // narrower than 360.
-                    groupBox1.SetBounds(left, groupBoxSelectProgram.Top, Math.Max(360, clientWidth - left - HEARTBEAT_AXIS_LEGACY_BYTES), groupBoxSelectProgram.Height);
+                    groupBox1.SetBounds(left, groupBoxSelectProgram.Top, Math.Max(360, clientWidth - left - 12), groupBoxSelectProgram.Height);
                     groupBox1.Anchor = AnchorStyles.Left | AnchorStyles.Top;
                     LayoutOperationPanelEntryButton();
                 }
