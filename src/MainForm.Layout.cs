@@ -487,7 +487,7 @@ namespace VisionPickPlace
                 btnSaveMotorSpeedConfig.Visible = true;
             }
 
-            UpdateMotorDefaultSpeedVisibility(multiAxis);
+            ApplyCompactMotorGrids(multiAxis);
         }
 
         private static void ApplyCompactFonts(float size, params Control?[] controls)
@@ -521,7 +521,7 @@ namespace VisionPickPlace
             }
         }
 
-        private void UpdateMotorDefaultSpeedVisibility(bool multiAxis)
+        private void ApplyCompactMotorGrids(bool multiAxis)
         {
             ApplyCompactMotorGrid(_generalMotorSettingsGrid);
             ApplyCompactMotorGrid(_multiAxisAuxMotorSettingsGrid);
@@ -551,16 +551,16 @@ namespace VisionPickPlace
             AppendRuntimeLog("VISION", "开始初始化相机");
             try
             {
-                var cm = CameraManager.Instance;
-                cm.OpenCamera();
+                var camera = CameraManager.Instance;
+                camera.OpenCamera();
                 // Grabbing is only started if it is not already running, so calling this again on
                 // a running camera does not start it twice.
-                if (!cm.IsGrabbing)
+                if (!camera.IsGrabbing)
                 {
-                    cm.StartGrabbing();
+                    camera.StartGrabbing();
                 }
 
-                cm.StartAutoGrab();
+                camera.StartAutoGrab();
                 _lastVisionInitError = string.Empty;
                 AppendRuntimeLog("VISION", "相机初始化完成");
                 SetStatus("视觉已启用: 相机初始化完成");
