@@ -74,13 +74,12 @@ namespace VisionPickPlace
                 string taskName = GetTaskStackName(taskId);
                 int rowIndex = dgvTaskStackStats.Rows.Add(taskName, stackWords, freeWords, usedWords);
 
-                // Red below 32 free words, orange below ProgramOpReadChunkDataMaxLen, default
-                // colour otherwise.
+                // Red below 32 free words, orange below 64, default colour otherwise.
                 if (freeWords < 32)
                 {
                     dgvTaskStackStats.Rows[rowIndex].DefaultCellStyle.ForeColor = Color.Red;
                 }
-                else if (freeWords < ProgramOpReadChunkDataMaxLen)
+                else if (freeWords < 64)
                 {
                     dgvTaskStackStats.Rows[rowIndex].DefaultCellStyle.ForeColor = Color.DarkOrange;
                 }
@@ -225,7 +224,7 @@ namespace VisionPickPlace
                 return true;
             }
 
-            if (data.Length >= ProgramVariableCount)
+            if (data.Length >= 20)
             {
                 // Cleared first so bytes the legacy layout does not fill read as zero.
                 Array.Clear(heartbeatYBytes, 0, heartbeatYBytes.Length);
@@ -236,7 +235,7 @@ namespace VisionPickPlace
                 heartbeatYBytes[1] = data[8];
                 heartbeatYBytes[2] = data[7];
                 heartbeatXBytes[0] = data[13];
-                heartbeatXBytes[1] = data[HEARTBEAT_AXIS_LEGACY_BYTES];
+                heartbeatXBytes[1] = data[12];
                 heartbeatXBytes[2] = data[11];
                 heartbeatXBytes[3] = data[10];
                 return true;
