@@ -48,7 +48,7 @@ namespace VisionPickPlace
             {
                 // Each entry is 5 bytes: task id, then stack size and free words as little-endian
                 // 16-bit values. The caller must supply at least offset + stackCount * 5 bytes.
-                int entryOffset = offset + i * 5;
+                int entryOffset = offset + i * MONITOR_STACK_ITEM_BYTES;
                 byte taskId = data[entryOffset];
                 ushort stackWords = ParseUInt16Le(data, entryOffset + 1);
                 ushort freeWords = ParseUInt16Le(data, entryOffset + 3);
@@ -153,7 +153,7 @@ namespace VisionPickPlace
 
             // Eleven slots are read only when the payload runs past the system error offset;
             // otherwise ten.
-            int count = data.Length > HEARTBEAT_SYS_ERROR_OFFSET ? 11 : 10;
+            int count = data.Length > HEARTBEAT_SYS_ERROR_OFFSET ? HEARTBEAT_PROGRAM_TASK_STATE_COUNT : HEARTBEAT_LEGACY_PROGRAM_TASK_STATE_COUNT;
             for (int i = 0; i < count; i++)
             {
                 byte packed = data[HEARTBEAT_PROGRAM_TASK_STATE_OFFSET + i];
@@ -219,8 +219,8 @@ namespace VisionPickPlace
         {
             if (data.Length >= HEARTBEAT_LCM_INFO_OFFSET)
             {
-                Array.Copy(data, 16, heartbeatYBytes, 0, heartbeatYBytes.Length);
-                Array.Copy(data, 24, heartbeatXBytes, 0, heartbeatXBytes.Length);
+                Array.Copy(data, HEARTBEAT_Y_STATUS_OFFSET, heartbeatYBytes, 0, heartbeatYBytes.Length);
+                Array.Copy(data, HEARTBEAT_X_STATUS_OFFSET, heartbeatXBytes, 0, heartbeatXBytes.Length);
                 return true;
             }
 
@@ -248,7 +248,7 @@ namespace VisionPickPlace
         }
         private bool TryReadHeartbeatLifecycleInfo(byte[] data, int offset)
         {
-            if (data.Length < offset + 2)
+            if (data.Length < offset + HEARTBEAT_LCM_INFO_BYTES)
             {
                 return false;
             }
@@ -261,7 +261,7 @@ namespace VisionPickPlace
         private bool TryReadHeartbeatCounter(byte[] data)
         {
             // Two 32-bit counters follow the offset, so 8 bytes are needed.
-            if (data.Length < HEARTBEAT_COUNTER_OFFSET + 4 + 4)
+            if (data.Length < HEARTBEAT_COUNTER_OFFSET + HEARTBEAT_COUNTER_BYTES)
             {
                 return false;
             }
@@ -433,7 +433,7 @@ namespace VisionPickPlace
             // values, unlike the little-endian heartbeat fields.
             byte[] payload = new byte[3 + 3 * 4];
             int offset = 0;
-            payload[offset++] = (byte)type;
+            payload[offset++] = type;
             payload[offset++] = totalCount;
             payload[offset++] = index;
             WriteInt32BE(payload, ref offset, roiId);
