@@ -87,9 +87,7 @@ namespace VisionPickPlace
         private void MainForm_Load(object sender, EventArgs e)
         {
             InitIoStatusCheckBoxes();
-            // The UI timer is driven by the ROI offset retry delay, so changing that constant also
-            // changes how often the UI refreshes.
-            timerUI.Interval = ROI_OFFSET_RETRY_DELAY_MS;
+            timerUI.Interval = 200;
             timerUI.Tick += timerUI_Tick;
             timerUI.Start();
             UserVisionControl.OnDistanceCalculated += UserVisionControl_OnDistanceCalculated;
