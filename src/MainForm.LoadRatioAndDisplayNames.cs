@@ -289,9 +289,9 @@ namespace VisionPickPlace
             treeDisplayNames.BeginUpdate();
             treeDisplayNames.Nodes.Clear();
             AddDisplayNameTreeGroup(T("DisplayNames.XInputs"), "X", displayNames.X, DisplayXNameCount);
-            AddDisplayNameTreeGroup(T("DisplayNames.YOutputs"), "Y", displayNames.Y, 24);
-            AddDisplayNameTreeGroup(T("DisplayNames.Motors"), "M", displayNames.M, 8);
-            AddDisplayNameTreeGroup(T("DisplayNames.Programs"), "Program", displayNames.Programs, 11);
+            AddDisplayNameTreeGroup(T("DisplayNames.YOutputs"), "Y", displayNames.Y, Y_IO_STATUS_COUNT);
+            AddDisplayNameTreeGroup(T("DisplayNames.Motors"), "M", displayNames.M, DisplayMotorNameCount);
+            AddDisplayNameTreeGroup(T("DisplayNames.Programs"), "Program", displayNames.Programs, ProgramSlotCount);
             AddDisplayNameTreeGroup(T("DisplayNames.Variables"), "Variable", displayNames.Variables, ProgramVariableCount);
             treeDisplayNames.CollapseAll();
             treeDisplayNames.EndUpdate();
@@ -736,50 +736,50 @@ namespace VisionPickPlace
             return new MotionSystemConfigModel
             {
                 StartRateHz = DefaultMotorStartRateHz,
-                EndRateHz = 32000,
+                EndRateHz = DefaultMotorEndRateHz,
                 AccelerationStepsPerS2 = DefaultMotorAccelerationStepsPerS2,
-                HomeSearchRateHz = 4000,
+                HomeSearchRateHz = DefaultHomeSearchRateHz,
                 HomeBackoffRateHz = DefaultHomeBackoffRateHz,
                 HomeLatchRateHz = DefaultHomeLatchRateHz,
-                ResetRateHz = 4000,
-                HomeInitEnabled = true,
-                HomeInitX = 0,
-                HomeInitY = 0,
-                HomeInitZ = 0,
-                HomeInitR = 0,
-                RunEndEnabled = false,
-                RunEndX = 0,
-                RunEndY = 0,
-                RunEndZ = 0,
-                RunEndR = 0,
-                AxisMaxX = 31360,
-                AxisMaxY = 31360,
+                ResetRateHz = DefaultResetRateHz,
+                HomeInitEnabled = DefaultHomeInitEnabled,
+                HomeInitX = DefaultHomeInitX,
+                HomeInitY = DefaultHomeInitY,
+                HomeInitZ = DefaultHomeInitZ,
+                HomeInitR = DefaultHomeInitR,
+                RunEndEnabled = DefaultRunEndEnabled,
+                RunEndX = DefaultRunEndX,
+                RunEndY = DefaultRunEndY,
+                RunEndZ = DefaultRunEndZ,
+                RunEndR = DefaultRunEndR,
+                AxisMaxX = DefaultAxisMaxX,
+                AxisMaxY = DefaultAxisMaxY,
                 AxisMaxZ = DefaultAxisMaxZ,
-                AxisMaxR = 0,
-                VisionEnabled = false,
+                AxisMaxR = DefaultAxisMaxR,
+                VisionEnabled = DefaultVisionEnabled,
                 ArcAccelerationStepsPerS2 = DefaultArcAccelerationStepsPerS2,
-                ArcMaxRateHz = 10000,
-                AxisMaxRateX = 32000,
-                AxisMaxRateY = 32000,
-                AxisMaxRateZ = 32000,
-                AxisMaxRateR = 32000,
-                CncInterpolationEnabled = false,
-                RAxisEnabled = false,
-                RAxisLimitEnabled = false,
-                AutoMultiAxisResetAfterSystemReset = false,
-                ProtocolPort = GarriroCommPort.Ttl,
-                TracePort = GarriroCommPort.Ch340,
+                ArcMaxRateHz = DefaultArcMaxRateHz,
+                AxisMaxRateX = DefaultAxisMaxRateX,
+                AxisMaxRateY = DefaultAxisMaxRateY,
+                AxisMaxRateZ = DefaultAxisMaxRateZ,
+                AxisMaxRateR = DefaultAxisMaxRateR,
+                CncInterpolationEnabled = DefaultCncInterpolationEnabled,
+                RAxisEnabled = DefaultRAxisEnabled,
+                RAxisLimitEnabled = DefaultRAxisLimitEnabled,
+                AutoMultiAxisResetAfterSystemReset = DefaultAutoMultiAxisResetAfterSystemReset,
+                ProtocolPort = DefaultProtocolPort,
+                TracePort = DefaultTracePort,
                 PulseEquivalentNm = DefaultPulseEquivalentNm,
                 RAnglePulseEquivalentX1000 = DefaultRAnglePulseEquivalentX1000,
-                Motor0DefaultRateHz = 4000,
-                Motor1DefaultRateHz = 4000,
-                Motor2DefaultRateHz = 4000,
-                Motor3DefaultRateHz = 4000,
-                Motor4DefaultRateHz = 4000,
-                Motor5DefaultRateHz = 4000,
-                Motor6DefaultRateHz = 4000,
-                Motor7DefaultRateHz = 4000,
-                MultiAxisAuxMotorDefaultRateHz = new uint[] { 0, 0, 0, 0, 4000, 4000, 4000, 4000 },
+                Motor0DefaultRateHz = MotorDefaultRateHz,
+                Motor1DefaultRateHz = MotorDefaultRateHz,
+                Motor2DefaultRateHz = MotorDefaultRateHz,
+                Motor3DefaultRateHz = MotorDefaultRateHz,
+                Motor4DefaultRateHz = MotorDefaultRateHz,
+                Motor5DefaultRateHz = MotorDefaultRateHz,
+                Motor6DefaultRateHz = MotorDefaultRateHz,
+                Motor7DefaultRateHz = MotorDefaultRateHz,
+                MultiAxisAuxMotorDefaultRateHz = new uint[] { 0, 0, 0, 0, MotorDefaultRateHz, MotorDefaultRateHz, MotorDefaultRateHz, MotorDefaultRateHz },
                 MotorHomeEnabled = new bool[8],
                 MotorHomeRateHz = new uint[8],
                 MotorHomeMaxTravel = new uint[8],
@@ -845,7 +845,7 @@ namespace VisionPickPlace
             {
                 if (GetMotorDefaultRateHz(config, i) == 0)
                 {
-                    SetMotorDefaultRateHz(ref config, i, 4000);
+                    SetMotorDefaultRateHz(ref config, i, MotorDefaultRateHz);
                 }
             }
 
@@ -864,7 +864,7 @@ namespace VisionPickPlace
             {
                 if (config.MultiAxisAuxMotorDefaultRateHz[i] == 0)
                 {
-                    config.MultiAxisAuxMotorDefaultRateHz[i] = 4000;
+                    config.MultiAxisAuxMotorDefaultRateHz[i] = MotorDefaultRateHz;
                 }
             }
         }
@@ -877,7 +877,7 @@ namespace VisionPickPlace
         {
             if (config.MultiAxisAuxMotorDefaultRateHz == null || motorIndex < 0 || motorIndex >= config.MultiAxisAuxMotorDefaultRateHz.Length)
             {
-                return 4000;
+                return MotorDefaultRateHz;
             }
 
             return config.MultiAxisAuxMotorDefaultRateHz[motorIndex];
