@@ -26,8 +26,8 @@ namespace VisionPickPlace
         {
             if (e.ColumnIndex >= 0 && e.RowIndex >= 0)
             {
-                var column = dgvProgramParams.Rows[e.RowIndex].Cells[e.ColumnIndex] as DataGridViewComboBoxCell;
-                if (column != null)
+                var comboCell = dgvProgramParams.Rows[e.RowIndex].Cells[e.ColumnIndex] as DataGridViewComboBoxCell;
+                if (comboCell != null)
                 {
                     // Cancel stays false so the edit is kept and the grid carries on with the
                     // out-of-list value instead of reverting the cell.
@@ -298,10 +298,10 @@ namespace VisionPickPlace
                     {
                         ["pick_point_index"] = "0",
                         ["place_point_index"] = "0",
-                        ["safe_z"] = ((uint)0).ToString(CultureInfo.InvariantCulture),
+                        ["safe_z"] = DefaultPickSafeZ.ToString(CultureInfo.InvariantCulture),
                         ["io_index"] = DefaultPickIoIndex.ToString(CultureInfo.InvariantCulture),
-                        ["io_open_delay_ms"] = ((uint)100).ToString(CultureInfo.InvariantCulture),
-                        ["io_close_delay_ms"] = ((uint)100).ToString(CultureInfo.InvariantCulture)
+                        ["io_open_delay_ms"] = DefaultPickIoOpenDelayMs.ToString(CultureInfo.InvariantCulture),
+                        ["io_close_delay_ms"] = DefaultPickIoCloseDelayMs.ToString(CultureInfo.InvariantCulture)
                     };
                 case "MOVE_XYZ":
                 case "MOVE_XYZR":
@@ -388,7 +388,7 @@ namespace VisionPickPlace
                     return new Dictionary<string, string>(StringComparer.Ordinal)
                     {
                         ["motor_index"] = "4",
-                        ["speed_hz"] = ((uint)4000).ToString(CultureInfo.InvariantCulture)
+                        ["speed_hz"] = MotorDefaultRateHz.ToString(CultureInfo.InvariantCulture)
                     };
                 case "STOP_MOTOR":
                 case "MOTOR_STOP":
@@ -424,10 +424,10 @@ namespace VisionPickPlace
                     return new Dictionary<string, string>(StringComparer.Ordinal)
                     {
                         ["point_index"] = "0",
-                        ["safe_z"] = ((uint)0).ToString(CultureInfo.InvariantCulture),
+                        ["safe_z"] = DefaultPickSafeZ.ToString(CultureInfo.InvariantCulture),
                         ["io_index"] = DefaultPickIoIndex.ToString(CultureInfo.InvariantCulture),
                         ["io_value"] = "0",
-                        ["io_delay_ms"] = ((uint)100).ToString(CultureInfo.InvariantCulture)
+                        ["io_delay_ms"] = 100u.ToString(CultureInfo.InvariantCulture)
                     };
                 // PLACE differs from PICK only in its default io_value "1", so the same output is
                 // driven to the opposite state.
@@ -435,10 +435,10 @@ namespace VisionPickPlace
                     return new Dictionary<string, string>(StringComparer.Ordinal)
                     {
                         ["point_index"] = "0",
-                        ["safe_z"] = ((uint)0).ToString(CultureInfo.InvariantCulture),
+                        ["safe_z"] = DefaultPickSafeZ.ToString(CultureInfo.InvariantCulture),
                         ["io_index"] = DefaultPickIoIndex.ToString(CultureInfo.InvariantCulture),
                         ["io_value"] = "1",
-                        ["io_delay_ms"] = ((uint)100).ToString(CultureInfo.InvariantCulture)
+                        ["io_delay_ms"] = 100u.ToString(CultureInfo.InvariantCulture)
                     };
                 case "JUMP":
                     return new Dictionary<string, string>(StringComparer.Ordinal)
@@ -458,9 +458,9 @@ namespace VisionPickPlace
                 case "TEST_PRECISION":
                     return new Dictionary<string, string>(StringComparer.Ordinal)
                     {
-                        ["axis"] = "X",
-                        ["test_pulse_count"] = ((uint)10000).ToString(CultureInfo.InvariantCulture),
-                        ["test_count"] = ((ushort)10).ToString(CultureInfo.InvariantCulture)
+                        ["axis"] = DefaultTestPrecisionAxis,
+                        ["test_pulse_count"] = DefaultTestPrecisionPulseCount.ToString(CultureInfo.InvariantCulture),
+                        ["test_count"] = DefaultTestPrecisionCount.ToString(CultureInfo.InvariantCulture)
                     };
                 default:
                     return new Dictionary<string, string>(StringComparer.Ordinal);
@@ -506,8 +506,8 @@ namespace VisionPickPlace
                     return LocalText("结束执行", "End execution");
                 case "TEST_PRECISION":
                     return LocalText(
-                        $"{GetParamText("axis", "X")}轴回零后测试{GetParamText("test_pulse_count", ((uint)10000).ToString(CultureInfo.InvariantCulture))}脉冲 x {GetParamText("test_count", ((ushort)10).ToString(CultureInfo.InvariantCulture))}次",
-                        $"axis={GetParamText("axis", "X")}, test_pulse_count={GetParamText("test_pulse_count", ((uint)10000).ToString(CultureInfo.InvariantCulture))}, test_count={GetParamText("test_count", ((ushort)10).ToString(CultureInfo.InvariantCulture))}");
+                        $"{GetParamText("axis", DefaultTestPrecisionAxis)}轴回零后测试{GetParamText("test_pulse_count", DefaultTestPrecisionPulseCount.ToString(CultureInfo.InvariantCulture))}脉冲 x {GetParamText("test_count", DefaultTestPrecisionCount.ToString(CultureInfo.InvariantCulture))}次",
+                        $"axis={GetParamText("axis", DefaultTestPrecisionAxis)}, test_pulse_count={GetParamText("test_pulse_count", DefaultTestPrecisionPulseCount.ToString(CultureInfo.InvariantCulture))}, test_count={GetParamText("test_count", DefaultTestPrecisionCount.ToString(CultureInfo.InvariantCulture))}");
                 case "IO_WRITE":
                     return $"{LocalText("Y输出", "Y Output")}={GetProgramOutputIndexDisplayValue(GetParamText("io_index", "0"))}, {LocalText("操作", "Action")}={GetProgramIoValueDisplayValue(GetParamText("io_value", "0"))}";
                 case "DELAY_MS":
@@ -515,7 +515,7 @@ namespace VisionPickPlace
                 case "MOVE_POINT_ID":
                     return "point_index=" + GetParamText("point_index", "0");
                 case "PICK_PLACE":
-                    return $"pick={GetProgramPointIndexDisplayValue(GetParamText("pick_point_index", "0"))}, place={GetProgramPointIndexDisplayValue(GetParamText("place_point_index", "0"))}, safe_z={GetParamText("safe_z", ((uint)0).ToString(CultureInfo.InvariantCulture))}, io={GetProgramOutputIndexDisplayValue(GetParamText("io_index", DefaultPickIoIndex.ToString(CultureInfo.InvariantCulture)))}, open_delay={GetParamText("io_open_delay_ms", ((uint)100).ToString(CultureInfo.InvariantCulture))}ms, close_delay={GetParamText("io_close_delay_ms", ((uint)100).ToString(CultureInfo.InvariantCulture))}ms";
+                    return $"pick={GetProgramPointIndexDisplayValue(GetParamText("pick_point_index", "0"))}, place={GetProgramPointIndexDisplayValue(GetParamText("place_point_index", "0"))}, safe_z={GetParamText("safe_z", DefaultPickSafeZ.ToString(CultureInfo.InvariantCulture))}, io={GetProgramOutputIndexDisplayValue(GetParamText("io_index", DefaultPickIoIndex.ToString(CultureInfo.InvariantCulture)))}, open_delay={GetParamText("io_open_delay_ms", DefaultPickIoOpenDelayMs.ToString(CultureInfo.InvariantCulture))}ms, close_delay={GetParamText("io_close_delay_ms", DefaultPickIoCloseDelayMs.ToString(CultureInfo.InvariantCulture))}ms";
                 case "MOVE_XYZ":
                 case "MOVE_XYZR":
                     return $"x={GetParamText("x", "0")}, y={GetParamText("y", "0")}, z={GetParamText("z", "0")}, r={GetParamText("r", "0")}";
@@ -542,7 +542,7 @@ namespace VisionPickPlace
                         ? $"motor={GetParamText("motor_index", "4")}, mode={LocalText(ProgramRunMotorModeFixedPulsesText, "Fixed Pulses")}, pulse_count={GetParamText("pulse_count", "0")}"
                         : "motor=" + GetParamText("motor_index", "4") + ", mode=" + LocalText(ProgramRunMotorModeContinuousText, "Continuous");
                 case "SET_MOTOR_SPEED":
-                    return "motor=" + GetParamText("motor_index", "4") + ", speed_hz=" + GetParamText("speed_hz", ((uint)4000).ToString(CultureInfo.InvariantCulture));
+                    return "motor=" + GetParamText("motor_index", "4") + ", speed_hz=" + GetParamText("speed_hz", MotorDefaultRateHz.ToString(CultureInfo.InvariantCulture));
                 case "STOP_MOTOR":
                 case "MOTOR_STOP":
                     return "motor=" + GetParamText("motor_index", "4");
@@ -556,9 +556,9 @@ namespace VisionPickPlace
                 case "OFFSET_COMPENSATION":
                     return $"roi_id={GetParamText("roi_id", "0")} ({DescribeRoiOffsetRequest(GetParamText("roi_id", "0"))}), axis={GetParamText("axis", "X")}";
                 case "PICK":
-                    return $"point={GetProgramPointIndexDisplayValue(GetParamText("point_index", "0"))}, safe_z={GetParamText("safe_z", ((uint)0).ToString(CultureInfo.InvariantCulture))}, io={GetProgramOutputIndexDisplayValue(GetParamText("io_index", DefaultPickIoIndex.ToString(CultureInfo.InvariantCulture)))}, state={GetProgramIoValueDisplayValue(GetParamText("io_value", "0"))}, delay={GetParamText("io_delay_ms", ((uint)100).ToString(CultureInfo.InvariantCulture))}ms";
+                    return $"point={GetProgramPointIndexDisplayValue(GetParamText("point_index", "0"))}, safe_z={GetParamText("safe_z", DefaultPickSafeZ.ToString(CultureInfo.InvariantCulture))}, io={GetProgramOutputIndexDisplayValue(GetParamText("io_index", DefaultPickIoIndex.ToString(CultureInfo.InvariantCulture)))}, state={GetProgramIoValueDisplayValue(GetParamText("io_value", "0"))}, delay={GetParamText("io_delay_ms", 100u.ToString(CultureInfo.InvariantCulture))}ms";
                 case "PLACE":
-                    return $"point={GetProgramPointIndexDisplayValue(GetParamText("point_index", "0"))}, safe_z={GetParamText("safe_z", ((uint)0).ToString(CultureInfo.InvariantCulture))}, io={GetProgramOutputIndexDisplayValue(GetParamText("io_index", DefaultPickIoIndex.ToString(CultureInfo.InvariantCulture)))}, state={GetProgramIoValueDisplayValue(GetParamText("io_value", "1"))}, delay={GetParamText("io_delay_ms", ((uint)100).ToString(CultureInfo.InvariantCulture))}ms";
+                    return $"point={GetProgramPointIndexDisplayValue(GetParamText("point_index", "0"))}, safe_z={GetParamText("safe_z", DefaultPickSafeZ.ToString(CultureInfo.InvariantCulture))}, io={GetProgramOutputIndexDisplayValue(GetParamText("io_index", DefaultPickIoIndex.ToString(CultureInfo.InvariantCulture)))}, state={GetProgramIoValueDisplayValue(GetParamText("io_value", "1"))}, delay={GetParamText("io_delay_ms", 100u.ToString(CultureInfo.InvariantCulture))}ms";
                 case "JUMP":
                     return "target_row=" + GetParamText("target_row", "0");
                 case "JUMP_IF_INPUT":
