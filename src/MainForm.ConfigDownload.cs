@@ -448,26 +448,26 @@ namespace VisionPickPlace
                 // HomeInitR and RunEndR, 93 adds the R-axis maximum after Z, 97 adds reset rate and
                 // 101 adds the trailing R-angle value.
                 bool hasRunEndConfig = payload.Length >= 85;
-                bool hasRAnglePulseEquivalent = payload.Length >= 93;
+                bool hasAxisMaxR = payload.Length >= 93;
                 // With run-end config, AxisMax X/Y/Z starts at 65. Without it, there are 8 fewer
                 // bytes (no HomeInitR, no RunEndR), so it starts at 57.
-                int axisMaxOffsetLegacy = hasRunEndConfig ? 65 : 57;
-                // Worked offsets for a 101-byte payload: axis max at 65..80, arc at 81, pulse at
-                // 85, R-angle at 89, reset at 93, trailing R-angle at 97. For a 77-byte payload
-                // the arc offset is 69 and the pulse offset is 73.
-                int arcOffsetLegacy = hasRunEndConfig
-                    ? (hasRAnglePulseEquivalent ? 81 : 77)
+                int axisMaxOffset = hasRunEndConfig ? 65 : 57;
+                // Worked offsets for a 101-byte payload: axis max at 65..80, vision flag at 81,
+                // arc acceleration at 85, pulse equivalent at 89, reset at 93, R-angle at 97. For
+                // a 77-byte payload the vision offset is 69 and the arc acceleration offset is 73.
+                int visionOffset = hasRunEndConfig
+                    ? (hasAxisMaxR ? 81 : 77)
                     : 69;
-                int pulseOffsetLegacy = hasRunEndConfig
-                    ? (hasRAnglePulseEquivalent ? 85 : 81)
+                int arcAccelerationOffset = hasRunEndConfig
+                    ? (hasAxisMaxR ? 85 : 81)
                     : 73;
-                int raPulseOffset = hasRunEndConfig
-                    ? (hasRAnglePulseEquivalent ? 89 : 85)
+                int pulseEquivalentOffset = hasRunEndConfig
+                    ? (hasAxisMaxR ? 89 : 85)
                     : -1;
                 // When the reset rate is absent, ResetRateHz below falls back to bytes 13..16, the
                 // home-search rate.
                 int resetOffset = payload.Length >= 97 ? 93 : -1;
-                int raPulseOffsetLegacy = payload.Length >= 101 ? 97 : -1;
+                int rAnglePulseEquivalentOffset = payload.Length >= 101 ? 97 : -1;
                 // Group 7 rebuilds the whole model. Rate limits and mode flags are reset to fixed
                 // defaults, and ports are taken from the current combo box selection, because this
                 // group does not carry them.
@@ -497,15 +497,15 @@ namespace VisionPickPlace
                         ? ParseInt32Be(payload[57], payload[58], payload[59], payload[60])
                         : ParseInt32Be(payload[53], payload[54], payload[55], payload[56]),
                     RunEndR = hasRunEndConfig ? ParseInt32Be(payload[61], payload[62], payload[63], payload[64]) : 0,
-                    AxisMaxX = ParseUInt32Be(payload[axisMaxOffsetLegacy], payload[axisMaxOffsetLegacy + 1], payload[axisMaxOffsetLegacy + 2], payload[axisMaxOffsetLegacy + 3]),
-                    AxisMaxY = ParseUInt32Be(payload[axisMaxOffsetLegacy + 4], payload[axisMaxOffsetLegacy + 5], payload[axisMaxOffsetLegacy + 6], payload[axisMaxOffsetLegacy + 7]),
-                    AxisMaxZ = ParseUInt32Be(payload[axisMaxOffsetLegacy + 8], payload[axisMaxOffsetLegacy + 9], payload[axisMaxOffsetLegacy + 10], payload[axisMaxOffsetLegacy + 11]),
-                    AxisMaxR = hasRAnglePulseEquivalent ? ParseUInt32Be(payload[axisMaxOffsetLegacy + 12], payload[axisMaxOffsetLegacy + 13], payload[axisMaxOffsetLegacy + 14], payload[axisMaxOffsetLegacy + 15]) : 0,
-                    VisionEnabled = payload.Length > arcOffsetLegacy + 3 ? ParseUInt32Be(payload[arcOffsetLegacy], payload[arcOffsetLegacy + 1], payload[arcOffsetLegacy + 2], payload[arcOffsetLegacy + 3]) != 0 : false,
-                    ArcAccelerationStepsPerS2 = payload.Length > pulseOffsetLegacy + 3 ? ParseUInt32Be(payload[pulseOffsetLegacy], payload[pulseOffsetLegacy + 1], payload[pulseOffsetLegacy + 2], payload[pulseOffsetLegacy + 3]) : 100000u,
-                    PulseEquivalentNm = raPulseOffset >= 0 && payload.Length > raPulseOffset + 3 ? ParseUInt32Be(payload[raPulseOffset], payload[raPulseOffset + 1], payload[raPulseOffset + 2], payload[raPulseOffset + 3]) : 9375u,
+                    AxisMaxX = ParseUInt32Be(payload[axisMaxOffset], payload[axisMaxOffset + 1], payload[axisMaxOffset + 2], payload[axisMaxOffset + 3]),
+                    AxisMaxY = ParseUInt32Be(payload[axisMaxOffset + 4], payload[axisMaxOffset + 5], payload[axisMaxOffset + 6], payload[axisMaxOffset + 7]),
+                    AxisMaxZ = ParseUInt32Be(payload[axisMaxOffset + 8], payload[axisMaxOffset + 9], payload[axisMaxOffset + 10], payload[axisMaxOffset + 11]),
+                    AxisMaxR = hasAxisMaxR ? ParseUInt32Be(payload[axisMaxOffset + 12], payload[axisMaxOffset + 13], payload[axisMaxOffset + 14], payload[axisMaxOffset + 15]) : 0,
+                    VisionEnabled = payload.Length > visionOffset + 3 ? ParseUInt32Be(payload[visionOffset], payload[visionOffset + 1], payload[visionOffset + 2], payload[visionOffset + 3]) != 0 : false,
+                    ArcAccelerationStepsPerS2 = payload.Length > arcAccelerationOffset + 3 ? ParseUInt32Be(payload[arcAccelerationOffset], payload[arcAccelerationOffset + 1], payload[arcAccelerationOffset + 2], payload[arcAccelerationOffset + 3]) : 100000u,
+                    PulseEquivalentNm = pulseEquivalentOffset >= 0 && payload.Length > pulseEquivalentOffset + 3 ? ParseUInt32Be(payload[pulseEquivalentOffset], payload[pulseEquivalentOffset + 1], payload[pulseEquivalentOffset + 2], payload[pulseEquivalentOffset + 3]) : 9375u,
                     ResetRateHz = resetOffset >= 0 ? ParseUInt32Be(payload[resetOffset], payload[resetOffset + 1], payload[resetOffset + 2], payload[resetOffset + 3]) : ParseUInt32Be(payload[13], payload[14], payload[15], payload[16]),
-                    RAnglePulseEquivalentX1000 = raPulseOffsetLegacy >= 0 ? ParseUInt32Be(payload[raPulseOffsetLegacy], payload[raPulseOffsetLegacy + 1], payload[raPulseOffsetLegacy + 2], payload[raPulseOffsetLegacy + 3]) : 17778u,
+                    RAnglePulseEquivalentX1000 = rAnglePulseEquivalentOffset >= 0 ? ParseUInt32Be(payload[rAnglePulseEquivalentOffset], payload[rAnglePulseEquivalentOffset + 1], payload[rAnglePulseEquivalentOffset + 2], payload[rAnglePulseEquivalentOffset + 3]) : 17778u,
                     ArcMaxRateHz = 10000,
                     AxisMaxRateX = 32000,
                     AxisMaxRateY = 32000,
