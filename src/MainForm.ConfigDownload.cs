@@ -185,14 +185,14 @@ namespace VisionPickPlace
                 1 +   /* parser command */
                 1 +   /* total config group count */
                 1 +   /* config group index */
-                14 * (sizeof(uint) * 3)]; /* 14 buttons x (enabled + input + type) */
+                PhysicalSystemButtonCount * (sizeof(uint) * 3)]; /* 14 buttons x (enabled + input + type) */
             int offset = 0;
             param[offset++] = 12;
             param[offset++] = totalCount;
             param[offset++] = index;
             // Exactly 14 buttons are written, so the normalized input and type arrays are indexed
             // 0..13 and the buffer size depends on this count.
-            for (int i = 0; i < 14; i++)
+            for (int i = 0; i < PhysicalSystemButtonCount; i++)
             {
                 // The enabled word is derived from the input, not stored separately. An input of
                 // uint.MaxValue sends enabled=0 together with that sentinel value.
@@ -329,7 +329,7 @@ namespace VisionPickPlace
 
         private string LocalText(string zh, string en)
         {
-            return _uiLanguage == MainForm.UiLanguage.Chinese ? zh : en;
+            return _uiLanguage == UiLanguage.Chinese ? zh : en;
         }
 
         private bool IsLastCommandDenied()
@@ -374,9 +374,9 @@ namespace VisionPickPlace
         {
             // Out-of-range indices and indices past the name table return the number itself, so
             // display never throws.
-            if (index < 0 || index >= 14)
+            if (index < 0 || index >= PhysicalSystemButtonCount)
                 return index.ToString(CultureInfo.InvariantCulture);
-            string[] names = _uiLanguage == MainForm.UiLanguage.Chinese
+            string[] names = _uiLanguage == UiLanguage.Chinese
                 ? PhysicalSystemButtonNames
                 : PhysicalSystemButtonEnglishNames;
             return index < names.Length ? names[index] : index.ToString(CultureInfo.InvariantCulture);
@@ -386,7 +386,7 @@ namespace VisionPickPlace
         {
             reason = string.Empty;
             var usedInputs = new Dictionary<uint, int>();
-            for (int i = 0; i < 14 && i < inputs.Length; i++)
+            for (int i = 0; i < PhysicalSystemButtonCount && i < inputs.Length; i++)
             {
                 uint input = inputs[i];
                 // Unassigned buttons and inputs beyond PhysicalXInputCount are skipped here.
@@ -502,15 +502,15 @@ namespace VisionPickPlace
                     AxisMaxZ = ParseUInt32Be(payload[axisMaxOffset + 8], payload[axisMaxOffset + 9], payload[axisMaxOffset + 10], payload[axisMaxOffset + 11]),
                     AxisMaxR = hasAxisMaxR ? ParseUInt32Be(payload[axisMaxOffset + 12], payload[axisMaxOffset + 13], payload[axisMaxOffset + 14], payload[axisMaxOffset + 15]) : 0,
                     VisionEnabled = payload.Length > visionOffset + 3 ? ParseUInt32Be(payload[visionOffset], payload[visionOffset + 1], payload[visionOffset + 2], payload[visionOffset + 3]) != 0 : false,
-                    ArcAccelerationStepsPerS2 = payload.Length > arcAccelerationOffset + 3 ? ParseUInt32Be(payload[arcAccelerationOffset], payload[arcAccelerationOffset + 1], payload[arcAccelerationOffset + 2], payload[arcAccelerationOffset + 3]) : 100000u,
-                    PulseEquivalentNm = pulseEquivalentOffset >= 0 && payload.Length > pulseEquivalentOffset + 3 ? ParseUInt32Be(payload[pulseEquivalentOffset], payload[pulseEquivalentOffset + 1], payload[pulseEquivalentOffset + 2], payload[pulseEquivalentOffset + 3]) : 9375u,
+                    ArcAccelerationStepsPerS2 = payload.Length > arcAccelerationOffset + 3 ? ParseUInt32Be(payload[arcAccelerationOffset], payload[arcAccelerationOffset + 1], payload[arcAccelerationOffset + 2], payload[arcAccelerationOffset + 3]) : DefaultArcAccelerationStepsPerS2,
+                    PulseEquivalentNm = pulseEquivalentOffset >= 0 && payload.Length > pulseEquivalentOffset + 3 ? ParseUInt32Be(payload[pulseEquivalentOffset], payload[pulseEquivalentOffset + 1], payload[pulseEquivalentOffset + 2], payload[pulseEquivalentOffset + 3]) : DefaultPulseEquivalentNm,
                     ResetRateHz = resetOffset >= 0 ? ParseUInt32Be(payload[resetOffset], payload[resetOffset + 1], payload[resetOffset + 2], payload[resetOffset + 3]) : ParseUInt32Be(payload[13], payload[14], payload[15], payload[16]),
-                    RAnglePulseEquivalentX1000 = rAnglePulseEquivalentOffset >= 0 ? ParseUInt32Be(payload[rAnglePulseEquivalentOffset], payload[rAnglePulseEquivalentOffset + 1], payload[rAnglePulseEquivalentOffset + 2], payload[rAnglePulseEquivalentOffset + 3]) : 17778u,
-                    ArcMaxRateHz = 10000,
-                    AxisMaxRateX = 32000,
-                    AxisMaxRateY = 32000,
-                    AxisMaxRateZ = 32000,
-                    AxisMaxRateR = 32000,
+                    RAnglePulseEquivalentX1000 = rAnglePulseEquivalentOffset >= 0 ? ParseUInt32Be(payload[rAnglePulseEquivalentOffset], payload[rAnglePulseEquivalentOffset + 1], payload[rAnglePulseEquivalentOffset + 2], payload[rAnglePulseEquivalentOffset + 3]) : DefaultRAnglePulseEquivalentX1000,
+                    ArcMaxRateHz = DefaultArcMaxRateHz,
+                    AxisMaxRateX = DefaultAxisMaxRateX,
+                    AxisMaxRateY = DefaultAxisMaxRateY,
+                    AxisMaxRateZ = DefaultAxisMaxRateZ,
+                    AxisMaxRateR = DefaultAxisMaxRateR,
                     CncInterpolationEnabled = false,
                     RAxisEnabled = false,
                     RAxisLimitEnabled = false,
@@ -535,7 +535,7 @@ namespace VisionPickPlace
                 config.AxisMaxRateY = ParseUInt32Be(payload[9], payload[10], payload[11], payload[12]);
                 config.AxisMaxRateZ = ParseUInt32Be(payload[13], payload[14], payload[15], payload[16]);
                 // The R-axis rate limit is optional. A 17-byte payload leaves it at 32000.
-                config.AxisMaxRateR = payload.Length >= 21 ? ParseUInt32Be(payload[17], payload[18], payload[19], payload[20]) : 32000u;
+                config.AxisMaxRateR = payload.Length >= 21 ? ParseUInt32Be(payload[17], payload[18], payload[19], payload[20]) : DefaultAxisMaxRateR;
             }
             else if (payload[0] == 10)
             {
@@ -592,7 +592,7 @@ namespace VisionPickPlace
                 int byteParamCount = (payload.Length - 1) / 12;
                 if (byteParamCount >= 10)
                 {
-                    int configuredColumns = Math.Min(14, byteParamCount);
+                    int configuredColumns = Math.Min(PhysicalSystemButtonCount, byteParamCount);
                     for (int i = 0; i < configuredColumns; i++)
                     {
                         int offset = 1 + i * 12;
@@ -604,7 +604,7 @@ namespace VisionPickPlace
                         buttonInputs[i] = enabled ? xInput : uint.MaxValue;
                         // Any type other than 1 is coerced to 0, so only two button types survive
                         // a read.
-                        buttonTypes[i] = physicalType == 1u ? 1u : 0u;
+                        buttonTypes[i] = physicalType == PhysicalButtonTypeHold ? PhysicalButtonTypeHold : PhysicalButtonTypeMomentary;
                     }
                 }
                 else
@@ -615,7 +615,7 @@ namespace VisionPickPlace
                     int configuredColumnsLegacy = (payload.Length - 1) / 8;
                     if (configuredColumnsLegacy >= 10)
                     {
-                        int fromByte4Columns = Math.Min(14, configuredColumnsLegacy);
+                        int fromByte4Columns = Math.Min(PhysicalSystemButtonCount, configuredColumnsLegacy);
                         for (int i = 0; i < fromByte4Columns; i++)
                         {
                             int offset = 1 + i * 8;
