@@ -589,10 +589,10 @@ namespace VisionPickPlace
                 // Newest button layout uses 12 bytes per button (enabled, input, type). At least
                 // 10 columns means at least 121 bytes. A full 14-button block is 1 + 14*12 = 169
                 // bytes, and extra columns are capped at 14.
-                int byteParamCount = (payload.Length - 1) / 12;
-                if (byteParamCount >= 10)
+                int buttonRecordCount = (payload.Length - 1) / 12;
+                if (buttonRecordCount >= 10)
                 {
-                    int configuredColumns = Math.Min(PhysicalSystemButtonCount, byteParamCount);
+                    int configuredColumns = Math.Min(PhysicalSystemButtonCount, buttonRecordCount);
                     for (int i = 0; i < configuredColumns; i++)
                     {
                         int offset = 1 + i * 12;
@@ -612,11 +612,11 @@ namespace VisionPickPlace
                     // If the 12-byte layout does not fit, an 8-byte-per-button layout (enabled,
                     // input) is tried, needing at least 81 bytes. Button types keep their current
                     // values in this branch.
-                    int configuredColumnsLegacy = (payload.Length - 1) / 8;
-                    if (configuredColumnsLegacy >= 10)
+                    int legacyButtonRecordCount = (payload.Length - 1) / 8;
+                    if (legacyButtonRecordCount >= 10)
                     {
-                        int fromByte4Columns = Math.Min(PhysicalSystemButtonCount, configuredColumnsLegacy);
-                        for (int i = 0; i < fromByte4Columns; i++)
+                        int legacyConfiguredColumns = Math.Min(PhysicalSystemButtonCount, legacyButtonRecordCount);
+                        for (int i = 0; i < legacyConfiguredColumns; i++)
                         {
                             int offset = 1 + i * 8;
                             bool enabled = ParseUInt32Be(payload[offset], payload[offset + 1], payload[offset + 2], payload[offset + 3]) != 0;
