@@ -157,16 +157,16 @@ namespace VisionPickPlace
                 return false;
             }
 
-            // Input 0xFFFFFFFF is exempt from the range check. Any other input must be below
-            // PhysicalXInputCount.
-            if (NormalizePhysicalButtonInputs(config.PhysicalButtonInputs).Any(input => input != 0xFFFFFFFFu && input >= PhysicalXInputCount))
+            // An unused input (SystemButtonInputUnused) is exempt from the range check. Any other
+            // input must be below PhysicalXInputCount.
+            if (NormalizePhysicalButtonInputs(config.PhysicalButtonInputs).Any(input => input != SystemButtonInputUnused && input >= PhysicalXInputCount))
             {
                 reason = "启用物理系统按钮时必须选择 X0-X39";
                 return false;
             }
 
             // Button types are limited to 0 and 1.
-            if (NormalizePhysicalButtonTypes(config.PhysicalButtonTypes).Any(type => type != 0u && type != 1u))
+            if (NormalizePhysicalButtonTypes(config.PhysicalButtonTypes).Any(type => type != PhysicalButtonTypeMomentary && type != PhysicalButtonTypeHold))
             {
                 reason = "系统按钮类型无效";
                 return false;
@@ -592,8 +592,8 @@ namespace VisionPickPlace
                 return false;
             }
             // There are always 14 physical buttons, one per combo, in combo order.
-            config.PhysicalButtonInputs = new uint[14];
-            for (int i = 0; i < 14; i++)
+            config.PhysicalButtonInputs = new uint[PhysicalSystemButtonCount];
+            for (int i = 0; i < PhysicalSystemButtonCount; i++)
             {
                 config.PhysicalButtonInputs[i] = GetSelectedXInput(physicalInputCombos[i]);
             }
@@ -602,12 +602,12 @@ namespace VisionPickPlace
             {
                 return false;
             }
-            config.PhysicalButtonTypes = new uint[14];
-            for (int i = 0; i < 14; i++)
+            config.PhysicalButtonTypes = new uint[PhysicalSystemButtonCount];
+            for (int i = 0; i < PhysicalSystemButtonCount; i++)
             {
                 // Momentary-only buttons always get type 0, whatever their type combo shows.
                 config.PhysicalButtonTypes[i] = IsMomentaryOnlyPhysicalButtonIndex(i)
-                    ? 0u
+                    ? PhysicalButtonTypeMomentary
                     : GetSelectedPhysicalButtonType(physicalTypeCombos[i]);
             }
             // The legacy fields are derived from the arrays, so this must run after both arrays
