@@ -59,7 +59,6 @@ namespace VisionPickPlace
             }
 
             ResetMotorGridDirtyIndicators();
-            return;
         }
 
         private void UpdateMotionSystemDirtyIndicators()
@@ -135,7 +134,6 @@ namespace VisionPickPlace
             }
 
             UpdateMotorGridDirtyIndicators(saved);
-            return;
         }
 
         private void ResetMotorGridDirtyIndicators()
@@ -224,8 +222,6 @@ namespace VisionPickPlace
                     }
                 }
             }
-
-            return;
         }
 
         /// <summary>
@@ -406,7 +402,6 @@ namespace VisionPickPlace
             }
 
             UpdateMotionSystemDirtyIndicators();
-            return;
         }
 
         private void UpdateRAxisLimitVisibility()
@@ -425,7 +420,6 @@ namespace VisionPickPlace
             {
                 checkBoxRAxisLimitEnabled.Checked = false;
             }
-            return;
         }
 
         private bool IsMultiAxisInterpolationMode()
@@ -496,7 +490,6 @@ namespace VisionPickPlace
         private void ShowCommonSystemSettingsTab()
         {
             SyncSystemModeSettingsTabs(selectCommonTab: true);
-            return;
         }
 
         /// <summary>
@@ -599,7 +592,6 @@ namespace VisionPickPlace
         private void ShowAllSystemModeSettingsTabsAfterMcuReadFailure()
         {
             SyncSystemModeSettingsTabs(selectCommonTab: true);
-            return;
         }
 
         /// <summary>
