@@ -624,7 +624,7 @@ namespace VisionPickPlace
             NormalizeMotorDefaultRates(ref config);
             // Grids with fewer than 7 columns have no home columns (3 to 6). Homing is then
             // cleared for every motor.
-            bool resetEnabled = _generalMotorSettingsGrid.Columns.Count >= 7;
+            bool hasHomeColumns = _generalMotorSettingsGrid.Columns.Count >= 7;
             // The general grid is assumed to have at least 8 rows, one per motor M0 to M7.
             for (int motorId = 0; motorId < 8; motorId++)
             {
@@ -636,7 +636,7 @@ namespace VisionPickPlace
                 }
                 SetMotorDefaultRateHz(ref config, motorId, defaultRate);
 
-                if (!resetEnabled)
+                if (!hasHomeColumns)
                 {
                     config.MotorHomeEnabled[motorId] = false;
                     config.MotorHomeRateHz[motorId] = 0;
@@ -681,7 +681,7 @@ namespace VisionPickPlace
                 config.MotorPostResetPosition[motorId] = postResetPosition;
             }
 
-            bool auxResetEnabled = _multiAxisAuxMotorSettingsGrid.Columns.Count >= 7;
+            bool auxHasHomeColumns = _multiAxisAuxMotorSettingsGrid.Columns.Count >= 7;
             // The number of auxiliary rows comes from the grid, and row i maps to motor i + 4.
             // More than 4 rows would index past M7.
             for (int rowIndex = 0; rowIndex < _multiAxisAuxMotorSettingsGrid.Rows.Count; rowIndex++)
@@ -695,7 +695,7 @@ namespace VisionPickPlace
                 }
                 config.MultiAxisAuxMotorDefaultRateHz[motorId] = defaultRate;
 
-                if (!auxResetEnabled)
+                if (!auxHasHomeColumns)
                 {
                     config.MultiAxisAuxMotorHomeEnabled[motorId] = false;
                     config.MultiAxisAuxMotorHomeRateHz[motorId] = 0;
