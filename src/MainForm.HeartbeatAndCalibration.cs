@@ -26,11 +26,11 @@ public partial class MainForm : Form
 	private void OnSerialError(string message)
 	{
 		// Checked first because BeginInvoke on a disposed form throws.
-		if (base.IsDisposed || base.Disposing)
+		if (IsDisposed || Disposing)
 		{
 			return;
 		}
-		if (base.InvokeRequired)
+		if (InvokeRequired)
 		{
 			BeginInvoke((Action)delegate
 			{
@@ -50,12 +50,12 @@ public partial class MainForm : Form
 		// Text is cleared while no error is reported.
 		if (heartbeatSysError == SysErrorCode.NoError)
 		{
-			((ToolStripItem)tsLblLcState).ForeColor = SystemColors.ControlText;
-			((ToolStripItem)tsLblLcState).Text = string.Empty;
+			tsLblLcState.ForeColor = SystemColors.ControlText;
+			tsLblLcState.Text = string.Empty;
 			return;
 		}
-		((ToolStripItem)tsLblLcState).ForeColor = Color.Red;
-		((ToolStripItem)tsLblLcState).Text = "SysError=" + GetSysErrorText(heartbeatSysError);
+		tsLblLcState.ForeColor = Color.Red;
+		tsLblLcState.Text = "SysError=" + GetSysErrorText(heartbeatSysError);
 	}
 
 	private static string GetSysErrorText(SysErrorCode error)
@@ -148,7 +148,7 @@ public partial class MainForm : Form
 		DataGridView affineData = dgvMatrixPoints;
 		List<Point2f> src = new List<Point2f>();
 		List<Point2f> dst = new List<Point2f>();
-		foreach (DataGridViewRow item in (IEnumerable)affineData.Rows)
+		foreach (DataGridViewRow item in affineData.Rows)
 		{
 			if (item.IsNewRow)
 			{
@@ -195,7 +195,7 @@ public partial class MainForm : Form
 		Mat val = null;
 		// RANSAC with a 3.0 reprojection threshold. The mask marks inliers with 1. The returned
 		// matrix is 2x3 of doubles, or empty on failure.
-		val = Cv2.EstimateAffine2D((InputArray)InputArray.Create(src), (InputArray)InputArray.Create(dst), (OutputArray)mat, RobustEstimationAlgorithms.RANSAC, 3.0);
+		val = Cv2.EstimateAffine2D(InputArray.Create(src), InputArray.Create(dst), (OutputArray)mat, RobustEstimationAlgorithms.RANSAC, 3.0);
 		if (val.Empty())
 		{
 			MessageBox.Show("仿射矩阵计算失败");
@@ -260,7 +260,7 @@ public partial class MainForm : Form
 
 	private void Serial_OnComLog(string msg)
 	{
-		if (base.InvokeRequired)
+		if (InvokeRequired)
 		{
 			// Marshalled to the UI thread so appends to log.txt happen on one thread. The path is
 			// relative to the working directory.
@@ -299,7 +299,7 @@ public partial class MainForm : Form
 		}
 		int result;
 		int result2;
-		if (!int.TryParse(((Control)(object)txtCalibRows).Text.Trim(), out result) || !int.TryParse(((Control)(object)txtCalibCols).Text.Trim(), out result2) || result < 2 || result2 < 2)
+		if (!int.TryParse(txtCalibRows.Text.Trim(), out result) || !int.TryParse(txtCalibCols.Text.Trim(), out result2) || result < 2 || result2 < 2)
 		{
 			tsLblStatus.Text = "行列参数错误";
 			return false;
@@ -484,22 +484,22 @@ public partial class MainForm : Form
 
 	private void InitPropertyGridRoiRule()
 	{
-		((Control)(object)pgRoiRule).Dock = DockStyle.Fill;
-		((PropertyGrid)(object)pgRoiRule).HelpVisible = true;
-		((PropertyGrid)(object)pgRoiRule).ToolbarVisible = false;
-		((PropertyGrid)(object)pgRoiRule).PropertySort = PropertySort.Categorized;
+		pgRoiRule.Dock = DockStyle.Fill;
+		pgRoiRule.HelpVisible = true;
+		pgRoiRule.ToolbarVisible = false;
+		pgRoiRule.PropertySort = PropertySort.Categorized;
 	}
 
 	private void ShowRoiRuleInPropertyGrid(VisionROIDefine? roi)
 	{
 		if (roi == null)
 		{
-			((PropertyGrid)(object)pgRoiRule).SelectedObject = null;
+			pgRoiRule.SelectedObject = null;
 		}
 		else
 		{
-			((PropertyGrid)(object)pgRoiRule).SelectedObject = roi.Rule;
-			((Control)(object)pgRoiRule).Refresh();
+			pgRoiRule.SelectedObject = roi.Rule;
+			pgRoiRule.Refresh();
 		}
 	}
 
@@ -517,8 +517,8 @@ public partial class MainForm : Form
 				// SelectionChanged reads.
 				bsRoi.Position = i;
 				dgvRoi.ClearSelection();
-				((DataGridViewBand)dgvRoi.Rows[i]).Selected = true;
-				if (((BaseCollection)dgvRoi.Columns).Count > 0)
+				dgvRoi.Rows[i].Selected = true;
+				if (dgvRoi.Columns.Count > 0)
 				{
 					dgvRoi.CurrentCell = dgvRoi.Rows[i].Cells[0];
 				}
@@ -573,9 +573,9 @@ public partial class MainForm : Form
 			int index = affineDataGrid.Rows.Add();
 			affineDataGrid.Rows[index].HeaderCell.Value = (index + 1).ToString();
 		}
-		foreach (object column in (BaseCollection)affineDataGrid.Columns)
+		foreach (DataGridViewColumn column in affineDataGrid.Columns)
 		{
-			((DataGridViewColumn)column).ValueType = typeof(double);
+			column.ValueType = typeof(double);
 		}
 		affineDataGrid.DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
 	}
@@ -587,7 +587,7 @@ public partial class MainForm : Form
 		{
 			return;
 		}
-		if (base.InvokeRequired)
+		if (InvokeRequired)
 		{
 			BeginInvoke((Action)delegate
 			{
@@ -734,11 +734,11 @@ public partial class MainForm : Form
 				dgvPulseIsrStats.Rows.Add();
 			}
 			DataGridViewRow dataGridViewRow = dgvPulseIsrStats.Rows[0];
-			for (int i = 0; i < ((BaseCollection)dgvPulseIsrStats.Columns).Count; i++)
+			for (int i = 0; i < dgvPulseIsrStats.Columns.Count; i++)
 			{
 				dataGridViewRow.Cells[i].Value = text;
 			}
-			((DataGridViewBand)dataGridViewRow).DefaultCellStyle.ForeColor = SystemColors.ControlText;
+			dataGridViewRow.DefaultCellStyle.ForeColor = SystemColors.ControlText;
 		}
 		if (dgvTaskStackStats != null)
 		{
@@ -811,7 +811,7 @@ public partial class MainForm : Form
 		dataGridViewRow.Cells[1].Value = FormatCentValue(maxUsX100);
 		dataGridViewRow.Cells[2].Value = ((minIntervalTicks == 0) ? "-" : $"{minIntervalTicks} tick");
 		// Permille divided by 10. For example, 853 shows as "85.3%". A zero value shows "-".
-		dataGridViewRow.Cells[3].Value = ((maxLoadPermille == 0) ? "-" : $"{(double)(int)maxLoadPermille / 10.0:0.0}%");
-		((DataGridViewBand)dataGridViewRow).DefaultCellStyle.ForeColor = ((maxLoadPermille >= 800) ? Color.Red : SystemColors.ControlText);
+		dataGridViewRow.Cells[3].Value = ((maxLoadPermille == 0) ? "-" : $"{maxLoadPermille / 10.0:0.0}%");
+		dataGridViewRow.DefaultCellStyle.ForeColor = ((maxLoadPermille >= 800) ? Color.Red : SystemColors.ControlText);
 	}
 }
