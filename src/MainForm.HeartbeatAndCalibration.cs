@@ -60,13 +60,13 @@ public partial class MainForm : Form
 
 	private static string GetSysErrorText(SysErrorCode error)
 	{
-		byte b = (byte)error;
+		byte code = (byte)error;
 		if (Enum.IsDefined(typeof(SysErrorCode), error))
 		{
 			// Known codes show as "Name(value)". Undefined bytes show only the number.
-			return $"{error}({b})";
+			return $"{error}({code})";
 		}
-		return b.ToString();
+		return code.ToString();
 	}
 
 	private void NotifyHeartbeatSysErrorIfNeeded()
@@ -145,10 +145,10 @@ public partial class MainForm : Form
 
 	private Mat? ComputeAffine(MatrixDir matrixDir)
 	{
-		DataGridView affineData = dgvMatrixPoints;
+		DataGridView grid = dgvMatrixPoints;
 		List<Point2f> src = new List<Point2f>();
 		List<Point2f> dst = new List<Point2f>();
-		foreach (DataGridViewRow item in affineData.Rows)
+		foreach (DataGridViewRow item in grid.Rows)
 		{
 			if (item.IsNewRow)
 			{
@@ -156,32 +156,32 @@ public partial class MainForm : Form
 			}
 			if (matrixDir == MatrixDir.MATRIX_V2W)
 			{
-				double num = GetCellDouble(item.Cells["Vx"]);
-				double num2 = GetCellDouble(item.Cells["Vy"]);
-				double num3 = GetCellDouble(item.Cells["Wx"]);
-				double num4 = GetCellDouble(item.Cells["Wy"]);
-				src.Add(new Point2f((float)num, (float)num2));
-				dst.Add(new Point2f((float)num3, (float)num4));
+				double vx = GetCellDouble(item.Cells["Vx"]);
+				double vy = GetCellDouble(item.Cells["Vy"]);
+				double wx = GetCellDouble(item.Cells["Wx"]);
+				double wy = GetCellDouble(item.Cells["Wy"]);
+				src.Add(new Point2f((float)vx, (float)vy));
+				dst.Add(new Point2f((float)wx, (float)wy));
 				continue;
 			}
 			if (matrixDir == MatrixDir.MATRIX_V2M)
 			{
-				double num5 = GetCellDouble(item.Cells["Vx"]);
-				double num6 = GetCellDouble(item.Cells["Vy"]);
-				double num7 = GetCellDouble(item.Cells["Mx"]);
-				double num8 = GetCellDouble(item.Cells["My"]);
-				src.Add(new Point2f((float)num5, (float)num6));
-				dst.Add(new Point2f((float)num7, (float)num8));
+				double vx = GetCellDouble(item.Cells["Vx"]);
+				double vy = GetCellDouble(item.Cells["Vy"]);
+				double mx = GetCellDouble(item.Cells["Mx"]);
+				double my = GetCellDouble(item.Cells["My"]);
+				src.Add(new Point2f((float)vx, (float)vy));
+				dst.Add(new Point2f((float)mx, (float)my));
 				continue;
 			}
 			if (matrixDir == MatrixDir.MATRIX_W2M)
 			{
-				double num9 = GetCellDouble(item.Cells["Wx"]);
-				double num10 = GetCellDouble(item.Cells["Wy"]);
-				double num11 = GetCellDouble(item.Cells["Mx"]);
-				double num12 = GetCellDouble(item.Cells["My"]);
-				src.Add(new Point2f((float)num9, (float)num10));
-				dst.Add(new Point2f((float)num11, (float)num12));
+				double wx = GetCellDouble(item.Cells["Wx"]);
+				double wy = GetCellDouble(item.Cells["Wy"]);
+				double mx = GetCellDouble(item.Cells["Mx"]);
+				double my = GetCellDouble(item.Cells["My"]);
+				src.Add(new Point2f((float)wx, (float)wy));
+				dst.Add(new Point2f((float)mx, (float)my));
 			}
 		}
 		// An affine map has six unknowns and each point gives two equations, so at least three
@@ -191,12 +191,11 @@ public partial class MainForm : Form
 			MessageBox.Show("至少需要 3 个点");
 			return null;
 		}
-		Mat mat = new Mat();
-		Mat val = null;
+		Mat inlierMask = new Mat();
 		// RANSAC with a 3.0 reprojection threshold. The mask marks inliers with 1. The returned
 		// matrix is 2x3 of doubles, or empty on failure.
-		val = Cv2.EstimateAffine2D(InputArray.Create(src), InputArray.Create(dst), (OutputArray)mat, RobustEstimationAlgorithms.RANSAC, 3.0);
-		if (val.Empty())
+		Mat affine = Cv2.EstimateAffine2D(InputArray.Create(src), InputArray.Create(dst), (OutputArray)inlierMask, RobustEstimationAlgorithms.RANSAC, 3.0);
+		if (affine.Empty())
 		{
 			MessageBox.Show("仿射矩阵计算失败");
 			return null;
@@ -205,9 +204,9 @@ public partial class MainForm : Form
 		// no new-row placeholder, so points are added in row order.
 		for (int i = 0; i < src.Count; i++)
 		{
-			byte b = mat.At<byte>(i, 0);
-			DataGridViewRow row = affineData.Rows[i];
-			if (b == 1)
+			byte inlier = inlierMask.At<byte>(i, 0);
+			DataGridViewRow row = grid.Rows[i];
+			if (inlier == 1)
 			{
 				row.DefaultCellStyle.BackColor = Color.LightGreen;
 			}
@@ -216,7 +215,7 @@ public partial class MainForm : Form
 				row.DefaultCellStyle.BackColor = Color.LightCoral;
 			}
 		}
-		return val;
+		return affine;
 	}
 
 	private Point2f ApplyAffine(List<List<double>>? m, double x, double y)
@@ -252,8 +251,8 @@ public partial class MainForm : Form
 		}
 		if (affineData.affineMatrixVtoW != null && affineData.affineMatrixWtoM != null)
 		{
-			Point2f point2f = ApplyAffine(affineData.affineMatrixVtoW, vx, vy);
-			return ApplyAffine(affineData.affineMatrixWtoM, point2f.X, point2f.Y);
+			Point2f world = ApplyAffine(affineData.affineMatrixVtoW, vx, vy);
+			return ApplyAffine(affineData.affineMatrixWtoM, world.X, world.Y);
 		}
 		throw new Exception("No available transform matrix (V->M or V->W->M)");
 	}
@@ -282,8 +281,8 @@ public partial class MainForm : Form
 			for (int j = 0; j < m.Cols; j++)
 			{
 				// Assumes 64-bit float elements, as EstimateAffine2D returns.
-				double num = m.At<double>(i, j);
-				stringBuilder.Append(num.ToString("F8")).Append("\t");
+				double value = m.At<double>(i, j);
+				stringBuilder.Append(value.ToString("F8")).Append("\t");
 			}
 			stringBuilder.AppendLine();
 		}
@@ -297,77 +296,77 @@ public partial class MainForm : Form
 			tsLblStatus.Text = "calibImgs 为空";
 			return false;
 		}
-		int result;
-		int result2;
-		if (!int.TryParse(txtCalibRows.Text.Trim(), out result) || !int.TryParse(txtCalibCols.Text.Trim(), out result2) || result < 2 || result2 < 2)
+		int rows;
+		int cols;
+		if (!int.TryParse(txtCalibRows.Text.Trim(), out rows) || !int.TryParse(txtCalibCols.Text.Trim(), out cols) || rows < 2 || cols < 2)
 		{
 			tsLblStatus.Text = "行列参数错误";
 			return false;
 		}
-		int num = 0;
-		int num2 = 0;
+		int found = 0;
+		int total = 0;
 		// OpenCV Size is (width, height), so columns come first.
-		OpenCvSharp.Size patternSize = new OpenCvSharp.Size(result2, result);
+		OpenCvSharp.Size patternSize = new OpenCvSharp.Size(cols, rows);
 		// Only the first calibIdx slots are scanned. Null or empty images are not counted in the
 		// total.
 		for (int i = 0; i < calibIdx; i++)
 		{
 			try
 			{
-				Mat val = calibImgs[i];
-				if (val == null || val.Empty())
+				Mat image = calibImgs[i];
+				if (image == null || image.Empty())
 				{
 					continue;
 				}
-				num2++;
-				bool flag = false;
+				total++;
+				bool detected = false;
 				Point2f[] corners = null;
 				try
 				{
-					using Mat mat = ((val.Channels() == 3) ? val.CvtColor(ColorConversionCodes.BGR2GRAY) : val.Clone());
-					Cv2.EqualizeHist((InputArray)mat, (OutputArray)mat);
-					Cv2.MedianBlur((InputArray)mat, (OutputArray)mat, 5);
-					flag = false;
+					using Mat gray = ((image.Channels() == 3) ? image.CvtColor(ColorConversionCodes.BGR2GRAY) : image.Clone());
+					Cv2.EqualizeHist((InputArray)gray, (OutputArray)gray);
+					Cv2.MedianBlur((InputArray)gray, (OutputArray)gray, 5);
+					detected = false;
 					// The configured grid is tried as given, then turned by 90 degrees.
-					OpenCvSharp.Size patternSize2 = patternSize;
-					OpenCvSharp.Size patternSize3 = new OpenCvSharp.Size(result, result2);
-					SimpleBlobDetector.Params @params = new SimpleBlobDetector.Params();
-					@params.FilterByArea = true;
-					@params.MinArea = 50f;
-					@params.MaxArea = 20000f;
-					@params.FilterByCircularity = true;
-					@params.MinCircularity = 0.6f;
-					@params.FilterByConvexity = false;
-					@params.FilterByInertia = false;
-					@params.FilterByColor = false;
-					Cv2.ImWrite("debug_gray.png", mat);
-					using (SimpleBlobDetector detector = SimpleBlobDetector.Create(@params))
+					OpenCvSharp.Size givenSize = patternSize;
+					OpenCvSharp.Size turnedSize = new OpenCvSharp.Size(rows, cols);
+					SimpleBlobDetector.Params blobParams = new SimpleBlobDetector.Params();
+					blobParams.FilterByArea = true;
+					blobParams.MinArea = 50f;
+					blobParams.MaxArea = 20000f;
+					blobParams.FilterByCircularity = true;
+					blobParams.MinCircularity = 0.6f;
+					blobParams.FilterByConvexity = false;
+					blobParams.FilterByInertia = false;
+					blobParams.FilterByColor = false;
+					Cv2.ImWrite("debug_gray.png", gray);
+					using (SimpleBlobDetector detector = SimpleBlobDetector.Create(blobParams))
 					{
-						detector.Detect(mat, null);
+						detector.Detect(gray, null);
 					}
-					flag = Cv2.FindCirclesGrid((InputArray)mat, patternSize2, out corners, FindCirclesGridFlags.SymmetricGrid, (Feature2D)null);
-					if (!flag)
+					detected = Cv2.FindCirclesGrid((InputArray)gray, givenSize, out corners, FindCirclesGridFlags.SymmetricGrid, (Feature2D)null);
+					if (!detected)
 					{
-						flag = Cv2.FindCirclesGrid((InputArray)mat, patternSize3, out corners, FindCirclesGridFlags.SymmetricGrid, (Feature2D)null);
+						detected = Cv2.FindCirclesGrid((InputArray)gray, turnedSize, out corners, FindCirclesGridFlags.SymmetricGrid, (Feature2D)null);
 					}
 				}
 				catch
 				{
-					flag = false;
+					detected = false;
 				}
-				if (flag && corners != null)
+				if (detected && corners != null)
 				{
-					num++;
+					found++;
 					// Draws onto the stored calibration image itself.
-					Cv2.DrawChessboardCorners((InputOutputArray)val, patternSize, (IEnumerable<Point2f>)corners, true);
+					Cv2.DrawChessboardCorners((InputOutputArray)image, patternSize, (IEnumerable<Point2f>)corners, true);
 				}
 			}
 			catch
 			{
 			}
 		}
-		tsLblStatus.Text = $"检测完成功:{num}/{num2}";
-		return num > 0;
+		tsLblStatus.Text = $"检测完成功:{found}/{total}";
+		return found > 0;
 	}
 
 	private void MainForm_FormClosing(object? sender, FormClosingEventArgs e)
@@ -511,7 +510,7 @@ public partial class MainForm : Form
 		}
 		for (int i = 0; i < dgvRoi.Rows.Count; i++)
 		{
-			if (dgvRoi.Rows[i].DataBoundItem is VisionROIDefine visionROIDefine && visionROIDefine.Id == roiId)
+			if (dgvRoi.Rows[i].DataBoundItem is VisionROIDefine roi && roi.Id == roiId)
 			{
 				// Moving the binding source keeps bsRoi.Current on this row, which
 				// SelectionChanged reads.
@@ -522,7 +521,7 @@ public partial class MainForm : Form
 				{
 					dgvRoi.CurrentCell = dgvRoi.Rows[i].Cells[0];
 				}
-				ShowRoiRuleInPropertyGrid(visionROIDefine);
+				ShowRoiRuleInPropertyGrid(roi);
 				break;
 			}
 		}
@@ -539,9 +538,9 @@ public partial class MainForm : Form
 
 	private void dgvRoi_SelectionChanged(object? sender, EventArgs e)
 	{
-		if (bsRoi.Current is VisionROIDefine rule)
+		if (bsRoi.Current is VisionROIDefine roi)
 		{
-			ShowRoiRuleInPropertyGrid(rule);
+			ShowRoiRuleInPropertyGrid(roi);
 		}
 		else
 		{
@@ -606,8 +605,8 @@ public partial class MainForm : Form
 	/// </summary>
 	private static int ParseHeartbeatAxisPosition(byte b0, byte b1, byte b2, byte b3)
 	{
-		uint num = ((uint)b0 | ((uint)b1 << 8) | ((uint)b2 << 16) | ((uint)b3 << 24));
-		return unchecked((int)num);
+		uint raw = ((uint)b0 | ((uint)b1 << 8) | ((uint)b2 << 16) | ((uint)b3 << 24));
+		return unchecked((int)raw);
 	}
 
 	private void UpdatePos(byte[] data)
@@ -666,14 +665,14 @@ public partial class MainForm : Form
 	{
 		// Both requests are issued before the results are combined, so the stats request still
 		// runs when the usage update fails.
-		bool num = UpdateProgramUsageMonitorFromMcu();
-		bool num2 = RequestSystemMonitorStatsFromMcu(out var hasData);
-		bool result = num && num2;
-		if (result)
+		bool usageOk = UpdateProgramUsageMonitorFromMcu();
+		bool statsOk = RequestSystemMonitorStatsFromMcu(out var hasData);
+		bool ok = usageOk && statsOk;
+		if (ok)
 		{
 			SetStatus(hasData ? "系统监控统计已从MCU获取" : "系统监控统计已从MCU获取，部分统计无数据");
 		}
-		return result;
+		return ok;
 	}
 
 	private void ClearSystemMonitorStats()
@@ -693,8 +692,8 @@ public partial class MainForm : Form
 		_taskStackBaselineFreeWords.Clear();
 		_captureTaskStackBaseline = true;
 		MarkSystemMonitorStatsNoData("重新统计");
-		bool flag = RefreshSystemMonitorStatsFromMcu();
-		SetStatus(flag ? "系统监控统计已清除，已重新统计" : "系统监控统计已清除，刷新失败");
+		bool refreshed = RefreshSystemMonitorStatsFromMcu();
+		SetStatus(refreshed ? "系统监控统计已清除，已重新统计" : "系统监控统计已清除，刷新失败");
 	}
 
 	private bool RequestSystemMonitorStatsFromMcu(out bool hasData)
@@ -713,8 +712,8 @@ public partial class MainForm : Form
 			SetStatus("系统监控统计无数据");
 			return true;
 		}
-		byte[] lastResultPayloadSnapshot = serial.GetLastResultPayloadSnapshot();
-		if (!TryApplySystemMonitorStatsPayload(lastResultPayloadSnapshot, out var error))
+		byte[] payload = serial.GetLastResultPayloadSnapshot();
+		if (!TryApplySystemMonitorStatsPayload(payload, out var error))
 		{
 			MarkSystemMonitorStatsNoData("无数据");
 			SetStatus("系统监控统计无数据: " + error);
@@ -733,12 +732,12 @@ public partial class MainForm : Form
 			{
 				dgvPulseIsrStats.Rows.Add();
 			}
-			DataGridViewRow dataGridViewRow = dgvPulseIsrStats.Rows[0];
+			DataGridViewRow row = dgvPulseIsrStats.Rows[0];
 			for (int i = 0; i < dgvPulseIsrStats.Columns.Count; i++)
 			{
-				dataGridViewRow.Cells[i].Value = text;
+				row.Cells[i].Value = text;
 			}
-			dataGridViewRow.DefaultCellStyle.ForeColor = SystemColors.ControlText;
+			row.DefaultCellStyle.ForeColor = SystemColors.ControlText;
 		}
 		if (dgvTaskStackStats != null)
 		{
@@ -755,44 +754,44 @@ public partial class MainForm : Form
 			error = "数据长度不足";
 			return false;
 		}
-		int num = 0;
-		byte b = data[num++];
-		if (b != 1)
+		int offset = 0;
+		byte version = data[offset++];
+		if (version != 1)
 		{
-			error = $"不支持的版本 {b}";
+			error = $"不支持的版本 {version}";
 			return false;
 		}
-		uint lastCycles = ParseUInt32Le(data, num);
-		num += 4;
-		uint maxCycles = ParseUInt32Le(data, num);
-		num += 4;
-		ushort minIntervalTicks = ParseUInt16Le(data, num);
-		num += 2;
-		ushort maxLoadPermille = ParseUInt16Le(data, num);
-		num += 2;
-		ushort lastUsX = ParseUInt16Le(data, num);
-		num += 2;
-		ushort maxUsX = ParseUInt16Le(data, num);
-		num += 2;
-		bool enabled = data[num++] != 0;
-		UpdatePulseIsrStats(lastCycles, maxCycles, minIntervalTicks, maxLoadPermille, lastUsX, maxUsX, enabled);
-		if (!UpdateHomePrecisionStatsFromMonitorPayload(data, ref num, out error))
+		uint lastCycles = ParseUInt32Le(data, offset);
+		offset += 4;
+		uint maxCycles = ParseUInt32Le(data, offset);
+		offset += 4;
+		ushort minIntervalTicks = ParseUInt16Le(data, offset);
+		offset += 2;
+		ushort maxLoadPermille = ParseUInt16Le(data, offset);
+		offset += 2;
+		ushort lastUsX100 = ParseUInt16Le(data, offset);
+		offset += 2;
+		ushort maxUsX100 = ParseUInt16Le(data, offset);
+		offset += 2;
+		bool enabled = data[offset++] != 0;
+		UpdatePulseIsrStats(lastCycles, maxCycles, minIntervalTicks, maxLoadPermille, lastUsX100, maxUsX100, enabled);
+		if (!UpdateHomePrecisionStatsFromMonitorPayload(data, ref offset, out error))
 		{
 			return false;
 		}
-		if (num >= data.Length)
+		if (offset >= data.Length)
 		{
 			error = "缺少Stack统计";
 			return false;
 		}
-		int num2 = data[num++];
+		int stackCount = data[offset++];
 		// Each stack entry is 5 bytes. A count of 3 needs 15 bytes after the count byte.
-		if (data.Length < num + num2 * 5)
+		if (data.Length < offset + stackCount * 5)
 		{
 			error = "Stack统计长度不足";
 			return false;
 		}
-		UpdateTaskStackStats(data, num, num2);
+		UpdateTaskStackStats(data, offset, stackCount);
 		return true;
 	}
 
@@ -806,12 +805,12 @@ public partial class MainForm : Form
 		{
 			dgvPulseIsrStats.Rows.Add();
 		}
-		DataGridViewRow dataGridViewRow = dgvPulseIsrStats.Rows[0];
-		dataGridViewRow.Cells[0].Value = FormatCentValue(lastUsX100);
-		dataGridViewRow.Cells[1].Value = FormatCentValue(maxUsX100);
-		dataGridViewRow.Cells[2].Value = ((minIntervalTicks == 0) ? "-" : $"{minIntervalTicks} tick");
+		DataGridViewRow row = dgvPulseIsrStats.Rows[0];
+		row.Cells[0].Value = FormatCentValue(lastUsX100);
+		row.Cells[1].Value = FormatCentValue(maxUsX100);
+		row.Cells[2].Value = ((minIntervalTicks == 0) ? "-" : $"{minIntervalTicks} tick");
 		// Permille divided by 10. For example, 853 shows as "85.3%". A zero value shows "-".
-		dataGridViewRow.Cells[3].Value = ((maxLoadPermille == 0) ? "-" : $"{maxLoadPermille / 10.0:0.0}%");
-		dataGridViewRow.DefaultCellStyle.ForeColor = ((maxLoadPermille >= 800) ? Color.Red : SystemColors.ControlText);
+		row.Cells[3].Value = ((maxLoadPermille == 0) ? "-" : $"{maxLoadPermille / 10.0:0.0}%");
+		row.DefaultCellStyle.ForeColor = ((maxLoadPermille >= 800) ? Color.Red : SystemColors.ControlText);
 	}
 }
