@@ -558,7 +558,7 @@ public partial class MainForm : Form
 		affineDataGrid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
 		affineDataGrid.RowHeadersVisible = true;
 		affineDataGrid.EnableHeadersVisualStyles = false;
-		affineDataGrid.RowHeadersWidth = X_IO_STATUS_COUNT;
+		affineDataGrid.RowHeadersWidth = 40;
 		affineDataGrid.Columns.Add("Vx", "Vx");
 		affineDataGrid.Columns.Add("Vy", "Vy");
 		affineDataGrid.Columns.Add("Wx", "Wx");
@@ -616,7 +616,7 @@ public partial class MainForm : Form
 		machinePos.Z = ParseHeartbeatAxisPosition(data[8], data[9], data[10], data[11]);
 		// The fourth axis is decoded only from heartbeats of at least 16 bytes. Shorter frames
 		// report R as 0.
-		machinePos.R = ((data.Length >= 16) ? ParseHeartbeatAxisPosition(data[HEARTBEAT_AXIS_LEGACY_BYTES], data[13], data[14], data[HEARTBEAT_LCM_INFO_ALT_LEGACY_OFFSET]) : 0);
+		machinePos.R = ((data.Length >= HEARTBEAT_AXIS_BYTES) ? ParseHeartbeatAxisPosition(data[12], data[13], data[14], data[15]) : 0);
 		UpdateJogDisplays(machinePos.X, machinePos.Y, machinePos.Z, machinePos.R);
 		UpdateHeartbeatStatus(ackFromMcu: true, data.Length);
 		hasHeartbeatIoSnapshot = TryReadHeartbeatIoSnapshot(data);
@@ -639,7 +639,7 @@ public partial class MainForm : Form
 				heartbeatSysError = (SysErrorCode)data[HEARTBEAT_LEGACY_SYS_ERROR_OFFSET];
 			}
 		}
-		else if (!TryReadHeartbeatLifecycleInfo(data, 14))
+		else if (!TryReadHeartbeatLifecycleInfo(data, HEARTBEAT_LCM_INFO_LEGACY_OFFSET))
 		{
 			TryReadHeartbeatLifecycleInfo(data, HEARTBEAT_LCM_INFO_ALT_LEGACY_OFFSET);
 		}
@@ -749,7 +749,8 @@ public partial class MainForm : Form
 	private bool TryApplySystemMonitorStatsPayload(byte[] data, out string error)
 	{
 		error = string.Empty;
-		if (data == null || data.Length < ProgramOpReadChunkDataMaxLen)
+		// The fixed part is 64 bytes: 18 of pulse stats, 45 of home stats and the stack count.
+		if (data == null || data.Length < 64)
 		{
 			error = "数据长度不足";
 			return false;
@@ -786,7 +787,7 @@ public partial class MainForm : Form
 		}
 		int stackCount = data[offset++];
 		// Each stack entry is 5 bytes. A count of 3 needs 15 bytes after the count byte.
-		if (data.Length < offset + stackCount * 5)
+		if (data.Length < offset + stackCount * MONITOR_STACK_ITEM_BYTES)
 		{
 			error = "Stack统计长度不足";
 			return false;

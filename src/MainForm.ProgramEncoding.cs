@@ -220,7 +220,7 @@ public partial class MainForm
                     error = "TEST_PRECISION.test_count invalid, use 1-" + 100;
                     return false;
                 }
-                AppendRecordHeader(buffer, PROTO_PROGRAM_OP_TEST_PRECISION, HEARTBEAT_AXIS_LEGACY_BYTES);
+                AppendRecordHeader(buffer, PROTO_PROGRAM_OP_TEST_PRECISION, 12);
                 buffer.Add(testAxis);
                 // The payload layout is axis, a zero pad byte, the count as a little-endian
                 // uint16, and then the pulse count as a little-endian uint32.
@@ -260,7 +260,7 @@ public partial class MainForm
             // MOVE_XYZR is an alias that encodes the same record as MOVE_XYZ, with all four axes
             // as uint32.
             case "MOVE_XYZR":
-                AppendRecordHeader(buffer, PROTO_PROGRAM_OP_MOVE_XYZ, ProgramVariableCount);
+                AppendRecordHeader(buffer, PROTO_PROGRAM_OP_MOVE_XYZ, 20);
                 if (!TryGetUInt32Param(model, "x", out uint x, out error) ||
                     !TryGetUInt32Param(model, "y", out uint y, out error) ||
                     !TryGetUInt32Param(model, "z", out uint z, out error) ||
@@ -294,7 +294,7 @@ public partial class MainForm
                 AppendUInt16LE(buffer, 0);
                 return true;
             case "MOVE_RELATIVE":
-                AppendRecordHeader(buffer, PROTO_PROGRAM_OP_MOVE_RELATIVE, ProgramVariableCount);
+                AppendRecordHeader(buffer, PROTO_PROGRAM_OP_MOVE_RELATIVE, 20);
                 if (!TryGetInt32Param(model, "x", out int relativeX, out error) ||
                     !TryGetInt32Param(model, "y", out int relativeY, out error) ||
                     !TryGetInt32Param(model, "z", out int relativeZ, out error) ||
@@ -356,7 +356,7 @@ public partial class MainForm
                 AppendUInt16LE(buffer, 0);
                 return true;
             case "ELLIPSE_XY":
-                AppendRecordHeader(buffer, PROTO_PROGRAM_OP_ELLIPSE_XY, HEARTBEAT_LCM_INFO_OFFSET);
+                AppendRecordHeader(buffer, PROTO_PROGRAM_OP_ELLIPSE_XY, 32);
                 if (!TryGetUInt32Param(model, "z", out uint ellipseZ, out error) ||
                     !TryGetInt32Param(model, "i", out int ellipseI, out error) ||
                     !TryGetInt32Param(model, "j", out int ellipseJ, out error) ||
@@ -397,9 +397,8 @@ public partial class MainForm
                     error = "ELLIPSE_XY.rotation_angle_x1000 must be between -360000 and 360000";
                     return false;
                 }
-                // The division is by RAnglePulseEquivalentScale, then the result is converted from
-                // degrees to radians.
-                double rotationRad = rotationAngleX1000 / RAnglePulseEquivalentScale * Math.PI / 180.0;
+                // Thousandths of a degree are turned into degrees, then into radians.
+                double rotationRad = rotationAngleX1000 / 1000.0 * Math.PI / 180.0;
                 double cosRotation = Math.Cos(rotationRad);
                 double sinRotation = Math.Sin(rotationRad);
                 // i and j are the offset from the start point to the centre, so their negation is
@@ -457,7 +456,7 @@ public partial class MainForm
                 AppendUInt16LE(buffer, 0);
                 return true;
             case "SET_SPEED_HZ":
-                AppendRecordHeader(buffer, PROTO_PROGRAM_OP_SET_SPEED_HZ, ProgramVariableCount);
+                AppendRecordHeader(buffer, PROTO_PROGRAM_OP_SET_SPEED_HZ, 20);
                 if (!TryGetUInt32Param(model, "speed_hz", out uint speedHz, out error) ||
                     !TryGetUInt32Param(model, "accel_steps_s2", out uint accelStepsS2, out error) ||
                     !TryGetUInt32Param(model, "arc_speed_hz", out uint arcSpeedHz, out error) ||
@@ -479,7 +478,7 @@ public partial class MainForm
                 AppendUInt32LE(buffer, roiId);
                 return true;
             case "OFFSET_COMPENSATION":
-                AppendRecordHeader(buffer, PROTO_PROGRAM_OP_OFFSET_COMPENSATION, HEARTBEAT_AXIS_LEGACY_BYTES);
+                AppendRecordHeader(buffer, PROTO_PROGRAM_OP_OFFSET_COMPENSATION, 12);
                 if (!TryGetUInt32Param(model, "roi_id", out uint offsetRoiId, out error) ||
                     !TryGetResetAxisParam(model, out byte offsetAxis, out error))
                 {
@@ -546,7 +545,7 @@ public partial class MainForm
                 AppendUInt32LE(buffer, jumpTargetRow);
                 return true;
             case "SET_VAR":
-                AppendRecordHeader(buffer, PROTO_PROGRAM_OP_SET_VAR, HEARTBEAT_AXIS_LEGACY_BYTES);
+                AppendRecordHeader(buffer, PROTO_PROGRAM_OP_SET_VAR, 12);
                 if (!TryGetProgramVariableParam(model, "variable_index", out byte setVarIndex, out error) ||
                     !TryEncodeVarAssignMode(GetProgramParam(model, "assign_mode", "="), out byte setVarMode, out error) ||
                     !TryGetUInt32Param(model, "value", out uint setVarValue, out error))
@@ -566,7 +565,7 @@ public partial class MainForm
                 return true;
             case "RUN_MOTOR":
             case "MOTOR_RUN":
-                AppendRecordHeader(buffer, PROTO_PROGRAM_OP_RUN_MOTOR, HEARTBEAT_AXIS_LEGACY_BYTES);
+                AppendRecordHeader(buffer, PROTO_PROGRAM_OP_RUN_MOTOR, 12);
                 if (!TryGetByteParam(model, "motor_index", out byte runMotorIndex, out error))
                 {
                     return false;
@@ -595,7 +594,7 @@ public partial class MainForm
                 AppendUInt32LE(buffer, runMotorPulseCount);
                 return true;
             case "SET_MOTOR_SPEED":
-                AppendRecordHeader(buffer, PROTO_PROGRAM_OP_SET_MOTOR_SPEED, HEARTBEAT_AXIS_LEGACY_BYTES);
+                AppendRecordHeader(buffer, PROTO_PROGRAM_OP_SET_MOTOR_SPEED, 12);
                 if (!TryGetByteParam(model, "motor_index", out byte setMotorSpeedIndex, out error) ||
                     !TryGetUInt32Param(model, "speed_hz", out uint setMotorSpeedHz, out error))
                 {

@@ -58,11 +58,10 @@ namespace VisionPickPlace
             for (int i = 0; i < normalized.Length; i++) normalized[i] = uint.MaxValue;
             if (source != null)
             {
-                // A source whose length equals HEARTBEAT_AXIS_LEGACY_BYTES uses the older layout
-                // without slot 7. Its first seven entries keep their slots, and source[7] onward
-                // shift up by one starting at slot 8. Slot 7 stays uint.MaxValue, which means
-                // unused.
-                if (source.Length == HEARTBEAT_AXIS_LEGACY_BYTES)
+                // A source of 12 entries uses the older layout without slot 7. Its first seven
+                // entries keep their slots, and source[7] onward shift up by one starting at slot
+                // 8. Slot 7 stays uint.MaxValue, which means unused.
+                if (source.Length == 12)
                 {
                     Array.Copy(source, 0, normalized, 0, 7);
                     Array.Copy(source, 7, normalized, 8, source.Length - 7);
@@ -82,7 +81,7 @@ namespace VisionPickPlace
             {
                 // This uses the same legacy layout as NormalizePhysicalButtonInputs, so types stay
                 // aligned with their inputs. Slot 7 keeps type 0.
-                if (source.Length == HEARTBEAT_AXIS_LEGACY_BYTES)
+                if (source.Length == 12)
                 {
                     // Only the exact value 1 is kept as type 1. Any other stored value falls back
                     // to 0.
