@@ -193,12 +193,11 @@ public partial class MainForm
                 {
                     return false;
                 }
-                // With no test_pulse_count given, the default is 0x2710 (10000) pulses. Zero is
-                // rejected.
+                // With no test_pulse_count given, the default is 10000 pulses. Zero is rejected.
                 string testPulseCountText = GetProgramParam(
                     model,
                     "test_pulse_count",
-                    0x2710u.ToString(CultureInfo.InvariantCulture))
+                    DefaultTestPrecisionPulseCount.ToString(CultureInfo.InvariantCulture))
                     .Trim();
                 if (!uint.TryParse(testPulseCountText, NumberStyles.Integer, CultureInfo.InvariantCulture, out uint testPulseCount) ||
                     testPulseCount == 0)
@@ -207,7 +206,7 @@ public partial class MainForm
                     return false;
                 }
                 // The default test count is 10, and the accepted range is 1 to 100.
-                ushort testCount = 0x0A;
+                ushort testCount = DefaultTestPrecisionCount;
                 string testCountText = GetProgramParam(
                     model,
                     "test_count",
@@ -215,9 +214,9 @@ public partial class MainForm
                     .Trim();
                 if (!ushort.TryParse(testCountText, NumberStyles.Integer, CultureInfo.InvariantCulture, out testCount) ||
                     testCount == 0 ||
-                    testCount > 100)
+                    testCount > MaxTestPrecisionCount)
                 {
-                    error = "TEST_PRECISION.test_count invalid, use 1-" + 100;
+                    error = "TEST_PRECISION.test_count invalid, use 1-" + MaxTestPrecisionCount;
                     return false;
                 }
                 AppendRecordHeader(buffer, PROTO_PROGRAM_OP_TEST_PRECISION, 12);
