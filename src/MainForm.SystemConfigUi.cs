@@ -54,7 +54,7 @@ namespace VisionPickPlace
             // The result always has 14 slots, and every slot starts as uint.MaxValue (unused). A
             // null or short source leaves the missing buttons unmapped, and a longer source is cut
             // to 14.
-            var normalized = new uint[14];
+            var normalized = new uint[PhysicalSystemButtonCount];
             for (int i = 0; i < normalized.Length; i++) normalized[i] = uint.MaxValue;
             if (source != null)
             {
@@ -76,7 +76,7 @@ namespace VisionPickPlace
 
         private static uint[] NormalizePhysicalButtonTypes(uint[] source)
         {
-            var normalized = new uint[14];
+            var normalized = new uint[PhysicalSystemButtonCount];
             if (source != null)
             {
                 // This uses the same legacy layout as NormalizePhysicalButtonInputs, so types stay
@@ -85,19 +85,19 @@ namespace VisionPickPlace
                 {
                     // Only the exact value 1 is kept as type 1. Any other stored value falls back
                     // to 0.
-                    for (int i = 0; i < 7; i++) normalized[i] = source[i] == 1u ? 1u : 0u;
-                    for (int i = 7; i < source.Length; i++) normalized[i + 1] = source[i] == 1u ? 1u : 0u;
+                    for (int i = 0; i < 7; i++) normalized[i] = source[i] == PhysicalButtonTypeHold ? PhysicalButtonTypeHold : PhysicalButtonTypeMomentary;
+                    for (int i = 7; i < source.Length; i++) normalized[i + 1] = source[i] == PhysicalButtonTypeHold ? PhysicalButtonTypeHold : PhysicalButtonTypeMomentary;
                 }
                 else
                 {
-                    for (int i = 0; i < Math.Min(source.Length, normalized.Length); i++) normalized[i] = source[i] == 1u ? 1u : 0u;
+                    for (int i = 0; i < Math.Min(source.Length, normalized.Length); i++) normalized[i] = source[i] == PhysicalButtonTypeHold ? PhysicalButtonTypeHold : PhysicalButtonTypeMomentary;
                 }
             }
             // Momentary-only buttons are forced to type 0 whatever the stored value was. This runs
             // after the copy so that it wins.
             foreach (int index in MomentaryOnlyPhysicalButtonIndices)
             {
-                if (index >= 0 && index < normalized.Length) normalized[index] = 0u;
+                if (index >= 0 && index < normalized.Length) normalized[index] = PhysicalButtonTypeMomentary;
             }
             return normalized;
         }
@@ -250,7 +250,7 @@ namespace VisionPickPlace
         {
             uint[] inputs = NormalizePhysicalButtonInputs(config.PhysicalButtonInputs);
             var parts = new List<string>();
-            for (int i = 0; i < 14; i++)
+            for (int i = 0; i < PhysicalSystemButtonCount; i++)
             {
                 // Only mapped slots are listed. With no mapped slot at all, a single "unused" text
                 // is returned instead of an empty string.
@@ -535,7 +535,7 @@ namespace VisionPickPlace
             // The value is stored as an integer scaled by RAnglePulseEquivalentScale. With a scale
             // of 1000, 1234 is shown as "1.234" and 1500 as "1.5", because "0.###" drops trailing
             // zeros.
-            return (valueX1000 / (double)RAnglePulseEquivalentScale).ToString("0.###", CultureInfo.InvariantCulture);
+            return (valueX1000 / RAnglePulseEquivalentScale).ToString("0.###", CultureInfo.InvariantCulture);
         }
 
         private static bool TryParseRAnglePulseEquivalent(string text, out uint valueX1000)
