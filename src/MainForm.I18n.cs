@@ -150,18 +150,18 @@ namespace VisionPickPlace
                 return;
             }
 
-            bool shouldReplace = false;
+            bool zhReplaced = false;
             if (string.IsNullOrWhiteSpace(entry.Zh) ||
                 string.Equals(entry.Zh.Trim(), oldZh, StringComparison.Ordinal))
             {
                 entry.Zh = newZh;
-                shouldReplace = true;
+                zhReplaced = true;
             }
 
             // A Chinese rewrite always forces the English to follow, so the two languages never
             // describe different captions. English alone is also rewritten when it is blank or
             // still equals the old English.
-            if (shouldReplace ||
+            if (zhReplaced ||
                 string.IsNullOrWhiteSpace(entry.En) ||
                 string.Equals(entry.En.Trim(), oldEn, StringComparison.Ordinal))
             {
@@ -500,13 +500,12 @@ namespace VisionPickPlace
             if (uiTextResources.TryGetValue(key, out UiTextEntry entry))
             {
                 // Portuguese uses the entry's English when its own text is blank.
-                string value = _uiLanguage switch
+                text = _uiLanguage switch
                 {
                     UiLanguage.English => entry.En,
                     UiLanguage.Portuguese => string.IsNullOrWhiteSpace(entry.Pt) ? entry.En : entry.Pt,
                     _ => entry.Zh
                 };
-                text = value;
                 if (!string.IsNullOrWhiteSpace(text))
                 {
                     return true;
