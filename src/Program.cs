@@ -77,9 +77,9 @@ namespace VisionPickPlace
         {
             ProgramOperationRowModel model = CreateDefaultProgramOperationModel("RUN_MOTOR");
             model.Parameters["motor_index"] = image[offset + 4].ToString(CultureInfo.InvariantCulture);
-            // Records at least HEARTBEAT_AXIS_LEGACY_BYTES long carry a mode byte at +5 and a
-            // pulse count at +8. Shorter records read as continuous with 0 pulses.
-            if (recordSize >= HEARTBEAT_AXIS_LEGACY_BYTES)
+            // Records of 12 bytes or more carry a mode byte at +5 and a pulse count at +8.
+            // Shorter records read as continuous with 0 pulses.
+            if (recordSize >= 12)
             {
                 // Only mode byte 1 means fixed pulses; every other value is continuous.
                 model.Parameters["run_mode"] = image[offset + 5] == 1 ? ProgramRunMotorModeFixedPulses : ProgramRunMotorModeContinuous;
@@ -146,7 +146,7 @@ namespace VisionPickPlace
             // Records of 8 bytes or more but shorter than that hold only pulses at +4, and axis
             // and count keep their defaults. Records under 8 bytes leave every parameter at its
             // default.
-            if (recordSize >= HEARTBEAT_AXIS_LEGACY_BYTES)
+            if (recordSize >= 12)
             {
                 model.Parameters["axis"] = DecodeResetAxis(image[offset + 4]);
                 model.Parameters["test_count"] = ParseUInt16Le(image, offset + 6).ToString(CultureInfo.InvariantCulture);
