@@ -55,7 +55,7 @@ namespace VisionPickPlace
             // tested on its own. Either that value or a target equal to this record's own row
             // shows as the current-row text. For example, a record at row 7 that targets 7 shows
             // that text rather than "7".
-            model.Parameters["target_row"] = targetRow == uint.MaxValue || (int)targetRow == currentRowIndex
+            model.Parameters["target_row"] = targetRow == ProgramJumpIfInputCurrentRowTarget || (int)targetRow == currentRowIndex
                 ? ProgramJumpTargetCurrentRowText
                 : targetRow.ToString(CultureInfo.InvariantCulture);
             return model;
@@ -66,10 +66,10 @@ namespace VisionPickPlace
             byte variableIndex = image[offset + 4];
             // Index 255 is the system count variable. It is always shown with "+", and the mode
             // byte at +5 is ignored.
-            model.Parameters["variable_index"] = variableIndex == 255
+            model.Parameters["variable_index"] = variableIndex == ProgramSystemCountVariableIndex
                 ? ProgramSystemCountVariableText
                 : variableIndex.ToString(CultureInfo.InvariantCulture);
-            model.Parameters["assign_mode"] = variableIndex == 255 ? "+" : DecodeVarAssignMode(image[offset + 5]);
+            model.Parameters["assign_mode"] = variableIndex == ProgramSystemCountVariableIndex ? "+" : DecodeVarAssignMode(image[offset + 5]);
             model.Parameters["value"] = ParseUInt32Le(image, offset + 8).ToString(CultureInfo.InvariantCulture);
             return model;
         }
@@ -82,7 +82,7 @@ namespace VisionPickPlace
             if (recordSize >= 12)
             {
                 // Only mode byte 1 means fixed pulses; every other value is continuous.
-                model.Parameters["run_mode"] = image[offset + 5] == 1 ? ProgramRunMotorModeFixedPulses : ProgramRunMotorModeContinuous;
+                model.Parameters["run_mode"] = image[offset + 5] == PROGRAM_RUN_MOTOR_FLAG_FIXED_PULSE ? ProgramRunMotorModeFixedPulses : ProgramRunMotorModeContinuous;
                 model.Parameters["pulse_count"] = ParseUInt32Le(image, offset + 8).ToString(CultureInfo.InvariantCulture);
             }
             else
@@ -166,15 +166,15 @@ namespace VisionPickPlace
         {
             return axisMask switch
             {
-                0x01 => "GARRIRO_OP_HOME_X_ONLY",
-                0x02 => "GARRIRO_OP_HOME_Y_ONLY",
-                0x04 => "GARRIRO_OP_HOME_Z_ONLY",
-                0x08 => "GARRIRO_OP_HOME_R_ONLY",
-                0x03 => "GARRIRO_OP_HOME_XY",
-                0x05 => "GARRIRO_OP_HOME_XZ",
-                0x06 => "GARRIRO_OP_HOME_YZ",
-                0x07 => "GARRIRO_OP_HOME_XYZ",
-                0x0F => "GARRIRO_OP_HOME_ALL",
+                PROGRAM_OP_HOME_X_ONLY => "GARRIRO_OP_HOME_X_ONLY",
+                PROGRAM_OP_HOME_Y_ONLY => "GARRIRO_OP_HOME_Y_ONLY",
+                PROGRAM_OP_HOME_Z_ONLY => "GARRIRO_OP_HOME_Z_ONLY",
+                PROGRAM_OP_HOME_R_ONLY => "GARRIRO_OP_HOME_R_ONLY",
+                PROGRAM_OP_HOME_XY => "GARRIRO_OP_HOME_XY",
+                PROGRAM_OP_HOME_XZ => "GARRIRO_OP_HOME_XZ",
+                PROGRAM_OP_HOME_YZ => "GARRIRO_OP_HOME_YZ",
+                PROGRAM_OP_HOME_XYZ => "GARRIRO_OP_HOME_XYZ",
+                PROGRAM_OP_HOME_XYZR => "GARRIRO_OP_HOME_ALL",
                 _ => axisMask.ToString(CultureInfo.InvariantCulture),
             };
         }
@@ -185,10 +185,10 @@ namespace VisionPickPlace
         {
             return axis switch
             {
-                0 => "X",
-                1 => "Y",
-                2 => "Z",
-                3 => "R",
+                PROGRAM_AXIS_X => "X",
+                PROGRAM_AXIS_Y => "Y",
+                PROGRAM_AXIS_Z => "Z",
+                PROGRAM_AXIS_R => "R",
                 _ => axis.ToString(CultureInfo.InvariantCulture),
             };
         }
@@ -199,11 +199,11 @@ namespace VisionPickPlace
         /// </summary>
         private static string DecodeProgramInputIndex(byte inputIndex)
         {
-            if (inputIndex == 60)
+            if (inputIndex == ProgramValueFalseIndex)
             {
                 return "0";
             }
-            if (inputIndex == 61)
+            if (inputIndex == ProgramValueTrueIndex)
             {
                 return "1";
             }
@@ -327,7 +327,7 @@ namespace VisionPickPlace
         {
             return mode switch
             {
-                0 => "=",
+                PROGRAM_VAR_MODE_SET => "=",
                 1 => "+",
                 2 => "-",
                 _ => "=",
