@@ -128,9 +128,8 @@ namespace VisionPickPlace
             WriteInt32BE(moveData, ref idx, targetMxPulse);
             WriteInt32BE(moveData, ref idx, targetMyPulse);
 
-            if (serial == null || !serial.IsConnected)
+            if (!EnsureSerialConnected())
             {
-                SetStatus("Device not connected");
                 return;
             }
 
