@@ -145,10 +145,9 @@ public partial class MainForm : Form
 
 	private Mat? ComputeAffine(MatrixDir matrixDir)
 	{
-		DataGridView grid = dgvMatrixPoints;
 		List<Point2f> src = new List<Point2f>();
 		List<Point2f> dst = new List<Point2f>();
-		foreach (DataGridViewRow item in grid.Rows)
+		foreach (DataGridViewRow item in dgvMatrixPoints.Rows)
 		{
 			if (item.IsNewRow)
 			{
@@ -205,7 +204,7 @@ public partial class MainForm : Form
 		for (int i = 0; i < src.Count; i++)
 		{
 			byte inlier = inlierMask.At<byte>(i, 0);
-			DataGridViewRow row = grid.Rows[i];
+			DataGridViewRow row = dgvMatrixPoints.Rows[i];
 			if (inlier == 1)
 			{
 				row.DefaultCellStyle.BackColor = Color.LightGreen;
@@ -328,7 +327,6 @@ public partial class MainForm : Form
 					Cv2.MedianBlur((InputArray)gray, (OutputArray)gray, 5);
 					detected = false;
 					// The configured grid is tried as given, then turned by 90 degrees.
-					OpenCvSharp.Size givenSize = patternSize;
 					OpenCvSharp.Size turnedSize = new OpenCvSharp.Size(rows, cols);
 					SimpleBlobDetector.Params blobParams = new SimpleBlobDetector.Params();
 					blobParams.FilterByArea = true;
@@ -344,7 +342,7 @@ public partial class MainForm : Form
 					{
 						detector.Detect(gray, null);
 					}
-					detected = Cv2.FindCirclesGrid((InputArray)gray, givenSize, out corners, FindCirclesGridFlags.SymmetricGrid, (Feature2D)null);
+					detected = Cv2.FindCirclesGrid((InputArray)gray, patternSize, out corners, FindCirclesGridFlags.SymmetricGrid, (Feature2D)null);
 					if (!detected)
 					{
 						detected = Cv2.FindCirclesGrid((InputArray)gray, turnedSize, out corners, FindCirclesGridFlags.SymmetricGrid, (Feature2D)null);
