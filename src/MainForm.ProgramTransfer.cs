@@ -296,6 +296,7 @@ public partial class MainForm : Form
         out int rowCountMismatchCount,
         List<string> mismatchMessages)
     {
+        const int maxListedMismatches = 20;
         matchedCount = 0;
         mismatchedRowCount = 0;
         rowCountMismatchCount = 0;
@@ -332,7 +333,7 @@ public partial class MainForm : Form
                     // One cap of 20 covers both the per-row messages and the row-count messages.
                     // The overflow note counts rows only. For example, with 25 differing rows the
                     // note reads "另有 5 行".
-                    if (mismatchMessages.Count < 20)
+                    if (mismatchMessages.Count < maxListedMismatches)
                     {
                         var localType = NormalizeProgramOperationType(localSlot.Operations[rowIndex].Type);
                         var mcuType = NormalizeProgramOperationType(mcuSlot.Operations[rowIndex].Type);
@@ -349,7 +350,7 @@ public partial class MainForm : Form
             {
                 rowCountMismatchCount++;
                 _programLabelMismatchSlots.Add(slotIndex);
-                if (mismatchMessages.Count < 20)
+                if (mismatchMessages.Count < maxListedMismatches)
                 {
                     mismatchMessages.Add(
                         $"{GetProgramSlotStatusName(slotIndex)} 行数不一致: 本地 {localSlot.Operations.Count} 行, MCU {mcuSlot.Operations.Count} 行");
@@ -368,9 +369,9 @@ public partial class MainForm : Form
             matchedProgramSlots.Add(slotIndex);
         }
 
-        if (mismatchedRowCount > 20)
+        if (mismatchedRowCount > maxListedMismatches)
         {
-            mismatchMessages.Add($"另有 {mismatchedRowCount - 20} 行指令不一致未列出");
+            mismatchMessages.Add($"另有 {mismatchedRowCount - maxListedMismatches} 行指令不一致未列出");
         }
     }
 
